@@ -1,0 +1,47 @@
+/// <summary>
+/// Unknown is 0; numbered boss and enemy clips are separate members, so adding one means extending
+/// this list.
+/// </summary>
+public enum AudioSoundClip
+{
+    Unknown = 0,
+    EnemyAttack,
+    BtnPress,
+    BallClick,
+    HyperSpace,
+    SpecialBallSquare,
+    SpecialBallCross,
+    SpecialBallSameColor,
+    SquareClicked,
+    CrossClicked,
+    SameColorClicked,
+    ClickError,
+    EnemyFly,
+    CharacterAttack,
+    EnemyAttacked,
+    NewRecord,
+    Gasha,
+    Choosed,
+    EnemyShow,
+    NewCharacter,
+    GetLightening,
+    ScoreCounting,
+    Levelup,
+    LotLighting,
+    CharacterAttacked,
+    LevelupCollide,
+    BossAttack_01,
+    BossAttack_02,
+    BossAttack_03,
+    BossAttack_04,
+    BossAttack_05,
+    BossAttack_06,
+    BossAttack_07,
+    BossAttack_08,
+    BossAttack_09,
+    BossAttack_10,
+    EnemyAttack_01,
+    EnemyAttack_02,
+    Levelup_02,
+    Bubble
+}

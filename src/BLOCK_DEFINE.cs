@@ -1,0 +1,15 @@
+/// <summary>
+/// Block kinds; the four colors come first, in the same order as UnitColor.
+/// </summary>
+public enum BLOCK_DEFINE
+{
+	Red,
+    Yellow,
+    Green,
+    Blue,
+    Square,
+    Cross,
+    SameColor,
+    Barrier,
+    
+}

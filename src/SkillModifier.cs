@@ -1,0 +1,9 @@
+/// <summary>
+/// Says how a skill value is applied: fixed amount or percentage.
+/// </summary>
+public enum SkillModifier
+{ 
+    None,    
+    Constant,
+    Percent
+}
