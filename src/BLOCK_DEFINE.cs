@@ -7,9 +7,9 @@ public enum BLOCK_DEFINE
     Yellow,
     Green,
     Blue,
-    Square,
-    Cross,
-    SameColor,
-    Barrier,
+    SQUARE,
+    CROSS,
+    SAME_COLOR,
+    BARRIER,
     
 }

@@ -10,8 +10,8 @@ public enum BattleState
 
 public enum MaskState
 {
-    In,
-    Out
+    open,
+    close
 }
 
 public enum BlockState

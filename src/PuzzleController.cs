@@ -1485,7 +1485,7 @@ public class PuzzleController : MonoBehaviour
 		}
 
 		var permille = enemy.LighteningPermille;
-		permille += Manager<SkillManager>.Instance.Apply(Skill.Lightening, permille);
+		permille += (int)Manager<SkillManager>.Instance.Apply(Skill.Lightening, permille);
 		// Lightening chance is in thousandths; the inclusive comparison means a permille of 0
 		// still passes when the draw is 0.
 		var addLightening = RandomHelper.Number(0, 1000) <= permille;
@@ -1503,7 +1503,7 @@ public class PuzzleController : MonoBehaviour
 	{
 		var defineRndMax = 1000f;
 		var barrierPermille = Manager<BattleManager>.Instance.Enemy.BarrierPermille;
-		barrierPermille += Manager<SkillManager>.Instance.Apply(Skill.Barrier, barrierPermille);
+		barrierPermille += (int)Manager<SkillManager>.Instance.Apply(Skill.Barrier, barrierPermille);
 		
 		int blockDefine = -1;
 		

@@ -309,7 +309,7 @@ public class SceneController : MonoBehaviour
         return entering => {            
             StartCoroutine(Coroutine.Chain(this, new[] {
                 Coroutine.Do(() => handler(entering)),
-                Coroutine.Until(() => isSceneTransiting),
+                Coroutine.Until(() => isSceneTransiting, false),
                 Coroutine.Do(() => OnEnterScene(entering))
             }));
         };
@@ -324,7 +324,7 @@ public class SceneController : MonoBehaviour
     {
         StartCoroutine(Coroutine.Chain(this, new[] {
             Coroutine.Do(() => OnUnbindScene(leaving)),
-            Coroutine.Until(() => isSceneTransiting),
+            Coroutine.Until(() => isSceneTransiting, false),
             Coroutine.Do(() => {
                 OnLeaveScene(leaving);
                 // Without this reset, handlers from every scene visited so far would pile up and
@@ -342,8 +342,8 @@ public class SceneController : MonoBehaviour
     {
         StartCoroutine(Coroutine.Chain(this, new[] {
             Coroutine.Skip(),
-            Coroutine.Until(() => Manager<SceneManager>.Instance.IsTransiting),
-            Coroutine.Until(() => isSceneTransiting),
+            Coroutine.Until(() => Manager<SceneManager>.Instance.IsTransiting, false),
+            Coroutine.Until(() => isSceneTransiting, false),
             Coroutine.Skip(),
             Coroutine.Delayed(() => Manager<ResourceManager>.Instance.Load<TransitionMaskRenderer>().Close(), transitionWaitSeconds)
         }));
@@ -640,7 +640,7 @@ public class SceneController : MonoBehaviour
                         Manager<SceneManager>.Instance.Goto(Scene.Team);
                     });
                     
-                    Manager<GameCenterManager>.Instance.UpdateRecordAchievement(GameCenterAchievementMethod.IHaveaLotofFriends);
+                    Manager<GameCenterManager>.Instance.UpdateRecordAchievement(GameCenterAchievementMethod.IHaveaLotofFriends, 1);
                     Manager<DataManager>.Instance.ShowGachaTutorial = false;
                     Manager<DataManager>.Instance.Save();
                     Manager<AnalyticsManager>.Instance.UnlockedCharacterOnGacha(model.UniqueId, model.Name, model.Collected, model.Level);
@@ -1564,7 +1564,7 @@ public class SceneController : MonoBehaviour
             Manager<EventManager>.Instance.OnEscapeAction(() => Manager<SceneManager>.Instance.Leave());
             settingSceneRenderer.Show(SettingSceneRenderer.Options.GooglePlayGames);
             settingSceneRenderer.Hide(SettingSceneRenderer.Options.Restore);
-            settingSceneRenderer.Open(Manager<DataManager>.Instance.ShowFacebookTutorial, Manager<DataManager>.Instance.ShowGameCenterTutorial);
+            settingSceneRenderer.Open(Manager<DataManager>.Instance.ShowFacebookTutorial, Manager<DataManager>.Instance.ShowGameCenterTutorial, false);
         };
         OnLeaveScene += (bool _) => {
             // A language picked in Settings takes effect only when the scene is left, after the

@@ -1,6 +1,5 @@
 using System.Collections;
 using Elnedor.Unity.Advertisements;
-using Soomla;
 using Soomla.Store;
 using UnityEngine;
 using UnityEngine.UI;
@@ -104,8 +103,8 @@ public class StoreController : MonoBehaviour {
       if (Manager<StoreManager>.Instance.RestoreTransactionsCalled) {
         ModalWindowHelper.Open(Manager<ResourceManager>.Instance
                                .Load<MessageWindowRenderer>()
-                               .Setup(success ? MessageWindowRenderer.Content.RestoreTransactionsSuccuess
-                                      : MessageWindowRenderer.Content.RestoreTransactionsFailed,
+                               .Setup(success ? MessageWindowRenderer.Content.RestoreSuccess
+                                      : MessageWindowRenderer.Content.RestoreFailed,
                                       mainInterfaceContainer, mainGameCamera));
       }
     };

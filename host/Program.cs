@@ -1,0 +1,115 @@
+// The start: does what Unity does for the game's one scene and no more. It creates the scene's
+// root objects, lets the engine stand-in fill their references, and runs frames, reading
+// commands on stdin (click, tap, key escape, touch, wait, pause, resume, show, quit).
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>The host program.</summary>
+public static class Program
+{
+    /// <summary>The scene's root objects, each with its components.</summary>
+    private static readonly (string, Type[])[] SceneRoots =
+    {
+        ("SceneController", new[] { typeof(SceneController) }),
+        ("GameController", new[] { typeof(GameController) }),
+        ("StoreController", new[] { typeof(StoreController) }),
+        ("RankingController", new[] { typeof(RankingController) }),
+        ("AudioController", new[] { typeof(AudioController), typeof(AudioSource), typeof(AudioSource) }),
+        ("Camera", new[] { typeof(Camera), typeof(Recorder) }),
+        ("BattleController", new[] { typeof(BattleController), typeof(EffectController) }),
+        ("EnemyController", new[] { typeof(EnemyController), typeof(EnemyView) }),
+        ("PuzzleController", new[] { typeof(PuzzleController) }),
+        ("PuzzleRenderer", new[] { typeof(PuzzleRenderer) }),
+        ("BlockController", new[] { typeof(BlockController) }),
+        ("BattleLogic", new[] { typeof(BattleLogic) }),
+        ("UnitController", new[] { typeof(UnitController) }),
+        ("UnitRenderer", new[] { typeof(UnitRenderer) }),
+        ("TipsRenderer", new[] { typeof(TipsRenderer) }),
+    };
+
+    /// <summary>Starts the scene (or the named components) and runs commands.</summary>
+    public static int Main(string[] args)
+    {
+        if (args.Length > 0)
+        {
+            var types = args.Select(FindType).ToArray();
+            Engine.LoadScene(new[] { (args[0], types) });
+        }
+        else
+        {
+            Engine.LoadScene(SceneRoots, roots =>
+            {
+                // The scene gives AudioController the two sources on its own object.
+                var audio = roots.Single(r => r.name == "AudioController");
+                var sources = audio.GetComponents<AudioSource>();
+                typeof(AudioController).GetField("audioMusicSource", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(audio.GetComponent<AudioController>(), sources[0]);
+                typeof(AudioController).GetField("audioEffectSource", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(audio.GetComponent<AudioController>(), sources[1]);
+            });
+        }
+        var commands = new BlockingCollection<string>();
+        new Thread(() =>
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null) commands.Add(line);
+        }) { IsBackground = true }.Start();
+        while (true)
+        {
+            if (commands.TryTake(out var command, (int)(Engine.FrameSeconds * 1000)))
+            {
+                if (!Run(command.Trim())) return 0;
+            }
+            Engine.Step();
+        }
+    }
+
+    private static Type FindType(string name)
+    {
+        return new[] { typeof(SceneController).Assembly, typeof(GameObject).Assembly }
+            .SelectMany(a => a.GetTypes()).First(t => t.Name == name && typeof(Component).IsAssignableFrom(t));
+    }
+
+    /// <summary>Runs one command; false on quit.</summary>
+    private static bool Run(string command)
+    {
+        var parts = command.Split(' ', 2);
+        var arg = parts.Length > 1 ? parts[1].Trim() : "";
+        switch (parts[0])
+        {
+            case "": break;
+            case "quit": return false;
+            case "click":
+                var button = Engine.FindAllByPath(arg).Select(g => g.GetComponent<Button>()).FirstOrDefault(b => b != null && b.enabled && b.interactable);
+                if (button == null) Console.WriteLine("error: no active, interactable button " + arg);
+                else button.onClick.Invoke();
+                break;
+            case "tap":
+                var target = Engine.FindByPath(arg);
+                if (target == null) Console.WriteLine("error: no active object " + arg);
+                else Engine.Tap(target);
+                break;
+            case "key":
+                if (arg == "escape") Input.PressEscape();
+                else Console.WriteLine("error: unknown key " + arg);
+                break;
+            case "touch": Input.Touch(); break;
+            case "wait":
+                if (float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var seconds))
+                    Engine.Step((int)Math.Ceiling(seconds / Engine.FrameSeconds));
+                else Console.WriteLine("error: wait takes seconds");
+                break;
+            case "pause": Engine.ApplicationPause(true); break;
+            case "resume": Engine.ApplicationPause(false); break;
+            case "show":
+                foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.enabled))
+                    Console.WriteLine(Engine.PathOf(text.gameObject) + ": " + text.text);
+                break;
+            default: Console.WriteLine("error: unknown command " + command); break;
+        }
+        return true;
+    }
+}

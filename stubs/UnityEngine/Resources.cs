@@ -1,0 +1,90 @@
+// Stand-in for UnityEngine.Resources and ScriptableObject (Unity 5 engine). There are no asset
+// files: the first load of a path makes a placeholder prefab named after the path's last part
+// holding the asked component, a ScriptableObject instance (its own field initialisers are its
+// data) or a blank asset. The same path gives the same object.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    /// <summary>Loads assets by path.</summary>
+    public static class Resources
+    {
+        private static Dictionary<string, Object> assets = new Dictionary<string, Object>();
+
+        internal static void Clear() { assets = new Dictionary<string, Object>(); }
+
+        /// <summary>The asset at the path, as the type.</summary>
+        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+
+        /// <summary>The asset at the path (a prefab GameObject when nothing else was asked for).</summary>
+        public static Object Load(string path) { return Load(path, typeof(GameObject)); }
+
+        /// <summary>The asset at the path, as the type.</summary>
+        public static Object Load(string path, Type type)
+        {
+            var last = path.Split('/').Last();
+            if (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))
+            {
+                if (!assets.TryGetValue(path, out var found) || !(found is GameObject))
+                {
+                    Engine.prefabDepth++;
+                    try { found = new GameObject(last); }
+                    finally { Engine.prefabDepth--; }
+                    assets[path] = found;
+                }
+                var prefab = (GameObject)found;
+                if (type == typeof(GameObject)) return prefab;
+                var component = prefab.GetComponent(type);
+                if (component == null && !type.IsAbstract)
+                {
+                    var made = new List<Component>();
+                    component = prefab.AddComponentInternal(type, false);
+                    foreach (var c in prefab.components.ToArray()) Placeholders.Fill(c, made);
+                }
+                return component;
+            }
+            if (!assets.TryGetValue(path, out var asset) || !type.IsInstanceOfType(asset))
+            {
+                if (type.IsAbstract) return null;
+                asset = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : (Object)Activator.CreateInstance(type, true);
+                asset.name = last;
+                assets[path] = asset;
+            }
+            return asset;
+        }
+
+        /// <summary>Loads on the next frame.</summary>
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
+
+        /// <summary>Loads on the next frame.</summary>
+        public static ResourceRequest LoadAsync(string path, Type type)
+        {
+            var request = new ResourceRequest { loaded = Load(path, type) };
+            Engine.NextFrame(() => request.isDone = true);
+            return request;
+        }
+
+        /// <summary>Unloads an asset (nothing to free here).</summary>
+        public static void UnloadAsset(Object assetToUnload) { }
+    }
+
+    /// <summary>A data asset.</summary>
+    public class ScriptableObject : Object
+    {
+        /// <summary>Makes an instance, its null serialized fields filled with placeholders.</summary>
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+
+        /// <summary>Makes an instance, its null serialized fields filled with placeholders.</summary>
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            var instance = (ScriptableObject)Activator.CreateInstance(type, true);
+            instance.name = type.Name;
+            Engine.prefabDepth++;
+            try { Placeholders.Fill(instance, new List<Component>()); }
+            finally { Engine.prefabDepth--; }
+            return instance;
+        }
+    }
+}
