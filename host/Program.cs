@@ -61,7 +61,8 @@ public static class Program
         {
             if (commands.TryTake(out var command, (int)(Engine.FrameSeconds * 1000)))
             {
-                if (!Run(command.Trim())) return 0;
+                try { if (!Run(command.Trim())) return 0; }
+                catch (Exception e) { Debug.LogException(e); }
             }
             Engine.Step();
         }

@@ -11,6 +11,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool isPrefab;
+        internal bool placeholder;
         private bool active = true;
 
         /// <summary>Makes an active scene object.</summary>
@@ -88,19 +89,29 @@ namespace UnityEngine
         /// <summary>First component of the type.</summary>
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
-        /// <summary>First component of the type.</summary>
-        public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
+        /// <summary>
+        /// First component of the type. A placeholder object (what a scene or prefab file would
+        /// hold) asked for a component it lacks gets one, as the file would have given it.
+        /// </summary>
+        public Component GetComponent(Type type)
+        {
+            var found = components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
+            if (found == null && placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
+                found = AddComponentInternal(type, true);
+            return found;
+        }
 
         /// <summary>Components of the type on this object.</summary>
         public T[] GetComponents<T>() { return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
 
         /// <summary>First component of the type here or below (active ones unless asked).</summary>
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+        public T GetComponentInChildren<T>(bool includeInactive = false) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
 
-        /// <summary>First component of the type here or below.</summary>
+        /// <summary>First component of the type here or below; a placeholder object lacking it gets one, as GetComponent.</summary>
         public Component GetComponentInChildren(Type type, bool includeInactive = false)
         {
-            return Engine.Descendants(this, includeInactive).SelectMany(g => g.components).FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
+            var found = Engine.Descendants(this, includeInactive).SelectMany(g => g.components).FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
+            return found ?? (activeInHierarchy || includeInactive ? GetComponent(type) : null);
         }
 
         /// <summary>Components of the type here and below (active objects unless asked).</summary>

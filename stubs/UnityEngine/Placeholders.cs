@@ -120,7 +120,7 @@ namespace UnityEngine
 
         private static GameObject Child(string name, GameObject owner)
         {
-            var go = new GameObject(name);
+            var go = new GameObject(name) { placeholder = true };
             if (owner != null)
             {
                 go.transform.parentTransform = owner.transform;
@@ -168,6 +168,7 @@ namespace UnityEngine
             var copy = new GameObject(source.name);
             map[source] = copy;
             copy.SetActiveSilently(source.activeSelf);
+            copy.placeholder = source.placeholder;
             copy.tag = source.tag;
             copy.layer = source.layer;
             var t = source.transform;

@@ -30,7 +30,7 @@ namespace UnityEngine
                 if (!assets.TryGetValue(path, out var found) || !(found is GameObject))
                 {
                     Engine.prefabDepth++;
-                    try { found = new GameObject(last); }
+                    try { found = new GameObject(last) { placeholder = true }; }
                     finally { Engine.prefabDepth--; }
                     assets[path] = found;
                 }
