@@ -40,17 +40,7 @@ public static class Program
             var types = args.Select(FindType).ToArray();
             Engine.LoadScene(new[] { (args[0], types) });
         }
-        else
-        {
-            Engine.LoadScene(SceneRoots, roots =>
-            {
-                // The scene gives AudioController the two sources on its own object.
-                var audio = roots.Single(r => r.name == "AudioController");
-                var sources = audio.GetComponents<AudioSource>();
-                typeof(AudioController).GetField("audioMusicSource", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(audio.GetComponent<AudioController>(), sources[0]);
-                typeof(AudioController).GetField("audioEffectSource", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(audio.GetComponent<AudioController>(), sources[1]);
-            });
-        }
+        else LoadScene();
         var commands = new BlockingCollection<string>();
         new Thread(() =>
         {
@@ -66,6 +56,19 @@ public static class Program
             }
             Engine.Step();
         }
+    }
+
+    /// <summary>Creates the scene's root objects, as Unity loads the game's scene.</summary>
+    public static GameObject[] LoadScene()
+    {
+        return Engine.LoadScene(SceneRoots, roots =>
+        {
+            // The scene gives AudioController the two sources on its own object.
+            var audio = roots.Single(r => r.name == "AudioController");
+            var sources = audio.GetComponents<AudioSource>();
+            typeof(AudioController).GetField("audioMusicSource", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(audio.GetComponent<AudioController>(), sources[0]);
+            typeof(AudioController).GetField("audioEffectSource", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(audio.GetComponent<AudioController>(), sources[1]);
+        });
     }
 
     private static Type FindType(string name)
