@@ -224,11 +224,13 @@ public class EventManager : Manager<EventManager> {
 		onEscapeAction = null;
 		onGachaAvailable = new GachaAvailableHandler(Delegate.Empty<bool, ulong>);
 		onGameFinished = new GameFinishedHandler(Delegate.Empty);
+		onGameUpdated = new GameUpdatedHandler(Delegate.Empty);
 		onGiftAvailable = new GiftAvailableHandler(Delegate.Empty<bool, DateTime>);
 		onGiftFinished = new GiftFinishedHandler(Delegate.Empty<ulong, bool>);
 		onGiftSend = new GiftSendHandler(Delegate.Empty);
 		onKeycodeEntered = new KeycodeEnteredHandler(Delegate.Empty<string>);
 		onPlanetEliminated = new PlanetEliminatedHandler(Delegate.Empty<UnitColor, ulong>);
+		onQuestFinished = new QuestFinishedHandler(Delegate.Empty);
 		onScoreReached = new ScoreReachedHandler(Delegate.Empty<ulong>);
 		onStageReached = new StageReachedHandler(Delegate.Empty<ulong>);
 		onVideoFinished = new VideoFinishedHandler(Delegate.Empty<ulong>);

@@ -131,13 +131,25 @@ namespace UnityEngine
         private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         private object waitingFor;
         internal bool done;
+        private static long yields;
+
+        /// <summary>Every running coroutine; the player loop resumes them in the order they last yielded.</summary>
+        internal static readonly List<Coroutine> running = new List<Coroutine>();
+
+        /// <summary>When the coroutine last yielded.</summary>
+        internal long seq;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
             root = routine;
             stack.Push(routine);
+            running.Add(this);
         }
+
+        internal MonoBehaviour Owner { get { return owner; } }
+
+        internal bool WaitsForTime { get { return waitingFor is WaitForSeconds; } }
 
         internal bool Runs(IEnumerator routine) { return ReferenceEquals(root, routine) || stack.Contains(routine); }
 
@@ -145,6 +157,15 @@ namespace UnityEngine
         {
             done = true;
             owner.coroutines.Remove(this);
+            running.Remove(this);
+        }
+
+        /// <summary>Ends the routine; those waiting for it go on at once, as in Unity.</summary>
+        private void Finish()
+        {
+            Stop();
+            foreach (var waiter in running.ToArray())
+                if (ReferenceEquals(waiter.waitingFor, this) && !waiter.done && waiter.owner && waiter.owner.gameObject.activeInHierarchy) waiter.Step();
         }
 
         /// <summary>Whether what the coroutine yielded lets it go on in this phase.</summary>
@@ -180,7 +201,7 @@ namespace UnityEngine
                 if (!moved)
                 {
                     stack.Pop();
-                    if (stack.Count == 0) { Stop(); return; }
+                    if (stack.Count == 0) { Finish(); return; }
                     continue;
                 }
                 var current = top.Current;
@@ -188,6 +209,7 @@ namespace UnityEngine
                 if (current is WaitForSeconds s) s.until = Time.time + s.seconds;
                 if (current is Coroutine c && c.done) continue;
                 waitingFor = current;
+                seq = ++yields;
                 return;
             }
         }

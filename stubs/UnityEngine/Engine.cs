@@ -46,6 +46,7 @@ namespace UnityEngine
             destroyQueue = new List<Object>();
             invocations = new List<Invocation>();
             nextFrame = new List<Action>();
+            Coroutine.running.Clear();
             roots = new List<Component>();
             OnFrameEnd = null;
             Resources.Clear();
@@ -296,11 +297,13 @@ namespace UnityEngine
             OnFrameEnd?.Invoke();
         }
 
+        /// <summary>Resumes the coroutines of active objects in the order they last yielded, timed waits last.</summary>
         private static void RunCoroutines(bool endOfFrame)
         {
-            foreach (var m in LiveBehaviours().ToArray())
-                foreach (var c in m.coroutines.ToArray())
-                    if (!c.done && c.Ready(endOfFrame)) c.Step();
+            var due = Coroutine.running.Where(c => c.Owner && !c.Owner.gameObject.isPrefab && c.Owner.gameObject.activeInHierarchy)
+                .OrderBy(c => c.WaitsForTime ? 1 : 0).ThenBy(c => c.seq).Select(c => (c, c.seq)).ToArray();
+            foreach (var (c, seq) in due)
+                if (!c.done && c.seq == seq && c.Ready(endOfFrame)) c.Step();
         }
 
         /// <summary>The active scene object at the name or path (A/B: B below an object named A).</summary>
