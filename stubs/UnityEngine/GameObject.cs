@@ -91,12 +91,12 @@ namespace UnityEngine
 
         /// <summary>
         /// First component of the type. A placeholder object (what a scene or prefab file would
-        /// hold) asked for a component it lacks gets one, as the file would have given it.
+        /// hold) asked for an engine component it lacks gets one, as the file would have given it.
         /// </summary>
         public Component GetComponent(Type type)
         {
             var found = components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
-            if (found == null && placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
+            if (found == null && placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !Placeholders.IsGameType(type))
                 found = AddComponentInternal(type, true);
             return found;
         }

@@ -1,0 +1,316 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// The battle on the scene's battle rig: J4 (beat-timed taps clear groups, a group of four makes a
+/// Square, a tap out of the beat costs time), J5 (cleared groups hurt the enemy, a kill moves to
+/// the next stage and pays its bolts), J6 (the enemy's strike at zero health ends in the results),
+/// and J14 (a chosen character is saved as its colour's team member).
+/// </summary>
+public class BattleTests : GameTest
+{
+    private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+    [Fact]
+    public void BeatWindowDecidesWhetherATapClearsItsGroupOrMisses()
+    {
+        StartBattle();
+        var pair = Groups().First(g => g.Count == 2 || g.Count == 3);
+        var single = Groups().First(g => g.Count == 1)[0];
+        var locale = Settings<LocaleSettings>.Instance;
+
+        // Before the beat window opens: a hint, nothing cleared.
+        Engine.Tap(pair[0]);
+        Engine.Step();
+        Assert.Equal(locale.ElementWrongTempo, Tip());
+        Assert.Empty(ComboTexts());
+        Engine.Wait(1f);
+
+        // In the window a lone planet is refused and a group is cleared.
+        Beat(true);
+        Engine.Tap(single);
+        Engine.Step();
+        Assert.Equal(locale.ElementSingleTouch, Tip());
+        Assert.Empty(ComboTexts());
+        Engine.Wait(1f);
+
+        Engine.Tap(pair[0]);
+        Engine.Step();
+        Assert.Equal(Enumerable.Repeat("GOOD", pair.Count), ComboTexts());
+        Beat(false);
+        Engine.Wait(0.5f);
+
+        // Once the countdown runs, a tap out of the window costs time.
+        var health = HealthBar();
+        Engine.Tap(Board().Values.First());
+        Engine.Step();
+        Assert.InRange(health - HealthBar(), Settings<EnemySettings>.Instance.TimeDecrease(1), Settings<EnemySettings>.Instance.TimeDecrease(1) + 4f);
+    }
+
+    [Fact]
+    public void GroupOfFourToSevenTurnsTheTappedPlanetIntoASquare()
+    {
+        var square = Child(prefabs, "Square", typeof(Animator), typeof(SpriteRenderer));
+        var sprite = square.GetComponent<SpriteRenderer>().sprite = Sprite.Create(null, default(Rect), default(Vector2));
+        Set(Settings<GameSettings>.Instance, "squarePlanetPrefab", square);
+        StartBattle();
+
+        List<GameObject> group;
+        for (int i = 0; (group = Groups().FirstOrDefault(g => g.Count >= 4 && g.Count < 8)) == null && i < 20; i++)
+            Hit(Groups().First(g => g.Count == 2 || g.Count == 3));
+        Hit(group);
+
+        Assert.Same(sprite, group[0].transform.Find("PuzzlePlanet/Sp").GetComponent<SpriteRenderer>().sprite);
+        Assert.False(group[0].transform.Find("PuzzlePlanet").GetComponent<SpriteRenderer>().enabled);
+    }
+
+    [Fact]
+    public void RoundHurtsTheEnemyAndItsStrikeAtZeroHealthEndsInTheResults()
+    {
+        StartBattle();
+        var health = Settings<EnemySettings>.Instance.Health(1);
+        var group = Groups().First(g => g.Count >= 2 && g.Count < health);
+        Hit(group);
+        EndRound();
+        Engine.Wait(1.5f);
+
+        Assert.Equal((health - group.Count) / (float)health, Engine.FindByPath("EnemyController/healthSlider").GetComponent<Slider>().value, 3);
+        // The enemy survived and strikes back with a full health bar of power.
+        Engine.Wait(4f);
+        Assert.Equal(Scene.Score, Manager<SceneManager>.Instance.Current);
+        Assert.Equal(group.Count.ToString(), Engine.FindByPath("BattleController/score").GetComponent<Text>().text);
+    }
+
+    [Fact]
+    public void KillMovesToTheNextStageAndPaysItsBolts()
+    {
+        StartBattle();
+        var enemies = Settings<EnemySettings>.Instance;
+        var cleared = 0;
+        while (cleared < enemies.Health(1))
+        {
+            var group = Groups().OrderByDescending(g => g.Count).First();
+            Hit(group);
+            cleared += group.Count;
+        }
+        var bolts = Manager<DataManager>.Instance.FreeLightenings;
+        EndRound();
+        // The team's attack, the kill, the hyperspace to the next monster and the overflow hit on it.
+        Engine.Wait(8f);
+
+        Assert.Equal(Settings<LocaleSettings>.Instance.GetEnemyName(2), Engine.FindByPath("BattleController/stageName").GetComponent<Text>().text);
+        Assert.Equal(bolts + (ulong)enemies.LighteningBonus(1), Manager<DataManager>.Instance.FreeLightenings);
+        Assert.Equal(cleared.ToString(), Engine.FindByPath("BattleController/score").GetComponent<Text>().text);
+        Assert.Equal((enemies.Health(1) + enemies.Health(2) - cleared) / (float)enemies.Health(2), Engine.FindByPath("EnemyController/healthSlider").GetComponent<Slider>().value, 3);
+    }
+
+    [Fact]
+    public void ChosenCharacterIsSavedAsItsColoursTeamMember()
+    {
+        LoadScene(("UnitController", new[] { typeof(UnitController) }));
+        Manager<DataManager>.Instance.Restart();
+        Engine.Step();
+        var units = Manager<UnitManager>.Instance;
+        var chosen = units.GetUnits(UnitColor.Red).First(c => !c.DefaultTeamCharacter);
+
+        Assert.False(units.SaveTeamMember(UnitColor.Red, chosen));
+        chosen.Collected = 1; // drawn, as the gacha records it
+        Assert.True(units.SaveTeamMember(UnitColor.Red, chosen));
+
+        // Restart the program on the saved game.
+        Engine.NewScene();
+        Manager.ResetAllManagers();
+        LoadScene(("UnitController", new[] { typeof(UnitController) }));
+        Manager<DataManager>.Instance.Load();
+        Engine.Step();
+        Assert.Equal(chosen.Id, Manager<UnitManager>.Instance.GetTeamMembers()[UnitColor.Red].Id);
+        Assert.True(Manager<UnitManager>.Instance.GetTeamMembers()[UnitColor.Yellow].DefaultTeamCharacter);
+    }
+
+    // ---- The battle rig and what its scene and prefab files hold ----
+
+    /// <summary>The battle rig's root objects, as the host's scene lists them.</summary>
+    private static readonly (string, Type[])[] Rig =
+    {
+        ("BattleController", new[] { typeof(BattleController), typeof(EffectController) }),
+        ("EnemyController", new[] { typeof(EnemyController), typeof(EnemyView) }),
+        ("PuzzleController", new[] { typeof(PuzzleController) }),
+        ("PuzzleRenderer", new[] { typeof(PuzzleRenderer) }),
+        ("BlockController", new[] { typeof(BlockController) }),
+        ("BattleLogic", new[] { typeof(BattleLogic) }),
+        ("UnitController", new[] { typeof(UnitController) }),
+        ("UnitRenderer", new[] { typeof(UnitRenderer) }),
+        ("TipsRenderer", new[] { typeof(TipsRenderer) }),
+    };
+
+    /// <summary>An inactive holder standing in for the prefab files: its objects get no messages.</summary>
+    private readonly GameObject prefabs;
+
+    public BattleTests()
+    {
+        prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+    }
+
+    /// <summary>
+    /// Loads the rig with what its scene and the prefabs hold, starts a new game, shows the team as
+    /// the home screen does, presses Play and waits until the first enemy is in and the board built.
+    /// </summary>
+    private void StartBattle()
+    {
+        // A board planet: animator, renderer, and its sprite as first child.
+        var planet = Child(prefabs, "Planet", typeof(Animator), typeof(PlanetRenderer));
+        var sprite = Child(planet, "PuzzlePlanet", typeof(SpriteRenderer));
+        sprite.transform.SetAsFirstSibling();
+        Set(planet.GetComponent<PlanetRenderer>(), "planet", sprite.GetComponent<SpriteRenderer>());
+        Set(Settings<GameSettings>.Instance, "referencePlanetPrefab", planet);
+        // Each enemy prefab is tagged with its enemy's id.
+        for (uint id = 1; id <= 3; id++)
+        {
+            var path = Settings<EnemySettings>.Instance.ModelPrefabFilename(id);
+            Set(id == 3 ? (object)Resources.Load<BossModelObject>("Prefabs/Enemies/" + path) : Resources.Load<MonsterModelObject>("Prefabs/Monsters/" + path), "modelObjectTag", id);
+        }
+
+        var roots = LoadScene(Rig);
+        var battle = roots[0].GetComponent<BattleController>();
+        foreach (var slider in new[] { "unitHealthSlider", "unitHealthShadeSlider" })
+            ((GameObject)Get(battle, slider)).GetComponent<Slider>().maxValue = 1000f;
+        Set(roots[0].GetComponent<EffectController>(), "effects", List(typeof(EffectController), "EffectInfo",
+            Enum.GetValues(typeof(BattleEffect)).Cast<BattleEffect>().Skip(1).Select(effect =>
+            {
+                var prefab = Resources.Load<GameObject>("Prefabs/Effects/" + effect);
+                if (effect == BattleEffect.Combo)
+                {
+                    Child(prefab, "Text_Number", typeof(Text));
+                    Child(prefab, "Text_Combo", typeof(Text));
+                }
+                if (effect == BattleEffect.DefeatBonus) Child(prefab, "Lightening_Group", typeof(RandomComponentActive));
+                return new (string, object)[] { ("Effect", effect), ("Prefab", prefab) };
+            })));
+        var enemy = roots[1].GetComponent<EnemyController>();
+        Set(enemy, "damageFonts", List(typeof(EnemyController), "DamageFont",
+            Enumerable.Range(0, 4).Select(i => new (string, object)[] { ("index", i), ("font", Activator.CreateInstance(typeof(Font), true)) })));
+        Set(roots[5].GetComponent<BattleLogic>(), "musicSettings", new List<BattleLogic.MusicSetting> { new BattleLogic.MusicSetting { Level = 1 } });
+
+        // The boot: a new save, the background and bolt views; then the home screen's team.
+        Manager<DataManager>.Instance.Restart();
+        Manager<ResourceManager>.Instance.Load<BackgroundViewRenderer>().Setup();
+        Manager<ResourceManager>.Instance.Load<BoltViewRenderer>().Setup();
+        Engine.Step();
+        foreach (var member in Manager<UnitManager>.Instance.GetTeamMembers())
+            roots[7].GetComponent<UnitRenderer>().Render(member.Value.GetModelObject().gameObject, (int)member.Key);
+        Engine.Wait(0.6f);
+
+        Manager<SceneManager>.Instance.Goto(Scene.Battle);
+        Engine.Wait(0.5f);
+        // The enemy's entering clip ends with this animation event.
+        enemy.gameObject.SendMessage("OnEnemyShow");
+        Engine.Wait(1f);
+    }
+
+    // ---- What the player sees and does ----
+
+    /// <summary>The board's planets by their cell (named "column_row").</summary>
+    private static Dictionary<(int, int), GameObject> Board()
+    {
+        return Object.FindObjectOfType<PuzzleRenderer>().transform.Cast<Transform>()
+            .Where(t => t.gameObject.activeSelf && t.name.Contains('_'))
+            .ToDictionary(t => (int.Parse(t.name.Split('_')[0]), int.Parse(t.name.Split('_')[1])), t => t.gameObject);
+    }
+
+    /// <summary>The colour a planet shows, or null for a special planet.</summary>
+    private static Sprite Colour(GameObject planet)
+    {
+        var renderer = planet.transform.Find("PuzzlePlanet").GetComponent<SpriteRenderer>();
+        return renderer.enabled ? renderer.sprite : null;
+    }
+
+    /// <summary>The board's groups of linked planets of one colour, the first of each being where the search began.</summary>
+    private static List<List<GameObject>> Groups()
+    {
+        var board = Board();
+        var seen = new HashSet<(int, int)>();
+        var groups = new List<List<GameObject>>();
+        foreach (var start in board.Keys.Where(k => Colour(board[k]) != null && seen.Add(k)))
+        {
+            var group = new List<GameObject>();
+            var open = new Stack<(int, int)>(new[] { start });
+            while (open.Count > 0)
+            {
+                var (x, y) = open.Pop();
+                group.Add(board[(x, y)]);
+                foreach (var next in new[] { (x + 1, y), (x - 1, y), (x, y + 1), (x, y - 1) })
+                    if (board.ContainsKey(next) && Colour(board[next]) == Colour(board[start]) && seen.Add(next)) open.Push(next);
+            }
+            groups.Add(group);
+        }
+        return groups;
+    }
+
+    /// <summary>Opens or closes the beat window as the reference planet's clip does, by its animation event.</summary>
+    private static void Beat(bool open)
+    {
+        GameObject.Find("ReferencePlanet").SendMessage(open ? "OnPlanetEnabled" : "OnPlanetDisabled");
+    }
+
+    /// <summary>Taps the group's first planet in a beat window and waits until the board has refilled.</summary>
+    private static void Hit(List<GameObject> group)
+    {
+        Beat(true);
+        Engine.Tap(group[0]);
+        Beat(false);
+        Engine.Wait(0.5f);
+    }
+
+    /// <summary>Taps out of the beat until the countdown has run out and the mask covers the board.</summary>
+    private static void EndRound()
+    {
+        var puzzle = Object.FindObjectOfType<PuzzleRenderer>();
+        for (int i = 0; i < 20 && !puzzle.IsShowMask; i++)
+        {
+            Engine.Tap(Board().Values.First());
+            Engine.Step();
+        }
+        Assert.True(puzzle.IsShowMask);
+    }
+
+    private static string Tip() { return Engine.FindByPath("TipsRenderer/tipsText")?.GetComponent<Text>().text; }
+
+    private static IEnumerable<string> ComboTexts() { return Object.FindObjectsOfType<Text>().Where(t => t.name == "Text_Combo").Select(t => t.text).ToList(); }
+
+    private static float HealthBar() { return Engine.FindByPath("BattleController/unitHealthSlider").GetComponent<Slider>().value; }
+
+    // ---- Prefab and scene data, set as their files would hold it ----
+
+    private static GameObject Child(GameObject parent, string name, params Type[] components)
+    {
+        var go = new GameObject(name, components);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    private static object Get(object target, string field) { return target.GetType().GetField(field, Fields).GetValue(target); }
+
+    private static void Set(object target, string field, object value) { target.GetType().GetField(field, Fields).SetValue(target, value); }
+
+    /// <summary>A list of the owner's nested serializable class, each item made from its field values.</summary>
+    private static IList List(Type owner, string nested, IEnumerable<(string, object)[]> items)
+    {
+        var type = owner.GetNestedType(nested, Fields);
+        var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(type));
+        foreach (var fields in items)
+        {
+            var item = Activator.CreateInstance(type, true);
+            foreach (var (field, value) in fields) Set(item, field, value);
+            list.Add(item);
+        }
+        return list;
+    }
+}
