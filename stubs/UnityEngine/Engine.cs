@@ -97,14 +97,17 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The object and everything below it, in hierarchy order.</summary>
-        internal static IEnumerable<GameObject> Descendants(GameObject go, bool includeInactive)
+        /// <summary>
+        /// The object and everything below it, in hierarchy order; without includeInactive, only
+        /// what is active below the object (and the object itself only when active, unless evenRoot).
+        /// </summary>
+        internal static IEnumerable<GameObject> Descendants(GameObject go, bool includeInactive, bool evenRoot = false)
         {
-            if (!includeInactive && !go.activeInHierarchy) yield break;
+            if (!includeInactive && !evenRoot && !go.activeInHierarchy) yield break;
             yield return go;
             foreach (var child in go.transform.children.ToArray())
                 if (includeInactive || child.gameObject.activeSelf)
-                    foreach (var d in Descendants(child.gameObject, includeInactive)) yield return d;
+                    foreach (var d in Descendants(child.gameObject, includeInactive, true)) yield return d;
         }
 
         /// <summary>Whether the component gets messages: a live, enabled scene component on an active object.</summary>

@@ -104,20 +104,20 @@ namespace UnityEngine
         /// <summary>Components of the type on this object.</summary>
         public T[] GetComponents<T>() { return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
 
-        /// <summary>First component of the type here or below (active ones unless asked).</summary>
+        /// <summary>First component of the type here or below (skipping inactive children unless asked).</summary>
         public T GetComponentInChildren<T>(bool includeInactive = false) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
 
         /// <summary>First component of the type here or below; a placeholder object lacking it gets one, as GetComponent.</summary>
         public Component GetComponentInChildren(Type type, bool includeInactive = false)
         {
-            var found = Engine.Descendants(this, includeInactive).SelectMany(g => g.components).FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
-            return found ?? (activeInHierarchy || includeInactive ? GetComponent(type) : null);
+            var found = Engine.Descendants(this, includeInactive, true).SelectMany(g => g.components).FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
+            return found ?? GetComponent(type);
         }
 
-        /// <summary>Components of the type here and below (active objects unless asked).</summary>
+        /// <summary>Components of the type here and below (skipping inactive children unless asked).</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
-            return Engine.Descendants(this, includeInactive).SelectMany(g => g.components).Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
+            return Engine.Descendants(this, includeInactive, true).SelectMany(g => g.components).Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
         }
 
         /// <summary>First component of the type here or above.</summary>
