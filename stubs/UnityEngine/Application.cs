@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Application, SystemInfo, NetworkReachability and SystemLanguage (Unity 5
-// engine): the device is an English one on a local network, the binary is genuine, the data folder
+// engine): the device is an English one on a local network, the binary's genuineness can't be
+// checked (the game then logs that it is altered), the data folder
 // is the one named by the GAME_DATA environment variable (default "data" under the working folder),
 // and opening a URL prints "open-url URL".
 using System;
@@ -35,11 +36,11 @@ namespace UnityEngine
         /// <summary>The device's language: English.</summary>
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 
-        /// <summary>Whether the binary is unaltered: it is.</summary>
-        public static bool genuine { get { return true; } }
+        /// <summary>Whether the binary is unaltered: not known here, so no.</summary>
+        public static bool genuine { get { return false; } }
 
-        /// <summary>Whether genuine can be checked: it can.</summary>
-        public static bool genuineCheckAvailable { get { return true; } }
+        /// <summary>Whether genuine can be checked: not without the store's signature.</summary>
+        public static bool genuineCheckAvailable { get { return false; } }
 
         /// <summary>Opens the URL in the browser: prints "open-url URL" to stdout.</summary>
         public static void OpenURL(string url) { Console.Out.WriteLine("open-url " + url); }
