@@ -1,6 +1,6 @@
 // Stand-in for Soomla.Store.PurchaseType, PurchaseWithMarket and MarketItem (Soomla billing
-// library): an item bought with real money through the market. The stand-in's market supplies no
-// product details, so the price text and currency code stay empty.
+// library): an item bought with real money through the market. The stand-in's market is a US one
+// that quotes the price the game registered.
 namespace Soomla.Store
 {
     /// <summary>A way of buying an item.</summary>
@@ -29,6 +29,9 @@ namespace Soomla.Store
         {
             ProductId = productId;
             Price = price;
+            // The stand-in's market is a US one and quotes the price the game registered.
+            MarketCurrencyCode = "USD";
+            MarketPriceAndCurrency = "$" + price.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>The market's id of the product.</summary>
@@ -37,10 +40,10 @@ namespace Soomla.Store
         /// <summary>The price the game registered.</summary>
         public double Price { get; private set; }
 
-        /// <summary>The market's currency code for the price ("" while the market has supplied none).</summary>
+        /// <summary>The market's currency code for the price.</summary>
         public string MarketCurrencyCode { get; private set; } = "";
 
-        /// <summary>The market's price text with its currency ("" while the market has supplied none).</summary>
+        /// <summary>The market's price text with its currency.</summary>
         public string MarketPriceAndCurrency { get; private set; } = "";
     }
 }
