@@ -1,0 +1,256 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// J9: the pause button, Escape and the app losing focus pause the battle, closing or Escape
+/// resumes it, Restart begins it again and Abandon ends in the results. J10: the results show the
+/// round's numbers and the saved best, and their confirm button goes home. J26: Escape on the home
+/// screen sends the app to the back. Each starts the scene as the host does.
+/// </summary>
+public class PauseResultsTests : GameTest
+{
+    private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+    [Fact]
+    public void PauseFromButtonEscapeOrLostFocusResumesRestartsOrAbandonsToTheResults()
+    {
+        Boot(true);
+        Click("playButton");
+        EnemyShown();
+        Click("UI_Tutorial(Clone)/closeButton"); // the first battle's help window
+        HitAPair(); // the countdown drains the health bar from here on
+
+        // Each way in shows the pause menu over a hidden board; closing it or Escape resumes.
+        Click("pauseButton");
+        Assert.True(Paused());
+        Click("UI_Home(Clone)/closeButton");
+        Assert.False(Paused());
+        Escape();
+        Assert.True(Paused());
+        Escape();
+        Assert.False(Paused());
+        Engine.ApplicationPause(true);
+        Engine.Wait(1f);
+        Assert.True(Paused());
+        Assert.InRange(HealthBar(), 1f, 999f);
+
+        // Restart, confirmed, begins the battle again with a full health bar.
+        Click("UI_Home(Clone)/restartButton");
+        Click("UI_Window(Clone)/confirmButton");
+        Assert.False(Paused());
+        Assert.Equal(1000f, HealthBar());
+        EnemyShown();
+
+        // Abandon, confirmed, ends in the results.
+        Click("pauseButton");
+        Click("UI_Home(Clone)/abandonButton");
+        Click("UI_Window(Clone)/confirmButton");
+        Engine.Wait(5f);
+        Assert.Equal(Scene.Score, Manager<SceneManager>.Instance.Current);
+        Assert.NotNull(Engine.FindByPath("UI_Score(Clone)/confirmButton"));
+    }
+
+    [Fact]
+    public void ResultsShowTheRoundAndTheBestWhichIsSavedAndConfirmGoesHome()
+    {
+        Boot(false);
+        // A round that beat the best, with the numbers the battle leaves (unsaved).
+        Round(1200, 1200, 5, 7);
+        Assert.Equal(new[] { "1200", "5", "7", "1200", null }, new[] { "scoreText", "comboNumberText", "lighteningNumberText", "newBestScore", "normalBestScore" }.Select(Shown));
+
+        Click("UI_Score(Clone)/confirmButton");
+        Assert.Equal(Scene.Main, Manager<SceneManager>.Instance.Current);
+        Assert.NotNull(Engine.FindByPath("UI_Home(Clone)/playButton"));
+
+        // Restart the program on the saved game: a lower round shows the saved best.
+        Engine.NewScene();
+        Manager.ResetAllManagers();
+        Boot(false);
+        Round(120, Manager<DataManager>.Instance.HighestScore, 0, 0);
+        Assert.Equal(new[] { "120", "1200", null }, new[] { "scoreText", "normalBestScore", "newBestScore" }.Select(Shown));
+    }
+
+    [Fact]
+    public void EscapeOnTheHomeScreenSendsTheAppToTheBack()
+    {
+        Boot(false);
+        var output = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(output);
+        try { Escape(); }
+        finally { Console.SetOut(console); }
+
+        Assert.Contains("moveTaskToBack", output.ToString());
+        Assert.Equal(Scene.Main, Manager<SceneManager>.Instance.Current);
+    }
+
+    // ---- The scene, and what its scene and prefab files hold ----
+
+    /// <summary>
+    /// Loads the host's scene with what the results prefab holds (a score level) and, for a battle,
+    /// what the battle's prefabs and scene hold (as BattleTests sets them), and runs it to the home
+    /// screen.
+    /// </summary>
+    private static void Boot(bool battle)
+    {
+        var roots = Program.LoadScene();
+        var results = Manager<ResourceManager>.Instance.Load<ScoreMenuRenderer>();
+        var level = Activator.CreateInstance(Field(results, "scoreLevelEntities").FieldType.GetElementType());
+        Set(level, "maximum", ulong.MaxValue);
+        foreach (var part in new[] { "ranking", "portrait", "defaultPortrait" })
+        {
+            var child = Child(results.gameObject, part, typeof(Image));
+            Set(level, part, part == "ranking" ? (object)child : child.GetComponent<Image>());
+        }
+        var levels = Array.CreateInstance(level.GetType(), 1);
+        levels.SetValue(level, 0);
+        Set(results, "scoreLevelEntities", levels);
+        if (battle) BattleData(roots);
+        Engine.Wait(3f);
+        Assert.Equal(Scene.Main, Manager<SceneManager>.Instance.Current);
+    }
+
+    private static void BattleData(GameObject[] roots)
+    {
+        var prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        var planet = Child(prefabs, "Planet", typeof(Animator), typeof(PlanetRenderer));
+        var sprite = Child(planet, "PuzzlePlanet", typeof(SpriteRenderer));
+        sprite.transform.SetAsFirstSibling();
+        Set(planet.GetComponent<PlanetRenderer>(), "planet", sprite.GetComponent<SpriteRenderer>());
+        Set(Settings<GameSettings>.Instance, "referencePlanetPrefab", planet);
+        for (uint id = 1; id <= 3; id++)
+        {
+            var path = Settings<EnemySettings>.Instance.ModelPrefabFilename(id);
+            Set(id == 3 ? (object)Resources.Load<BossModelObject>("Prefabs/Enemies/" + path) : Resources.Load<MonsterModelObject>("Prefabs/Monsters/" + path), "modelObjectTag", id);
+        }
+        var battle = Root(roots, "BattleController");
+        foreach (var slider in new[] { "unitHealthSlider", "unitHealthShadeSlider" })
+            ((GameObject)Field(battle.GetComponent<BattleController>(), slider).GetValue(battle.GetComponent<BattleController>())).GetComponent<Slider>().maxValue = 1000f;
+        Set(battle.GetComponent<EffectController>(), "effects", List(typeof(EffectController), "EffectInfo",
+            Enum.GetValues(typeof(BattleEffect)).Cast<BattleEffect>().Skip(1).Select(effect =>
+            {
+                var prefab = Resources.Load<GameObject>("Prefabs/Effects/" + effect);
+                if (effect == BattleEffect.Combo)
+                {
+                    Child(prefab, "Text_Number", typeof(Text));
+                    Child(prefab, "Text_Combo", typeof(Text));
+                }
+                if (effect == BattleEffect.DefeatBonus) Child(prefab, "Lightening_Group", typeof(RandomComponentActive));
+                return new (string, object)[] { ("Effect", effect), ("Prefab", prefab) };
+            })));
+        Set(Root(roots, "BattleLogic").GetComponent<BattleLogic>(), "musicSettings", new List<BattleLogic.MusicSetting> { new BattleLogic.MusicSetting { Level = 1 } });
+    }
+
+    // ---- What the player sees and does ----
+
+    /// <summary>The enemy's entering clip ends with this animation event; then the board is in.</summary>
+    private static void EnemyShown()
+    {
+        Engine.FindByPath("EnemyController").SendMessage("OnEnemyShow");
+        Engine.Wait(1f);
+        Assert.Equal(Scene.Battle, Manager<SceneManager>.Instance.Current);
+    }
+
+    /// <summary>Whether the pause menu is shown over a hidden board.</summary>
+    private static bool Paused()
+    {
+        var menu = Engine.FindByPath("UI_Home(Clone)/abandonText");
+        var board = Object.FindObjectOfType<PuzzleRenderer>().transform.Cast<Transform>().Any(t => t.name.Contains('_') && t.gameObject.activeSelf);
+        Assert.Equal(menu != null, !board);
+        if (menu != null) Assert.Equal(Settings<LocaleSettings>.Instance.MenuAbandonText, menu.GetComponent<Text>().text);
+        Assert.Equal(menu != null ? Scene.Pause : Scene.Battle, Manager<SceneManager>.Instance.Current);
+        return menu != null;
+    }
+
+    /// <summary>Ends a round with the numbers as the battle leaves them in the data, then waits for the results.</summary>
+    private static void Round(ulong score, ulong best, ulong combos, ulong bolts)
+    {
+        var data = Manager<DataManager>.Instance;
+        data.CurrentScore = score;
+        data.HighestScore = best;
+        data.RoundCombo = combos;
+        data.RoundLightenings = bolts;
+        Manager<BattleManager>.Instance.ResetCurrentStage();
+        Manager<SceneManager>.Instance.Goto(Scene.Score);
+        Engine.Wait(4f);
+    }
+
+    private static float HealthBar() { return Engine.FindByPath("BattleController/unitHealthSlider").GetComponent<Slider>().value; }
+
+    /// <summary>Taps two neighbouring planets of one colour in a beat window, as the reference planet's clip opens it.</summary>
+    private static void HitAPair()
+    {
+        var board = Object.FindObjectOfType<PuzzleRenderer>().transform.Cast<Transform>().Where(t => t.gameObject.activeSelf && t.name.Contains('_'))
+            .ToDictionary(t => (int.Parse(t.name.Split('_')[0]), int.Parse(t.name.Split('_')[1])), t => t.Find("PuzzlePlanet").GetComponent<SpriteRenderer>());
+        var pair = board.First(p => p.Value.enabled && new[] { (p.Key.Item1 + 1, p.Key.Item2), (p.Key.Item1, p.Key.Item2 + 1) }
+            .Any(n => board.TryGetValue(n, out var next) && next.enabled && next.sprite == p.Value.sprite));
+        var reference = GameObject.Find("ReferencePlanet");
+        reference.SendMessage("OnPlanetEnabled");
+        Engine.Tap(pair.Value.transform.parent.gameObject);
+        reference.SendMessage("OnPlanetDisabled");
+        Engine.Wait(0.5f);
+    }
+
+    private static void Escape()
+    {
+        Input.PressEscape();
+        Engine.Wait(1f);
+    }
+
+    /// <summary>Clicks the shown, interactable button at the path, then waits a second.</summary>
+    private static void Click(string path)
+    {
+        var button = Engine.FindByPath(path)?.GetComponent<Button>();
+        Assert.True(button != null && button.interactable, path + " cannot be clicked");
+        button.onClick.Invoke();
+        Engine.Wait(1f);
+    }
+
+    private static string Shown(string name) { return Engine.FindByPath("UI_Score(Clone)/" + name)?.GetComponent<Text>().text; }
+
+    // ---- Prefab and scene data, set as their files would hold it ----
+
+    private static GameObject Root(GameObject[] roots, string name) { return roots.Single(r => r.name == name); }
+
+    private static GameObject Child(GameObject parent, string name, params Type[] components)
+    {
+        var go = new GameObject(name, components);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    private static FieldInfo Field(object target, string name)
+    {
+        for (var type = target.GetType(); type != null; type = type.BaseType)
+        {
+            var field = type.GetField(name, Fields | BindingFlags.DeclaredOnly);
+            if (field != null) return field;
+        }
+        throw new MissingFieldException(name);
+    }
+
+    private static void Set(object target, string field, object value) { Field(target, field).SetValue(target, value); }
+
+    /// <summary>A list of the owner's nested serializable class, each item made from its field values.</summary>
+    private static IList List(Type owner, string nested, IEnumerable<(string, object)[]> items)
+    {
+        var type = owner.GetNestedType(nested, Fields);
+        var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(type));
+        foreach (var fields in items)
+        {
+            var item = Activator.CreateInstance(type, true);
+            foreach (var (field, value) in fields) Set(item, field, value);
+            list.Add(item);
+        }
+        return list;
+    }
+}
