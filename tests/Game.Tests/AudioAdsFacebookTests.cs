@@ -1,6 +1,4 @@
-using System;
 using System.Linq;
-using System.Reflection;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,7 +15,7 @@ public class AudioAdsFacebookTests : GameTest
     [Fact]
     public void HomeMusicPlaysOnTheMusicSourceAndTheMusicSwitchMutesItAfterARestartToo()
     {
-        var sources = Boot();
+        var sources = BootAudio();
         Assert.True(sources[0].isPlaying);
         Assert.Same(Settings<AudioSettings>.Instance[AudioMusicClip.Home], sources[0].clip);
 
@@ -26,7 +24,7 @@ public class AudioAdsFacebookTests : GameTest
 
         Engine.NewScene();
         Manager.ResetAllManagers();
-        sources = Boot();
+        sources = BootAudio();
         Assert.True(sources[0].mute);
         Assert.False(sources[1].mute);
     }
@@ -37,13 +35,9 @@ public class AudioAdsFacebookTests : GameTest
         Boot();
         // The results prefab holds a score level, and its menu button a Reward button with an
         // Animator and an icon.
-        var results = Manager<ResourceManager>.Instance.Load<ScoreMenuRenderer>();
-        SetOne(results, "scoreLevelEntities", ("maximum", ulong.MaxValue), ("ranking", Child(results, "ranking")),
-            ("portrait", Child(results, "portrait", typeof(Image)).GetComponent<Image>()),
-            ("defaultPortrait", Child(results, "defaultPortrait", typeof(Image)).GetComponent<Image>()));
-        var menuButton = (ScoreMenuButton)Get(results, "menuButtonPrefab");
-        var reward = Child(menuButton, "rewardButton", typeof(Button), typeof(Animator), typeof(Image));
-        SetOne(menuButton, "buttons", ("type", ScoreMenuRenderer.MenuButton.Reward), ("button", reward.GetComponent<Button>()), ("icon", reward.GetComponent<Image>()));
+        var menuButton = (ScoreMenuButton)Get(PauseResultsTests.ResultsPrefab(), "menuButtonPrefab");
+        var reward = Child(menuButton.gameObject, "rewardButton", typeof(Button), typeof(Animator), typeof(Image));
+        SetItems(menuButton, "buttons", new (string, object)[] { ("type", ScoreMenuRenderer.MenuButton.Reward), ("button", reward.GetComponent<Button>()), ("icon", reward.GetComponent<Image>()) });
 
         // A battle sets the stage when it starts and goes to the results when it ends.
         Manager<BattleManager>.Instance.ResetCurrentStage();
@@ -86,15 +80,10 @@ public class AudioAdsFacebookTests : GameTest
         Assert.True(logIn.gameObject.activeSelf);
     }
 
-    /// <summary>
-    /// Makes the scene's root objects as the host does and runs it to the home screen; gives
-    /// AudioController's music and effect source.
-    /// </summary>
-    private static AudioSource[] Boot()
+    /// <summary>Boots the scene as the host does; gives AudioController's music and effect source.</summary>
+    private static AudioSource[] BootAudio()
     {
-        var roots = Program.LoadScene();
-        Engine.Wait(3);
-        return roots.Single(r => r.name == "AudioController").GetComponents<AudioSource>();
+        return Boot().Single(r => r.name == "AudioController").GetComponents<AudioSource>();
     }
 
     /// <summary>Enters Settings as the home screen's Setting button does; gives the open screen.</summary>
@@ -114,45 +103,4 @@ public class AudioAdsFacebookTests : GameTest
         Assert.True(button != null, "the results show no Reward button");
         return button.GetComponent<Button>();
     }
-
-    /// <summary>Clicks a shown, interactable button, then runs two frames.</summary>
-    private static void Click(Button button)
-    {
-        Assert.True(button.gameObject.activeInHierarchy && button.interactable, button.name + " cannot be clicked");
-        button.onClick.Invoke();
-        Engine.Step(2);
-    }
-
-    /// <summary>A new object under the prefab part, with the components.</summary>
-    private static GameObject Child(Component parent, string name, params Type[] components)
-    {
-        var child = new GameObject(name, components);
-        child.transform.SetParent(parent.transform, false);
-        return child;
-    }
-
-    /// <summary>Sets a prefab's array field to one element with the given field values.</summary>
-    private static void SetOne(object target, string name, params (string, object)[] values)
-    {
-        var field = Field(target.GetType(), name);
-        var element = Activator.CreateInstance(field.FieldType.GetElementType());
-        foreach (var (key, value) in values) Set(element, key, value);
-        var array = Array.CreateInstance(element.GetType(), 1);
-        array.SetValue(element, 0);
-        field.SetValue(target, array);
-    }
-
-    private static FieldInfo Field(Type type, string name)
-    {
-        for (; type != null; type = type.BaseType)
-        {
-            var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null) return field;
-        }
-        throw new MissingFieldException(name);
-    }
-
-    private static object Get(object target, string name) { return Field(target.GetType(), name).GetValue(target); }
-
-    private static void Set(object target, string name, object value) { Field(target.GetType(), name).SetValue(target, value); }
 }

@@ -1,8 +1,6 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -16,8 +14,6 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class BattleTests : GameTest
 {
-    private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
     [Fact]
     public void BeatWindowDecidesWhetherATapClearsItsGroupOrMisses()
     {
@@ -57,7 +53,7 @@ public class BattleTests : GameTest
     [Fact]
     public void GroupOfFourToSevenTurnsTheTappedPlanetIntoASquare()
     {
-        var square = Child(prefabs, "Square", typeof(Animator), typeof(SpriteRenderer));
+        var square = Prefab("Square", typeof(Animator), typeof(SpriteRenderer));
         var sprite = square.GetComponent<SpriteRenderer>().sprite = Sprite.Create(null, default(Rect), default(Vector2));
         Set(Settings<GameSettings>.Instance, "squarePlanetPrefab", square);
         StartBattle();
@@ -150,54 +146,14 @@ public class BattleTests : GameTest
         ("TipsRenderer", new[] { typeof(TipsRenderer) }),
     };
 
-    /// <summary>An inactive holder standing in for the prefab files: its objects get no messages.</summary>
-    private readonly GameObject prefabs;
-
-    public BattleTests()
-    {
-        prefabs = new GameObject("Prefabs");
-        prefabs.SetActive(false);
-    }
-
     /// <summary>
     /// Loads the rig with what its scene and the prefabs hold, starts a new game, shows the team as
     /// the home screen does, presses Play and waits until the first enemy is in and the board built.
     /// </summary>
-    private void StartBattle()
+    private static void StartBattle()
     {
-        // A board planet: animator, renderer, and its sprite as first child.
-        var planet = Child(prefabs, "Planet", typeof(Animator), typeof(PlanetRenderer));
-        var sprite = Child(planet, "PuzzlePlanet", typeof(SpriteRenderer));
-        sprite.transform.SetAsFirstSibling();
-        Set(planet.GetComponent<PlanetRenderer>(), "planet", sprite.GetComponent<SpriteRenderer>());
-        Set(Settings<GameSettings>.Instance, "referencePlanetPrefab", planet);
-        // Each enemy prefab is tagged with its enemy's id.
-        for (uint id = 1; id <= 3; id++)
-        {
-            var path = Settings<EnemySettings>.Instance.ModelPrefabFilename(id);
-            Set(id == 3 ? (object)Resources.Load<BossModelObject>("Prefabs/Enemies/" + path) : Resources.Load<MonsterModelObject>("Prefabs/Monsters/" + path), "modelObjectTag", id);
-        }
-
         var roots = LoadScene(Rig);
-        var battle = roots[0].GetComponent<BattleController>();
-        foreach (var slider in new[] { "unitHealthSlider", "unitHealthShadeSlider" })
-            ((GameObject)Get(battle, slider)).GetComponent<Slider>().maxValue = 1000f;
-        Set(roots[0].GetComponent<EffectController>(), "effects", List(typeof(EffectController), "EffectInfo",
-            Enum.GetValues(typeof(BattleEffect)).Cast<BattleEffect>().Skip(1).Select(effect =>
-            {
-                var prefab = Resources.Load<GameObject>("Prefabs/Effects/" + effect);
-                if (effect == BattleEffect.Combo)
-                {
-                    Child(prefab, "Text_Number", typeof(Text));
-                    Child(prefab, "Text_Combo", typeof(Text));
-                }
-                if (effect == BattleEffect.DefeatBonus) Child(prefab, "Lightening_Group", typeof(RandomComponentActive));
-                return new (string, object)[] { ("Effect", effect), ("Prefab", prefab) };
-            })));
-        var enemy = roots[1].GetComponent<EnemyController>();
-        Set(enemy, "damageFonts", List(typeof(EnemyController), "DamageFont",
-            Enumerable.Range(0, 4).Select(i => new (string, object)[] { ("index", i), ("font", Activator.CreateInstance(typeof(Font), true)) })));
-        Set(roots[5].GetComponent<BattleLogic>(), "musicSettings", new List<BattleLogic.MusicSetting> { new BattleLogic.MusicSetting { Level = 1 } });
+        BattleData();
 
         // The boot: a new save, the background and bolt views; then the home screen's team.
         Manager<DataManager>.Instance.Restart();
@@ -211,8 +167,44 @@ public class BattleTests : GameTest
         Manager<SceneManager>.Instance.Goto(Scene.Battle);
         Engine.Wait(0.5f);
         // The enemy's entering clip ends with this animation event.
-        enemy.gameObject.SendMessage("OnEnemyShow");
+        roots[1].SendMessage("OnEnemyShow");
         Engine.Wait(1f);
+    }
+
+    /// <summary>
+    /// What the battle's prefab files hold (the board's planet, a renderer with its sprite as first
+    /// child; each enemy prefab tagged with its enemy's id) and what the loaded battle rig's scene
+    /// holds (health sliders, each battle effect with its prefab, damage fonts, a music setting).
+    /// </summary>
+    internal static void BattleData()
+    {
+        var planet = Prefab("Planet", typeof(Animator), typeof(PlanetRenderer));
+        var sprite = Child(planet, "PuzzlePlanet", typeof(SpriteRenderer));
+        sprite.transform.SetAsFirstSibling();
+        Set(planet.GetComponent<PlanetRenderer>(), "planet", sprite.GetComponent<SpriteRenderer>());
+        Set(Settings<GameSettings>.Instance, "referencePlanetPrefab", planet);
+        for (uint id = 1; id <= 3; id++)
+        {
+            var path = Settings<EnemySettings>.Instance.ModelPrefabFilename(id);
+            Set(id == 3 ? (object)Resources.Load<BossModelObject>("Prefabs/Enemies/" + path) : Resources.Load<MonsterModelObject>("Prefabs/Monsters/" + path), "modelObjectTag", id);
+        }
+
+        foreach (var slider in new[] { "unitHealthSlider", "unitHealthShadeSlider" })
+            ((GameObject)Get(Object.FindObjectOfType<BattleController>(), slider)).GetComponent<Slider>().maxValue = 1000f;
+        SetItems(Object.FindObjectOfType<EffectController>(), "effects", Enum.GetValues(typeof(BattleEffect)).Cast<BattleEffect>().Skip(1).Select(effect =>
+        {
+            var prefab = Resources.Load<GameObject>("Prefabs/Effects/" + effect);
+            if (effect == BattleEffect.Combo)
+            {
+                Child(prefab, "Text_Number", typeof(Text));
+                Child(prefab, "Text_Combo", typeof(Text));
+            }
+            if (effect == BattleEffect.DefeatBonus) Child(prefab, "Lightening_Group", typeof(RandomComponentActive));
+            return new (string, object)[] { ("Effect", effect), ("Prefab", prefab) };
+        }).ToArray());
+        SetItems(Object.FindObjectOfType<EnemyController>(), "damageFonts",
+            Enumerable.Range(0, 4).Select(i => new (string, object)[] { ("index", i), ("font", Activator.CreateInstance(typeof(Font), true)) }).ToArray());
+        Set(Object.FindObjectOfType<BattleLogic>(), "musicSettings", new List<BattleLogic.MusicSetting> { new BattleLogic.MusicSetting { Level = 1 } });
     }
 
     // ---- What the player sees and does ----
@@ -285,32 +277,6 @@ public class BattleTests : GameTest
 
     private static IEnumerable<string> ComboTexts() { return Object.FindObjectsOfType<Text>().Where(t => t.name == "Text_Combo").Select(t => t.text).ToList(); }
 
-    private static float HealthBar() { return Engine.FindByPath("BattleController/unitHealthSlider").GetComponent<Slider>().value; }
-
-    // ---- Prefab and scene data, set as their files would hold it ----
-
-    private static GameObject Child(GameObject parent, string name, params Type[] components)
-    {
-        var go = new GameObject(name, components);
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
-    private static object Get(object target, string field) { return target.GetType().GetField(field, Fields).GetValue(target); }
-
-    private static void Set(object target, string field, object value) { target.GetType().GetField(field, Fields).SetValue(target, value); }
-
-    /// <summary>A list of the owner's nested serializable class, each item made from its field values.</summary>
-    private static IList List(Type owner, string nested, IEnumerable<(string, object)[]> items)
-    {
-        var type = owner.GetNestedType(nested, Fields);
-        var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(type));
-        foreach (var fields in items)
-        {
-            var item = Activator.CreateInstance(type, true);
-            foreach (var (field, value) in fields) Set(item, field, value);
-            list.Add(item);
-        }
-        return list;
-    }
+    /// <summary>The team's health bar, which the countdown drains.</summary>
+    internal static float HealthBar() { return Engine.FindByPath("BattleController/unitHealthSlider").GetComponent<Slider>().value; }
 }

@@ -10,8 +10,7 @@ public class BootTests : GameTest
     [Fact]
     public void SceneBootsThroughTheIntroToTheHomeScreenWithANewSave()
     {
-        Program.LoadScene();
-        Engine.Wait(3f);
+        Boot();
 
         Assert.Equal(Scene.Main, Manager<SceneManager>.Instance.Current);
         Assert.True(File.Exists(Path.Combine(Game.persistentDataPath, "game.sav")));

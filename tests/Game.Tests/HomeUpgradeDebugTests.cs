@@ -1,7 +1,4 @@
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -17,8 +14,6 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class HomeUpgradeDebugTests : GameTest
 {
-    private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
     [Fact]
     public void PlayedHomeScreenShowsItsButtonsAndATappedTeamMemberOpensTheTeamView()
     {
@@ -43,9 +38,7 @@ public class HomeUpgradeDebugTests : GameTest
     [Fact]
     public void PlanetsClearedInGamesUnlockAndLevelTheirCharacterOnAScreenBeforeTheResults()
     {
-        Program.LoadScene();
-        ResultsPrefab();
-        Engine.Wait(3f);
+        Boot(() => PauseResultsTests.ResultsPrefab());
         var events = Manager<EventManager>.Instance;
         var green = Manager<UnitManager>.Instance.Get(7); // levels at 30, 30+70, ... cleared green planets
 
@@ -70,8 +63,7 @@ public class HomeUpgradeDebugTests : GameTest
     [Fact]
     public void BattleHelpShowsTheTutorialUntilEscapeAndTheQuestButtonShowsTheQuest()
     {
-        BootWithSave(data => { data.ShowQuestTutorial = false; data.ShowBattleTutorial = false; }, BattlePrefabs);
-        BattleSceneData();
+        BootWithSave(data => { data.ShowQuestTutorial = false; data.ShowBattleTutorial = false; }, BattleTests.BattleData);
         Manager<SceneManager>.Instance.Goto(Scene.Battle);
         Engine.Wait(2f);
         var help = ButtonAt("SceneController/helpButton");
@@ -102,8 +94,7 @@ public class HomeUpgradeDebugTests : GameTest
     public void DebugDrawerGivesTheChosenCharacterTheChosenLevel()
     {
         Settings<DebugSettings>.Instance.ForceDebugMode();
-        Program.LoadScene();
-        Engine.Wait(3f);
+        Boot();
         Manager<ResourceManager>.Instance.Load<GameDebuggerRenderer>().Setup();
         var drawer = Object.FindObjectOfType<GameDebuggerRenderer>();
         var green = Manager<UnitManager>.Instance.Get(7); // levels at 30, 30+70, 30+70+150... green planets
@@ -136,96 +127,5 @@ public class HomeUpgradeDebugTests : GameTest
         Engine.Wait(3f);
         Assert.Null(Object.FindObjectOfType<CharacterUnlockRenderer>());
         Assert.True(Object.FindObjectOfType<ScoreMenuRenderer>() != null, "the results did not open");
-    }
-
-    /// <summary>Leaves the save of a player who has played a game and done the gacha and gift tutorials, then boots the scene on it.</summary>
-    private static void BootWithSave(Action<DataManager> progress = null, Action assets = null)
-    {
-        LoadScene(("GameController", new[] { typeof(GameController) }), ("UnitController", new[] { typeof(UnitController) }));
-        var data = Manager<DataManager>.Instance;
-        data.Restart();
-        data.HideButtonsBeforeFirstGame = false;
-        data.ShowGachaTutorial = false;
-        data.ShowGiftTutorial = false;
-        progress?.Invoke(data);
-        data.Save();
-        Engine.NewScene();
-        Manager.ResetAllManagers();
-        assets?.Invoke();
-        Program.LoadScene();
-        Engine.Wait(3f);
-    }
-
-    /// <summary>The board's planet prefab (a renderer with its sprite as first child) and the enemy prefabs' tags.</summary>
-    private static void BattlePrefabs()
-    {
-        var prefabs = new GameObject("Prefabs");
-        prefabs.SetActive(false);
-        var planet = Child(prefabs, "Planet", typeof(Animator), typeof(PlanetRenderer));
-        var sprite = Child(planet, "PuzzlePlanet", typeof(SpriteRenderer));
-        sprite.transform.SetAsFirstSibling();
-        Set(planet.GetComponent<PlanetRenderer>(), "planet", sprite.GetComponent<SpriteRenderer>());
-        Set(Settings<GameSettings>.Instance, "referencePlanetPrefab", planet);
-        for (uint id = 1; id <= 3; id++)
-        {
-            var path = Settings<EnemySettings>.Instance.ModelPrefabFilename(id);
-            Set(id == 3 ? (object)Resources.Load<BossModelObject>("Prefabs/Enemies/" + path) : Resources.Load<MonsterModelObject>("Prefabs/Monsters/" + path), "modelObjectTag", id);
-        }
-    }
-
-    /// <summary>What the scene's battle rig holds: each battle effect with its (blank) prefab, and a music setting.</summary>
-    private static void BattleSceneData()
-    {
-        var info = typeof(EffectController).GetNestedType("EffectInfo", Fields);
-        var effects = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(info));
-        foreach (BattleEffect effect in Enum.GetValues(typeof(BattleEffect)))
-        {
-            var item = Activator.CreateInstance(info, true);
-            Set(item, "Effect", effect);
-            Set(item, "Prefab", Resources.Load<GameObject>("Prefabs/Effects/" + effect));
-            effects.Add(item);
-        }
-        Set(Object.FindObjectOfType<EffectController>(), "effects", effects);
-        Set(Object.FindObjectOfType<BattleLogic>(), "musicSettings", new List<BattleLogic.MusicSetting> { new BattleLogic.MusicSetting { Level = 1 } });
-    }
-
-    /// <summary>The results prefab holds one score level, with its ranking group and portraits.</summary>
-    private static void ResultsPrefab()
-    {
-        var results = Manager<ResourceManager>.Instance.Load<ScoreMenuRenderer>();
-        var field = typeof(ScoreMenuRenderer).GetField("scoreLevelEntities", Fields);
-        var level = Activator.CreateInstance(field.FieldType.GetElementType());
-        foreach (var (name, value) in new (string, object)[] { ("maximum", ulong.MaxValue), ("ranking", Child(results.gameObject, "ranking")),
-            ("portrait", Child(results.gameObject, "portrait", typeof(Image)).GetComponent<Image>()), ("defaultPortrait", Child(results.gameObject, "defaultPortrait", typeof(Image)).GetComponent<Image>()) })
-            level.GetType().GetField(name).SetValue(level, value);
-        var levels = Array.CreateInstance(level.GetType(), 1);
-        levels.SetValue(level, 0);
-        field.SetValue(results, levels);
-    }
-
-    private static GameObject Child(GameObject parent, string name, params Type[] components)
-    {
-        var child = new GameObject(name, components);
-        child.transform.SetParent(parent.transform, false);
-        return child;
-    }
-
-    private static Button ButtonAt(string path)
-    {
-        var found = Engine.FindByPath(path);
-        Assert.True(found != null, path + " is not on screen");
-        return found.GetComponent<Button>();
-    }
-
-    private static void Set(object target, string field, object value) { target.GetType().GetField(field, Fields).SetValue(target, value); }
-
-    private static object Get(object target, string field)
-    {
-        for (var type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var info = type.GetField(field, Fields | BindingFlags.DeclaredOnly);
-            if (info != null) return info.GetValue(target);
-        }
-        throw new MissingFieldException(field);
     }
 }

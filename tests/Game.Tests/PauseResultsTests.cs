@@ -1,9 +1,6 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -17,8 +14,6 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class PauseResultsTests : GameTest
 {
-    private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
     [Fact]
     public void PauseFromButtonEscapeOrLostFocusResumesRestartsOrAbandonsToTheResults()
     {
@@ -40,13 +35,13 @@ public class PauseResultsTests : GameTest
         Engine.ApplicationPause(true);
         Engine.Wait(1f);
         Assert.True(Paused());
-        Assert.InRange(HealthBar(), 1f, 999f);
+        Assert.InRange(BattleTests.HealthBar(), 1f, 999f);
 
         // Restart, confirmed, begins the battle again with a full health bar.
         Click("UI_Home(Clone)/restartButton");
         Click("UI_Window(Clone)/confirmButton");
         Assert.False(Paused());
-        Assert.Equal(1000f, HealthBar());
+        Assert.Equal(1000f, BattleTests.HealthBar());
         EnemyShown();
 
         // Abandon, confirmed, ends in the results.
@@ -101,53 +96,21 @@ public class PauseResultsTests : GameTest
     /// </summary>
     private static void Boot(bool battle)
     {
-        var roots = Program.LoadScene();
-        var results = Manager<ResourceManager>.Instance.Load<ScoreMenuRenderer>();
-        var level = Activator.CreateInstance(Field(results, "scoreLevelEntities").FieldType.GetElementType());
-        Set(level, "maximum", ulong.MaxValue);
-        foreach (var part in new[] { "ranking", "portrait", "defaultPortrait" })
+        Boot(() =>
         {
-            var child = Child(results.gameObject, part, typeof(Image));
-            Set(level, part, part == "ranking" ? (object)child : child.GetComponent<Image>());
-        }
-        var levels = Array.CreateInstance(level.GetType(), 1);
-        levels.SetValue(level, 0);
-        Set(results, "scoreLevelEntities", levels);
-        if (battle) BattleData(roots);
-        Engine.Wait(3f);
+            ResultsPrefab();
+            if (battle) BattleTests.BattleData();
+        });
         Assert.Equal(Scene.Main, Manager<SceneManager>.Instance.Current);
     }
 
-    private static void BattleData(GameObject[] roots)
+    /// <summary>What the results prefab holds: one score level, with its ranking group and portraits.</summary>
+    internal static ScoreMenuRenderer ResultsPrefab()
     {
-        var prefabs = new GameObject("Prefabs");
-        prefabs.SetActive(false);
-        var planet = Child(prefabs, "Planet", typeof(Animator), typeof(PlanetRenderer));
-        var sprite = Child(planet, "PuzzlePlanet", typeof(SpriteRenderer));
-        sprite.transform.SetAsFirstSibling();
-        Set(planet.GetComponent<PlanetRenderer>(), "planet", sprite.GetComponent<SpriteRenderer>());
-        Set(Settings<GameSettings>.Instance, "referencePlanetPrefab", planet);
-        for (uint id = 1; id <= 3; id++)
-        {
-            var path = Settings<EnemySettings>.Instance.ModelPrefabFilename(id);
-            Set(id == 3 ? (object)Resources.Load<BossModelObject>("Prefabs/Enemies/" + path) : Resources.Load<MonsterModelObject>("Prefabs/Monsters/" + path), "modelObjectTag", id);
-        }
-        var battle = Root(roots, "BattleController");
-        foreach (var slider in new[] { "unitHealthSlider", "unitHealthShadeSlider" })
-            ((GameObject)Field(battle.GetComponent<BattleController>(), slider).GetValue(battle.GetComponent<BattleController>())).GetComponent<Slider>().maxValue = 1000f;
-        Set(battle.GetComponent<EffectController>(), "effects", List(typeof(EffectController), "EffectInfo",
-            Enum.GetValues(typeof(BattleEffect)).Cast<BattleEffect>().Skip(1).Select(effect =>
-            {
-                var prefab = Resources.Load<GameObject>("Prefabs/Effects/" + effect);
-                if (effect == BattleEffect.Combo)
-                {
-                    Child(prefab, "Text_Number", typeof(Text));
-                    Child(prefab, "Text_Combo", typeof(Text));
-                }
-                if (effect == BattleEffect.DefeatBonus) Child(prefab, "Lightening_Group", typeof(RandomComponentActive));
-                return new (string, object)[] { ("Effect", effect), ("Prefab", prefab) };
-            })));
-        Set(Root(roots, "BattleLogic").GetComponent<BattleLogic>(), "musicSettings", new List<BattleLogic.MusicSetting> { new BattleLogic.MusicSetting { Level = 1 } });
+        var results = Manager<ResourceManager>.Instance.Load<ScoreMenuRenderer>();
+        SetItems(results, "scoreLevelEntities", new (string, object)[] { ("maximum", ulong.MaxValue), ("ranking", Child(results.gameObject, "ranking")),
+            ("portrait", Child(results.gameObject, "portrait", typeof(Image)).GetComponent<Image>()), ("defaultPortrait", Child(results.gameObject, "defaultPortrait", typeof(Image)).GetComponent<Image>()) });
+        return results;
     }
 
     // ---- What the player sees and does ----
@@ -184,8 +147,6 @@ public class PauseResultsTests : GameTest
         Engine.Wait(4f);
     }
 
-    private static float HealthBar() { return Engine.FindByPath("BattleController/unitHealthSlider").GetComponent<Slider>().value; }
-
     /// <summary>Taps two neighbouring planets of one colour in a beat window, as the reference planet's clip opens it.</summary>
     private static void HitAPair()
     {
@@ -216,41 +177,4 @@ public class PauseResultsTests : GameTest
     }
 
     private static string Shown(string name) { return Engine.FindByPath("UI_Score(Clone)/" + name)?.GetComponent<Text>().text; }
-
-    // ---- Prefab and scene data, set as their files would hold it ----
-
-    private static GameObject Root(GameObject[] roots, string name) { return roots.Single(r => r.name == name); }
-
-    private static GameObject Child(GameObject parent, string name, params Type[] components)
-    {
-        var go = new GameObject(name, components);
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
-    private static FieldInfo Field(object target, string name)
-    {
-        for (var type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var field = type.GetField(name, Fields | BindingFlags.DeclaredOnly);
-            if (field != null) return field;
-        }
-        throw new MissingFieldException(name);
-    }
-
-    private static void Set(object target, string field, object value) { Field(target, field).SetValue(target, value); }
-
-    /// <summary>A list of the owner's nested serializable class, each item made from its field values.</summary>
-    private static IList List(Type owner, string nested, IEnumerable<(string, object)[]> items)
-    {
-        var type = owner.GetNestedType(nested, Fields);
-        var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(type));
-        foreach (var fields in items)
-        {
-            var item = Activator.CreateInstance(type, true);
-            foreach (var (field, value) in fields) Set(item, field, value);
-            list.Add(item);
-        }
-        return list;
-    }
 }

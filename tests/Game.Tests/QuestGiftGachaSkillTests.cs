@@ -13,31 +13,6 @@ using Xunit;
 /// </summary>
 public class QuestGiftGachaSkillTests : GameTest
 {
-    /// <summary>Leaves the save of an earlier session (home buttons shown), then boots the scene on it.</summary>
-    private static DataManager BootWithSave(Action<DataManager> progress = null)
-    {
-        LoadScene(("GameController", new[] { typeof(GameController) }), ("UnitController", new[] { typeof(UnitController) }));
-        var data = Manager<DataManager>.Instance;
-        data.Restart();
-        data.HideButtonsBeforeFirstGame = false;
-        data.ShowGachaTutorial = false;
-        data.ShowGiftTutorial = false;
-        progress?.Invoke(data);
-        data.Save();
-        Engine.NewScene();
-        Manager.ResetAllManagers();
-        Program.LoadScene();
-        Engine.Wait(3f);
-        return data;
-    }
-
-    private static Button ButtonAt(string path)
-    {
-        var found = Engine.FindByPath(path);
-        Assert.True(found != null, path + " is not on screen");
-        return found.GetComponent<Button>();
-    }
-
     [Fact]
     public void QuestCountsPuzzleEventsOfOneRoundPaysWhenClaimedThenCoolsDown()
     {

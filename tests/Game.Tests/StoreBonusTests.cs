@@ -58,13 +58,10 @@ public class StoreBonusTests : GameTest, IDisposable
     {
         // The scene's StoreController holds one pack; the shop prefab a Watch and a Pack01 button.
         var roots = Program.LoadScene();
-        var pack = Activator.CreateInstance(typeof(StoreController).GetNestedType("CurrencyPackProperties", BindingFlags.NonPublic));
-        Set(pack, "shopButtonType", ShopViewRenderer.ShopButtonType.Pack01);
-        Set(pack, "androidProductId", "bolts_30");
-        Set(pack, "amount", 30);
-        SetArray(roots.Single(r => r.name == "StoreController").GetComponent<StoreController>(), "packs", pack);
+        SetItems(roots.Single(r => r.name == "StoreController").GetComponent<StoreController>(), "packs",
+            new (string, object)[] { ("shopButtonType", ShopViewRenderer.ShopButtonType.Pack01), ("androidProductId", "bolts_30"), ("amount", 30) });
         var shop = Manager<ResourceManager>.Instance.Load<ShopViewRenderer>();
-        SetArray(shop, "buttons", ShopButton(shop, ShopViewRenderer.ShopButtonType.Watch), ShopButton(shop, ShopViewRenderer.ShopButtonType.Pack01));
+        SetItems(shop, "buttons", ShopButton(shop, ShopViewRenderer.ShopButtonType.Watch), ShopButton(shop, ShopViewRenderer.ShopButtonType.Pack01));
         Engine.Wait(3);
         var data = Manager<DataManager>.Instance;
 
@@ -141,13 +138,6 @@ public class StoreBonusTests : GameTest, IDisposable
         }
     }
 
-    /// <summary>Makes the scene's root objects as the host does and runs it to the home screen.</summary>
-    private static void Boot()
-    {
-        Program.LoadScene();
-        Engine.Wait(3);
-    }
-
     /// <summary>Drops the billing stand-in's subscriptions and store, as a fresh process has them.</summary>
     private static void ResetBilling()
     {
@@ -156,51 +146,11 @@ public class StoreBonusTests : GameTest, IDisposable
         typeof(SoomlaStore).GetProperty("Initialized").SetValue(null, false);
     }
 
-    /// <summary>Clicks a shown, interactable button, then runs two frames.</summary>
-    private static void Click(Button button)
-    {
-        Assert.True(button.gameObject.activeInHierarchy && button.interactable, button.name + " cannot be clicked");
-        button.onClick.Invoke();
-        Engine.Step(2);
-    }
-
     /// <summary>A shop prefab button entry of the type: a button named after it with its texts.</summary>
-    private static object ShopButton(ShopViewRenderer shop, ShopViewRenderer.ShopButtonType type)
+    private static (string, object)[] ShopButton(ShopViewRenderer shop, ShopViewRenderer.ShopButtonType type)
     {
-        var button = new GameObject(type.ToString(), typeof(Button));
-        button.transform.SetParent(shop.transform, false);
-        var entry = Activator.CreateInstance(typeof(ShopViewRenderer).GetNestedType("ShopButtonProperties", BindingFlags.NonPublic));
-        Set(entry, "type", type);
-        Set(entry, "buyButton", button.GetComponent<Button>());
-        foreach (var text in new[] { "amountText", "buttonText", "bonusText" })
-        {
-            var child = new GameObject(text, typeof(Text));
-            child.transform.SetParent(button.transform, false);
-            Set(entry, text, child.GetComponent<Text>());
-        }
-        return entry;
-    }
-
-    private static FieldInfo Field(Type type, string name)
-    {
-        for (; type != null; type = type.BaseType)
-        {
-            var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null) return field;
-        }
-        throw new MissingFieldException(name);
-    }
-
-    private static object Get(object target, string name) { return Field(target.GetType(), name).GetValue(target); }
-
-    private static void Set(object target, string name, object value) { Field(target.GetType(), name).SetValue(target, value); }
-
-    /// <summary>Sets an array field to the elements.</summary>
-    private static void SetArray(object target, string name, params object[] elements)
-    {
-        var field = Field(target.GetType(), name);
-        var array = Array.CreateInstance(field.FieldType.GetElementType(), elements.Length);
-        for (var i = 0; i < elements.Length; i++) array.SetValue(elements[i], i);
-        field.SetValue(target, array);
+        var button = Child(shop.gameObject, type.ToString(), typeof(Button));
+        return new (string, object)[] { ("type", type), ("buyButton", button.GetComponent<Button>()) }
+            .Concat(new[] { "amountText", "buttonText", "bonusText" }.Select(text => (text, (object)Child(button, text, typeof(Text)).GetComponent<Text>()))).ToArray();
     }
 }
