@@ -4,7 +4,10 @@ using System.Text.Json;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The in-game test rigs: J30 the battle simulation to Test.json, J31 the character upgrade check.</summary>
+/// <summary>
+/// The in-game test rigs: J30 the battle simulation to Test.json, J31 the character upgrade check,
+/// J32 the animation viewer.
+/// </summary>
 public class DebugRigTests : GameTest
 {
     [Fact]
@@ -38,5 +41,27 @@ public class DebugRigTests : GameTest
         Assert.Contains("=== Case 1: " + Manager<UnitManager>.Instance.Get(1).Name + " (1) ===", output.ToString());
         Assert.Contains("assertCharacterLevel failed!\n\tExpected: 99, but actually: 1", errors.ToString());
         Assert.DoesNotContain("assertDefaultMember failed!", errors.ToString());
+    }
+
+    [Fact]
+    public void AnimationViewerCyclesStatesOnATapAndShowsTheNextModelOnItsButton()
+    {
+        var rig = LoadScene(("TestAnimationController", new[] { typeof(TestAnimationController) }))[0].GetComponent<TestAnimationController>();
+        // The viewer's scene: two containers and two buttons, each with a ClickEvent.
+        var characters = (GameObject)Get(rig, "characterContainer");
+        characters.AddComponent<ClickEvent>();
+        ((GameObject)Get(rig, "enemyContainer")).AddComponent<ClickEvent>();
+        var next = new GameObject("Button_NextCharacter", typeof(ClickEvent));
+        new GameObject("Button_NextEnemy", typeof(ClickEvent));
+        Engine.Step();
+
+        Engine.Tap(characters);
+        var state = Elnedor.Unity.Utilities.EnumHelper.CircularNext(default(CharacterState)).ToString();
+        Assert.True(characters.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state));
+        Assert.True(characters.transform.Find("Ch001") != null);
+        Engine.Tap(next);
+        Engine.Step();
+        Assert.True(characters.transform.Find("Ch001") == null);
+        Assert.True(characters.transform.Find("Ch002") != null);
     }
 }
