@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Text.Json;
 using UnityEngine;
@@ -13,14 +14,24 @@ public class DebugRigTests : GameTest
     [Fact]
     public void BattleSimulationWritesItsRecordToTestJson()
     {
-        File.Delete("Test.json");
-        LoadScene(("BigDataTest", new[] { typeof(BigDataTest), typeof(BattleLogic) }));
-        Engine.Step();
+        // Started as a player starts it, in a process of its own: the simulation drives the
+        // process-wide managers as no scene does.
+        var folder = Directory.CreateDirectory(Path.Combine(DataFolder, "simulation")).FullName;
+        var start = new ProcessStartInfo("dotnet") { WorkingDirectory = folder, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+        foreach (var argument in new[] { typeof(Program).Assembly.Location, "BigDataTest", "BattleLogic" }) start.ArgumentList.Add(argument);
+        start.Environment["GAME_DATA"] = folder;
+        using (var host = Process.Start(start))
+        {
+            host.StandardInput.Write("wait 1\nquit\n");
+            host.StandardInput.Close();
+            host.StandardOutput.ReadToEndAsync();
+            host.StandardError.ReadToEndAsync();
+            Assert.True(host.WaitForExit(60000));
+        }
 
-        var record = JsonDocument.Parse(File.ReadAllText("Test.json")).RootElement.GetProperty("records")[0];
+        var record = JsonDocument.Parse(File.ReadAllText(Path.Combine(folder, "Test.json"))).RootElement.GetProperty("records")[0];
         Assert.InRange(record.GetProperty("stage").GetInt32(), 1, 3);
         Assert.True(record.GetProperty("score").GetInt64() > 0);
-        File.Delete("Test.json");
     }
 
     [Fact]
