@@ -8,7 +8,8 @@ using Xunit;
 /// J27: the home music reaches AudioController's music source, and the Settings music switch
 /// mutes it, saved and still muted after a restart. J12: a watched reward ad on the results pays
 /// bolts in AdvertisementSettings' range, once per visit. J19/J20: the Settings Facebook switch
-/// logs in (AnalyticsManager.IsFacebookLogin) and out. Each starts the scene as the host does.
+/// logs in (AnalyticsManager.IsFacebookLogin) and out, and the language picked there is shown
+/// and kept. Each starts the scene as the host does.
 /// </summary>
 public class AudioAdsFacebookTests : GameTest
 {
@@ -27,6 +28,32 @@ public class AudioAdsFacebookTests : GameTest
         sources = BootAudio();
         Assert.True(sources[0].mute);
         Assert.False(sources[1].mute);
+    }
+
+    [Fact]
+    public void LanguagePickedInSettingsChangesTheTextsOnLeavingAndAfterARestart()
+    {
+        Boot(() =>
+        {
+            // The language window's prefab holds a button for each language.
+            var window = Manager<ResourceManager>.Instance.Load<LanguageWindowRenderer>();
+            var zhTW = Child(window.gameObject, "zhTW", typeof(Button), typeof(Image));
+            SetItems(window, "languageOptionButtons", new (string, object)[] { ("language", Locale.zhTW), ("button", zhTW.GetComponent<Button>()), ("background", zhTW.GetComponent<Image>()) });
+        });
+        var english = Settings<LocaleSettings>.Instance.MenuGachaText;
+        Click((Button)Get(Get(OpenSettings(), "languageActionOption"), "button"));
+        Click(ButtonAt("zhTW"));
+        Engine.Wait(2f);
+
+        Assert.Equal(Scene.Main, Manager<SceneManager>.Instance.Current);
+        var chinese = Settings<LocaleSettings>.Instance.MenuGachaText;
+        Assert.NotEqual(english, chinese);
+        Assert.Contains(Object.FindObjectsOfType<Text>(), t => t.text == chinese);
+
+        Engine.NewScene();
+        Manager.ResetAllManagers();
+        Boot();
+        Assert.Contains(Object.FindObjectsOfType<Text>(), t => t.text == chinese);
     }
 
     [Fact]
