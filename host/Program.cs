@@ -13,7 +13,7 @@ using UnityEngine.UI;
 public static class Program
 {
     /// <summary>The scene's root objects, each with its components.</summary>
-    private static readonly (string, Type[])[] SceneRoots =
+    public static readonly (string, Type[])[] SceneRoots =
     {
         ("SceneController", new[] { typeof(SceneController) }),
         ("GameController", new[] { typeof(GameController) }),

@@ -312,25 +312,16 @@ namespace UnityEngine
         /// <summary>The active scene object at the name or path (A/B: B below an object named A).</summary>
         public static GameObject FindByPath(string path, bool onlyActive = true)
         {
-            var parts = path.Split('/');
-            foreach (var go in SceneObjects())
-            {
-                if (go.name != parts[parts.Length - 1] || (onlyActive && !go.activeInHierarchy)) continue;
-                int i = parts.Length - 2;
-                for (var t = go.transform.parentTransform; t != null && i >= 0; t = t.parentTransform)
-                    if (t.name == parts[i]) i--;
-                if (i < 0) return go;
-            }
-            return null;
+            return FindAllByPath(path, onlyActive).FirstOrDefault();
         }
 
-        /// <summary>Every active scene object with the name or path.</summary>
-        public static IEnumerable<GameObject> FindAllByPath(string path)
+        /// <summary>Every (active) scene object with the name or path.</summary>
+        public static IEnumerable<GameObject> FindAllByPath(string path, bool onlyActive = true)
         {
             var parts = path.Split('/');
             foreach (var go in SceneObjects())
             {
-                if (go.name != parts[parts.Length - 1] || !go.activeInHierarchy) continue;
+                if (go.name != parts[parts.Length - 1] || (onlyActive && !go.activeInHierarchy)) continue;
                 int i = parts.Length - 2;
                 for (var t = go.transform.parentTransform; t != null && i >= 0; t = t.parentTransform)
                     if (t.name == parts[i]) i--;

@@ -133,18 +133,7 @@ public class BattleTests : GameTest
     // ---- The battle rig and what its scene and prefab files hold ----
 
     /// <summary>The battle rig's root objects, as the host's scene lists them.</summary>
-    private static readonly (string, Type[])[] Rig =
-    {
-        ("BattleController", new[] { typeof(BattleController), typeof(EffectController) }),
-        ("EnemyController", new[] { typeof(EnemyController), typeof(EnemyView) }),
-        ("PuzzleController", new[] { typeof(PuzzleController) }),
-        ("PuzzleRenderer", new[] { typeof(PuzzleRenderer) }),
-        ("BlockController", new[] { typeof(BlockController) }),
-        ("BattleLogic", new[] { typeof(BattleLogic) }),
-        ("UnitController", new[] { typeof(UnitController) }),
-        ("UnitRenderer", new[] { typeof(UnitRenderer) }),
-        ("TipsRenderer", new[] { typeof(TipsRenderer) }),
-    };
+    private static readonly (string, Type[])[] Rig = Program.SceneRoots.SkipWhile(r => r.Item1 != "BattleController").ToArray();
 
     /// <summary>
     /// Loads the rig with what its scene and the prefabs hold, starts a new game, shows the team as
