@@ -11,16 +11,12 @@ namespace Facebook.Unity
         public const string AchievedLevel = "fb_mobile_level_achieved";
         /// <summary>The player started a purchase.</summary>
         public const string InitiatedCheckout = "fb_mobile_initiated_checkout";
-        /// <summary>The player bought something.</summary>
-        public const string Purchased = "fb_mobile_purchase";
         /// <summary>The player spent in-game credits.</summary>
         public const string SpentCredits = "fb_mobile_spent_credits";
         /// <summary>The player unlocked an achievement.</summary>
         public const string UnlockedAchievement = "fb_mobile_achievement_unlocked";
         /// <summary>The player viewed content.</summary>
         public const string ViewedContent = "fb_mobile_content_view";
-        /// <summary>The player rated something.</summary>
-        public const string Rated = "fb_mobile_rate";
     }
 
     /// <summary>Names of standard App Event parameters.</summary>
@@ -38,7 +34,5 @@ namespace Facebook.Unity
         public const string Description = "fb_description";
         /// <summary>The number of items.</summary>
         public const string NumItems = "fb_num_items";
-        /// <summary>Whether it succeeded.</summary>
-        public const string Success = "fb_success";
     }
 }

@@ -46,7 +46,7 @@ namespace Facebook.Unity
     {
         public string Error { get; set; }
 
-        public bool Cancelled { get; set; }
+        public bool Cancelled { get; }
 
         public IDictionary<string, object> ResultDictionary { get; set; } = new Dictionary<string, object>();
 

@@ -22,7 +22,6 @@ namespace Giphy
     public class GiphyServer
     {
         private readonly ConcurrentDictionary<string, byte[]> files = new ConcurrentDictionary<string, byte[]>();
-        private TcpListener listener;
         private int count;
 
         /// <summary>When true, every request is answered with 500 Internal Server Error.</summary>
@@ -40,19 +39,11 @@ namespace Giphy
         /// <summary>Starts listening on a free port of 127.0.0.1 and returns it.</summary>
         public int Start()
         {
-            listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            var running = listener;
+            var running = new TcpListener(IPAddress.Loopback, 0);
+            running.Start();
+            Port = ((IPEndPoint)running.LocalEndpoint).Port;
             Task.Run(() => Accept(running));
             return Port;
-        }
-
-        /// <summary>Stops listening.</summary>
-        public void Stop()
-        {
-            if (listener != null) listener.Stop();
-            listener = null;
         }
 
         /// <summary>The public URL the stand-in gives for an uploaded id.</summary>

@@ -5,19 +5,10 @@ namespace Soomla.Store
     /// <summary>The store's items, supplied by the game.</summary>
     public interface IStoreAssets
     {
-        /// <summary>The version of the assets.</summary>
-        int GetVersion();
-
-        /// <summary>The virtual currencies.</summary>
-        VirtualCurrency[] GetCurrencies();
-
         /// <summary>The virtual goods.</summary>
         VirtualGood[] GetGoods();
 
         /// <summary>The packs of currency.</summary>
         VirtualCurrencyPack[] GetCurrencyPacks();
-
-        /// <summary>The categories of goods.</summary>
-        VirtualCategory[] GetCategories();
     }
 }

@@ -1,21 +1,13 @@
 // Stand-in for UnityEngine.EventSystems (Unity 5 UI): the pointer event data and the drag handler
-// interfaces the game implements. No event system runs: nothing calls the handlers but a test.
+// interfaces the game implements. No event system runs: nothing calls the handlers.
 namespace UnityEngine.EventSystems
 {
     /// <summary>What a pointer event carries.</summary>
     public class PointerEventData { }
 
     /// <summary>Told when a drag begins on the object.</summary>
-    public interface IBeginDragHandler
-    {
-        /// <summary>A drag began.</summary>
-        void OnBeginDrag(PointerEventData eventData);
-    }
+    public interface IBeginDragHandler { }
 
     /// <summary>Told when a drag on the object ends.</summary>
-    public interface IEndDragHandler
-    {
-        /// <summary>A drag ended.</summary>
-        void OnEndDrag(PointerEventData eventData);
-    }
+    public interface IEndDragHandler { }
 }

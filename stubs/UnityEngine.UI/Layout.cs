@@ -6,7 +6,7 @@ namespace UnityEngine.UI
     public class ScrollRect : MonoBehaviour
     {
         /// <summary>How springy the content is at the ends.</summary>
-        public float elasticity { get; set; } = 0.1f;
+        public float elasticity { get; } = 0.1f;
 
         /// <summary>Whether the content goes on moving after a drag.</summary>
         public bool inertia { get; set; } = true;
@@ -26,16 +26,16 @@ namespace UnityEngine.UI
     public class GridLayoutGroup : LayoutGroup
     {
         /// <summary>Size of each cell.</summary>
-        public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
+        public Vector2 cellSize { get; } = new Vector2(100f, 100f);
 
         /// <summary>Space between cells.</summary>
-        public Vector2 spacing { get; set; } = new Vector2(0f, 0f);
+        public Vector2 spacing { get; } = new Vector2(0f, 0f);
     }
 
     /// <summary>Scales a canvas to the screen.</summary>
     public class CanvasScaler : MonoBehaviour
     {
         /// <summary>The resolution the UI was designed for.</summary>
-        public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
+        public Vector2 referenceResolution { get; } = new Vector2(800f, 600f);
     }
 }

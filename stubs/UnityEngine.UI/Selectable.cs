@@ -33,7 +33,7 @@ namespace UnityEngine.UI
         private float current;
 
         /// <summary>Lower end of the range.</summary>
-        public float minValue { get; set; }
+        public float minValue { get; }
 
         /// <summary>Upper end of the range.</summary>
         public float maxValue { get; set; } = 1f;

@@ -294,13 +294,10 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A sound; a blank clip is silent and 1 s long.</summary>
+    /// <summary>A sound; a blank clip is silent.</summary>
     public class AudioClip : Object
     {
         private AudioClip() { }
-
-        /// <summary>Length in seconds.</summary>
-        public float length { get { return 1f; } }
     }
 
     /// <summary>A font (blank: nothing is drawn).</summary>

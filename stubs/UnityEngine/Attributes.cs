@@ -16,17 +16,11 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        /// <summary>Required types.</summary>
-        public Type m_Type0, m_Type1, m_Type2;
+        /// <summary>The required type.</summary>
+        public Type m_Type0;
 
         /// <summary>Requires one type.</summary>
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-
-        /// <summary>Requires two types.</summary>
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-
-        /// <summary>Requires three types.</summary>
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
 
     /// <summary>One component of the type an object.</summary>
@@ -47,14 +41,6 @@ namespace UnityEngine
     {
         /// <summary>Gives the tooltip.</summary>
         public TooltipAttribute(string tooltip) { }
-    }
-
-    /// <summary>Inspector header.</summary>
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class HeaderAttribute : Attribute
-    {
-        /// <summary>Gives the header.</summary>
-        public HeaderAttribute(string header) { }
     }
 
     /// <summary>Inspector range.</summary>

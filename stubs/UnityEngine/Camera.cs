@@ -7,9 +7,6 @@ namespace UnityEngine
     /// <summary>A camera.</summary>
     public partial class Camera : Behaviour
     {
-        /// <summary>The first enabled camera.</summary>
-        public static Camera main { get { return (Camera)FindObjectsOfType(typeof(Camera)).FirstOrDefault(c => ((Camera)c).enabled); } }
-
         internal static void RenderAll()
         {
             foreach (Camera camera in FindObjectsOfType(typeof(Camera)))

@@ -18,17 +18,8 @@ namespace UnityEngine
         /// <summary>The object's name.</summary>
         public override string name { get { return gameObject != null ? gameObject.name : base.name; } set { if (gameObject != null) gameObject.name = value; else base.name = value; } }
 
-        /// <summary>The object's tag.</summary>
-        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
-
         /// <summary>First component of the type on the object.</summary>
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-
-        /// <summary>First component of the type on the object.</summary>
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-
-        /// <summary>Components of the type on the object.</summary>
-        public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
 
         /// <summary>First component of the type here or below.</summary>
         public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
@@ -38,9 +29,6 @@ namespace UnityEngine
 
         /// <summary>First component of the type here or above.</summary>
         public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-
-        /// <summary>Calls the named method on every component of the object.</summary>
-        public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
     }
 
     /// <summary>A component that can be enabled or disabled.</summary>
@@ -60,9 +48,6 @@ namespace UnityEngine
                 Engine.EnabledChanged(this, was);
             }
         }
-
-        /// <summary>Enabled and on an active object.</summary>
-        public bool isActiveAndEnabled { get { return enabledFlag && gameObject.activeInHierarchy; } }
     }
 
     /// <summary>Base of the game's scripts.</summary>
@@ -86,20 +71,11 @@ namespace UnityEngine
             return coroutine;
         }
 
-        /// <summary>Starts the named IEnumerator method as a coroutine.</summary>
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine((IEnumerator)Engine.Send(this, methodName, new object[0]));
-        }
-
         /// <summary>Stops a running routine.</summary>
         public void StopCoroutine(IEnumerator routine)
         {
             foreach (var c in coroutines.ToArray()) if (c.Runs(routine)) c.Stop();
         }
-
-        /// <summary>Stops a running coroutine.</summary>
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
 
         /// <summary>Stops every coroutine of this behaviour.</summary>
         public void StopAllCoroutines() { foreach (var c in coroutines.ToArray()) c.Stop(); }
@@ -112,15 +88,6 @@ namespace UnityEngine
 
         /// <summary>Cancels every pending Invoke of this behaviour.</summary>
         public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-
-        /// <summary>Cancels the pending Invokes of the named method.</summary>
-        public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-
-        /// <summary>Whether an Invoke of the named method is pending.</summary>
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
-
-        /// <summary>Logs a message.</summary>
-        public static void print(object message) { Debug.Log(message); }
     }
 
     /// <summary>Handle of a running coroutine; a coroutine that yields it waits for its end.</summary>
@@ -252,9 +219,6 @@ namespace UnityEngine
     {
         /// <summary>Whether it has finished.</summary>
         public bool isDone { get; internal set; }
-
-        /// <summary>Progress from 0 to 1.</summary>
-        public float progress { get { return isDone ? 1f : 0f; } }
     }
 
     /// <summary>An asynchronous Resources load.</summary>

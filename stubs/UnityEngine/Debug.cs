@@ -9,26 +9,11 @@ namespace UnityEngine
         /// <summary>Prints to stdout.</summary>
         public static void Log(object message) { Console.Out.WriteLine(message); }
 
-        /// <summary>Prints to stdout.</summary>
-        public static void Log(object message, Object context) { Log(message); }
-
-        /// <summary>Prints a formatted message to stdout.</summary>
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-
         /// <summary>Prints to stderr.</summary>
         public static void LogWarning(object message) { Console.Error.WriteLine("warning: " + message); }
 
         /// <summary>Prints to stderr.</summary>
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
-
-        /// <summary>Prints to stderr.</summary>
         public static void LogError(object message) { Console.Error.WriteLine("error: " + message); }
-
-        /// <summary>Prints to stderr.</summary>
-        public static void LogError(object message, Object context) { LogError(message); }
-
-        /// <summary>Prints a formatted error to stderr.</summary>
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 
         /// <summary>Prints an exception to stderr.</summary>
         public static void LogException(Exception exception) { Console.Error.WriteLine("exception: " + exception); }

@@ -210,11 +210,6 @@ namespace UnityEngine
             invocations.RemoveAll(i => i.target == target && (method == null || i.method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return invocations.Any(i => ReferenceEquals(i.target, target) && i.method == method);
-        }
-
         /// <summary>Destroys an object and, for a GameObject, its children, with OnDisable and OnDestroy.</summary>
         internal static void DestroyNow(Object obj)
         {

@@ -14,9 +14,6 @@ namespace UnityEngine
         internal bool placeholder;
         private bool active = true;
 
-        /// <summary>Makes an active scene object.</summary>
-        public GameObject() : this("New Game Object") { }
-
         /// <summary>Makes an active scene object with the given components.</summary>
         public GameObject(string name, params Type[] components)
         {
@@ -75,8 +72,7 @@ namespace UnityEngine
         internal Component AddComponentInternal(Type type, bool fill)
         {
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (r != null && GetComponent(r) == null) AddComponentInternal(r, fill);
+                if (GetComponent(req.m_Type0) == null) AddComponentInternal(req.m_Type0, fill);
             if (typeof(Transform).IsAssignableFrom(type) && components.Count > 0) return transform;
             var component = (Component)Activator.CreateInstance(type, true);
             component.gameObject = this;

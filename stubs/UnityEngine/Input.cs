@@ -5,8 +5,6 @@ namespace UnityEngine
     /// <summary>Key codes the game asks for.</summary>
     public enum KeyCode
     {
-        /// <summary>No key.</summary>
-        None = 0,
         /// <summary>Escape, the Android back key.</summary>
         Escape = 27
     }

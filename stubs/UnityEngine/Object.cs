@@ -54,9 +54,6 @@ namespace UnityEngine
             Engine.QueueDestroy(obj);
         }
 
-        /// <summary>Destroys the object now.</summary>
-        public static void DestroyImmediate(Object obj) { if (obj) Engine.DestroyNow(obj); }
-
         /// <summary>Keeps the object through scene loads (one scene here: nothing to do).</summary>
         public static void DontDestroyOnLoad(Object target) { }
 
@@ -64,22 +61,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null); }
 
         /// <summary>Deep copy placed under the parent.</summary>
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Instantiate(original, parent, false); }
-
-        /// <summary>Deep copy placed under the parent.</summary>
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Instantiate(original, parent, worldPositionStays); }
-
-        /// <summary>Deep copy at a position and rotation.</summary>
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            var copy = (T)Cloner.Instantiate(original, null);
-            var go = Cloner.GameObjectOf(copy);
-            if (go != null) { go.transform.position = position; go.transform.rotation = rotation; }
-            return copy;
-        }
-
-        /// <summary>Deep copy of a non-generic original.</summary>
-        public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null); }
 
         /// <summary>The first live scene object of the type on an active object.</summary>
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }

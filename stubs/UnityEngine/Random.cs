@@ -6,12 +6,6 @@ namespace UnityEngine
     {
         static readonly System.Random source = new System.Random();
 
-        /// <summary>A whole number from min up to but not including max (min when max is not above it).</summary>
-        public static int Range(int min, int max)
-        {
-            return max <= min ? min : source.Next(min, max);
-        }
-
         /// <summary>A number from min to max, both included.</summary>
         public static float Range(float min, float max)
         {

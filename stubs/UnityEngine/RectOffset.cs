@@ -8,9 +8,9 @@ namespace UnityEngine
     public class RectOffset
     {
         /// <summary>Offset from the left edge.</summary>
-        public int left { get; set; }
+        public int left { get; }
 
         /// <summary>Offset from the right edge.</summary>
-        public int right { get; set; }
+        public int right { get; }
     }
 }

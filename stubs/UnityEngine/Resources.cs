@@ -18,9 +18,6 @@ namespace UnityEngine
         /// <summary>The asset at the path, as the type.</summary>
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
-        /// <summary>The asset at the path (a prefab GameObject when nothing else was asked for).</summary>
-        public static Object Load(string path) { return Load(path, typeof(GameObject)); }
-
         /// <summary>The asset at the path, as the type.</summary>
         public static Object Load(string path, Type type)
         {
@@ -73,9 +70,6 @@ namespace UnityEngine
     /// <summary>A data asset.</summary>
     public class ScriptableObject : Object
     {
-        /// <summary>Makes an instance, its null serialized fields filled with placeholders.</summary>
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-
         /// <summary>Makes an instance, its null serialized fields filled with placeholders.</summary>
         public static ScriptableObject CreateInstance(Type type)
         {

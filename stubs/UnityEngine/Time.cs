@@ -16,9 +16,6 @@ namespace UnityEngine
         /// <summary>Unscaled seconds since the start.</summary>
         public static float unscaledTime { get; private set; }
 
-        /// <summary>Unscaled seconds since the start.</summary>
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
-
         /// <summary>Frames run so far.</summary>
         public static int frameCount { get; private set; }
 
