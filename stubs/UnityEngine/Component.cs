@@ -145,7 +145,6 @@ namespace UnityEngine
             if (w is Coroutine c) return c.done;
             if (w is AsyncOperation a) return a.isDone;
             if (w is WWW www) return www.isDone;
-            if (w is CustomYieldInstruction y) return !y.keepWaiting;
             return true;
         }
 
@@ -197,22 +196,6 @@ namespace UnityEngine
 
     /// <summary>Waits until the end of the frame.</summary>
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    /// <summary>Waits while keepWaiting holds.</summary>
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        /// <summary>True while the coroutine should wait.</summary>
-        public abstract bool keepWaiting { get; }
-
-        /// <inheritdoc/>
-        public object Current { get { return null; } }
-
-        /// <inheritdoc/>
-        public bool MoveNext() { return keepWaiting; }
-
-        /// <inheritdoc/>
-        public void Reset() { }
-    }
 
     /// <summary>An operation that finishes later.</summary>
     public class AsyncOperation : YieldInstruction

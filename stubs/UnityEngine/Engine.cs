@@ -62,14 +62,13 @@ namespace UnityEngine
         public static GameObject[] LoadScene((string name, Type[] components)[] objects, Action<GameObject[]> wire = null)
         {
             var made = new List<GameObject>();
-            var added = new List<Component>();
             prefabDepth++;
             try
             {
                 foreach (var (name, types) in objects)
                 {
                     var go = new GameObject(name);
-                    foreach (var t in types) added.Add(go.AddComponentInternal(t, false));
+                    foreach (var t in types) go.AddComponentInternal(t, false);
                     made.Add(go);
                 }
             }
@@ -77,8 +76,7 @@ namespace UnityEngine
             foreach (var go in made) SetPrefab(go, false);
             wire?.Invoke(made.ToArray());
             roots.AddRange(made.SelectMany(g => g.components));
-            var pending = new List<Component>();
-            foreach (var go in made) foreach (var c in go.components.ToArray()) Placeholders.Fill(c, pending);
+            foreach (var go in made) foreach (var c in go.components.ToArray()) Placeholders.Fill(c);
             foreach (var go in made) Awaken(go);
             return made.ToArray();
         }

@@ -36,13 +36,12 @@ namespace UnityEngine
         /// <summary>Fills a component added at run time, then wakes it if its object is active in the scene.</summary>
         internal static void FillNew(Component component)
         {
-            var pending = new List<Component>();
-            Fill(component, pending);
+            Fill(component);
             Engine.Awaken(component.gameObject);
         }
 
         /// <summary>Fills the null serialized fields of an object (component, ScriptableObject or serializable class).</summary>
-        internal static void Fill(object target, List<Component> made)
+        internal static void Fill(object target)
         {
             if (!IsGameType(target.GetType())) return;
             making.Add(target);
@@ -54,10 +53,10 @@ namespace UnityEngine
                     var current = f.GetValue(target);
                     if (current is Object o ? !ReferenceEquals(o, null) : current != null)
                     {
-                        if (f.FieldType.IsValueType && IsSerializableClass(f.FieldType)) { Fill(current, made); f.SetValue(target, current); }
+                        if (f.FieldType.IsValueType && IsSerializableClass(f.FieldType)) { Fill(current); f.SetValue(target, current); }
                         continue;
                     }
-                    var value = Make(f.FieldType, f.Name, owner, made);
+                    var value = Make(f.FieldType, f.Name, owner);
                     if (value != null) f.SetValue(target, value);
                 }
             }
@@ -74,7 +73,7 @@ namespace UnityEngine
             return null;
         }
 
-        private static object Make(Type type, string name, GameObject owner, List<Component> made)
+        private static object Make(Type type, string name, GameObject owner)
         {
             if (type == typeof(string)) return "";
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
@@ -92,7 +91,7 @@ namespace UnityEngine
                 }
                 var go = Child(name, owner);
                 var component = go.AddComponentInternal(type, false);
-                foreach (var c in go.components.ToArray()) { made.Add(c); Fill(c, made); }
+                foreach (var c in go.components.ToArray()) Fill(c);
                 return component;
             }
             if (typeof(ScriptableObject).IsAssignableFrom(type))
@@ -112,7 +111,7 @@ namespace UnityEngine
             if (IsSerializableClass(type))
             {
                 var instance = Activator.CreateInstance(type, true);
-                Fill(instance, made);
+                Fill(instance);
                 return instance;
             }
             return null;

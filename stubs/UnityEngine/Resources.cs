@@ -36,9 +36,8 @@ namespace UnityEngine
                 var component = prefab.GetComponent(type);
                 if (component == null && !type.IsAbstract)
                 {
-                    var made = new List<Component>();
                     component = prefab.AddComponentInternal(type, false);
-                    foreach (var c in prefab.components.ToArray()) Placeholders.Fill(c, made);
+                    foreach (var c in prefab.components.ToArray()) Placeholders.Fill(c);
                 }
                 return component;
             }
@@ -76,7 +75,7 @@ namespace UnityEngine
             var instance = (ScriptableObject)Activator.CreateInstance(type, true);
             instance.name = type.Name;
             Engine.prefabDepth++;
-            try { Placeholders.Fill(instance, new List<Component>()); }
+            try { Placeholders.Fill(instance); }
             finally { Engine.prefabDepth--; }
             return instance;
         }
