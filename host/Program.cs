@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -22,7 +21,7 @@ public static class Program
         ("AudioController", new[] { typeof(AudioController), typeof(AudioSource), typeof(AudioSource) }),
         ("Camera", new[] { typeof(Camera), typeof(Recorder) }),
         ("BattleController", new[] { typeof(BattleController), typeof(EffectController) }),
-        ("EnemyController", new[] { typeof(EnemyController), typeof(EnemyView) }),
+        ("EnemyController", new[] { typeof(EnemyController), typeof(EnemyView), typeof(Animator) }),
         ("PuzzleController", new[] { typeof(PuzzleController) }),
         ("PuzzleRenderer", new[] { typeof(PuzzleRenderer) }),
         ("BlockController", new[] { typeof(BlockController) }),
@@ -35,11 +34,7 @@ public static class Program
     /// <summary>Starts the scene (or the named components) and runs commands.</summary>
     public static int Main(string[] args)
     {
-        if (args.Length > 0)
-        {
-            var types = args.Select(FindType).ToArray();
-            Engine.LoadScene(new[] { (args[0], types) });
-        }
+        if (args.Length > 0) LoadScene((args[0], args.Select(FindType).ToArray()));
         else LoadScene();
         var commands = new BlockingCollection<string>();
         new Thread(() =>
@@ -59,16 +54,13 @@ public static class Program
     }
 
     /// <summary>Creates the scene's root objects, as Unity loads the game's scene.</summary>
-    public static GameObject[] LoadScene()
+    public static GameObject[] LoadScene() { return LoadScene(SceneRoots); }
+
+    /// <summary>Creates the given root objects with what the scene file gives them; assets get what their files hold.</summary>
+    public static GameObject[] LoadScene(params (string, Type[])[] roots)
     {
-        return Engine.LoadScene(SceneRoots, roots =>
-        {
-            // The scene gives AudioController the two sources on its own object.
-            var audio = roots.Single(r => r.name == "AudioController");
-            var sources = audio.GetComponents<AudioSource>();
-            typeof(AudioController).GetField("audioMusicSource", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(audio.GetComponent<AudioController>(), sources[0]);
-            typeof(AudioController).GetField("audioEffectSource", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(audio.GetComponent<AudioController>(), sources[1]);
-        });
+        Resources.Made = PrefabData.Apply;
+        return Engine.LoadScene(roots, SceneData.Apply);
     }
 
     private static Type FindType(string name)
@@ -111,6 +103,13 @@ public static class Program
             case "show":
                 foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.enabled))
                     Console.WriteLine(Engine.PathOf(text.gameObject) + ": " + text.text);
+                foreach (var shown in UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.enabled && b.interactable))
+                    Console.WriteLine("button " + Engine.PathOf(shown.gameObject));
+                foreach (var tap in UnityEngine.Object.FindObjectsOfType<ClickEvent>().Where(c => c.enabled && c.interactable))
+                {
+                    var picture = tap.GetComponentsInChildren<SpriteRenderer>().FirstOrDefault(r => r.enabled && r.sprite != null);
+                    Console.WriteLine("tap " + Engine.PathOf(tap.gameObject) + (picture != null ? ": " + picture.sprite.name : ""));
+                }
                 break;
             default: Console.WriteLine("error: unknown command " + command); break;
         }

@@ -44,7 +44,7 @@ public class CharacterSettings : ScriptableObject {
 		new CharacterEntity {
 			id = 1, color = UnitColor.Red, team = 1, acquisitionMethod = AcquisitionMethod.Gacha,
 			defaultUnlocked = true, defaultTeam = true, purchasable = false,
-			productId = "", productName = "", unlockKeycode = "", modelPrefabFilename = "Character01",
+			productId = "", productName = "", unlockKeycode = "", modelPrefabFilename = "Ch001",
 			levelUpgradeTable = new uint[] { 1, 2, 3, 5, 8 },
 			attackUpgradeTable = new uint[] { 0, 10, 20, 35, 50 },
 			attackMultiplierTable = new float[] { 1f, 1.2f, 1.4f, 1.7f, 2f },
@@ -52,7 +52,7 @@ public class CharacterSettings : ScriptableObject {
 		new CharacterEntity {
 			id = 2, color = UnitColor.Yellow, team = 1, acquisitionMethod = AcquisitionMethod.Gacha,
 			defaultUnlocked = true, defaultTeam = true, purchasable = false,
-			productId = "", productName = "", unlockKeycode = "", modelPrefabFilename = "Character02",
+			productId = "", productName = "", unlockKeycode = "", modelPrefabFilename = "Ch002",
 			levelUpgradeTable = new uint[] { 1, 2, 3, 5, 8 },
 			attackUpgradeTable = new uint[] { 0, 10, 20, 35, 50 },
 			attackMultiplierTable = new float[] { 1f, 1.2f, 1.4f, 1.7f, 2f },
@@ -60,7 +60,7 @@ public class CharacterSettings : ScriptableObject {
 		new CharacterEntity {
 			id = 3, color = UnitColor.Green, team = 1, acquisitionMethod = AcquisitionMethod.Gacha,
 			defaultUnlocked = true, defaultTeam = true, purchasable = false,
-			productId = "", productName = "", unlockKeycode = "", modelPrefabFilename = "Character03",
+			productId = "", productName = "", unlockKeycode = "", modelPrefabFilename = "Ch003",
 			levelUpgradeTable = new uint[] { 1, 2, 3, 5, 8 },
 			attackUpgradeTable = new uint[] { 0, 10, 20, 35, 50 },
 			attackMultiplierTable = new float[] { 1f, 1.2f, 1.4f, 1.7f, 2f },
@@ -68,7 +68,7 @@ public class CharacterSettings : ScriptableObject {
 		new CharacterEntity {
 			id = 4, color = UnitColor.Blue, team = 1, acquisitionMethod = AcquisitionMethod.Gacha,
 			defaultUnlocked = true, defaultTeam = true, purchasable = false,
-			productId = "", productName = "", unlockKeycode = "", modelPrefabFilename = "Character04",
+			productId = "", productName = "", unlockKeycode = "", modelPrefabFilename = "Ch004",
 			levelUpgradeTable = new uint[] { 1, 2, 3, 5, 8 },
 			attackUpgradeTable = new uint[] { 0, 10, 20, 35, 50 },
 			attackMultiplierTable = new float[] { 1f, 1.2f, 1.4f, 1.7f, 2f },
@@ -76,7 +76,7 @@ public class CharacterSettings : ScriptableObject {
 		new CharacterEntity {
 			id = 5, color = UnitColor.Red, team = 2, acquisitionMethod = AcquisitionMethod.Gacha,
 			defaultUnlocked = false, defaultTeam = false, purchasable = false,
-			productId = "", productName = "", unlockKeycode = "", modelPrefabFilename = "Character05",
+			productId = "", productName = "", unlockKeycode = "", modelPrefabFilename = "Ch005",
 			levelUpgradeTable = new uint[] { 1, 2, 3, 5, 8 },
 			attackUpgradeTable = new uint[] { 0, 10, 20, 35, 50 },
 			attackMultiplierTable = new float[] { 1.2f, 1.4f, 1.7f, 2f, 2.5f },
@@ -84,7 +84,7 @@ public class CharacterSettings : ScriptableObject {
 		new CharacterEntity {
 			id = 6, color = UnitColor.Yellow, team = 2, acquisitionMethod = AcquisitionMethod.Purchase,
 			defaultUnlocked = false, defaultTeam = false, purchasable = true,
-			productId = "character_06", productName = "Nova", unlockKeycode = "", modelPrefabFilename = "Character06",
+			productId = "character_06", productName = "Nova", unlockKeycode = "", modelPrefabFilename = "Ch006",
 			levelUpgradeTable = new uint[] { 1 },
 			attackUpgradeTable = new uint[] { 0 },
 			attackMultiplierTable = new float[] { 2f },
@@ -92,7 +92,7 @@ public class CharacterSettings : ScriptableObject {
 		new CharacterEntity {
 			id = 7, color = UnitColor.Green, team = 2, acquisitionMethod = AcquisitionMethod.Planet,
 			defaultUnlocked = false, defaultTeam = false, purchasable = false,
-			productId = "", productName = "", unlockKeycode = "", modelPrefabFilename = "Character07",
+			productId = "", productName = "", unlockKeycode = "", modelPrefabFilename = "Ch007",
 			levelUpgradeTable = new uint[] { 30, 70, 150, 300, 500 },
 			attackUpgradeTable = new uint[] { 0, 10, 20, 35, 50 },
 			attackMultiplierTable = new float[] { 1.2f, 1.4f, 1.7f, 2f, 2.5f },
@@ -100,7 +100,7 @@ public class CharacterSettings : ScriptableObject {
 		new CharacterEntity {
 			id = 8, color = UnitColor.Blue, team = 2, acquisitionMethod = AcquisitionMethod.Beat,
 			defaultUnlocked = false, defaultTeam = false, purchasable = false,
-			productId = "", productName = "", unlockKeycode = "", modelPrefabFilename = "Character08",
+			productId = "", productName = "", unlockKeycode = "", modelPrefabFilename = "Ch008",
 			levelUpgradeTable = new uint[] { 3, 7, 15, 25, 50 },
 			attackUpgradeTable = new uint[] { 0, 10, 20, 35, 50 },
 			attackMultiplierTable = new float[] { 1.2f, 1.4f, 1.7f, 2f, 2.5f },

@@ -49,7 +49,7 @@ public class EnemySettings : ScriptableObject {
 		new EnemyEntity {
 			id = 3, boss = true, finalBoss = true, health = 120, rounds = 8, planetColorCount = 4,
 			barrierPermille = 100, lighteningPermille = 80, attackPower = 1, timeDecrease = 150f,
-			lighteningBonus = 5, modelPrefabFilename = "Boss01",
+			lighteningBonus = 5, modelPrefabFilename = "En001",
 		},
 	};
 

@@ -37,13 +37,14 @@ public class EnemyView : MonoBehaviour
 	protected GameObject enemy;
 
 	/// <summary>
-	/// The animator of the enemy shown, or null while no enemy is shown.
+	/// The enemy's animator, the first in this object's hierarchy, as EnemyController's Anger and
+	/// Shock find it; its clips send EnemyController its animation events.
 	/// </summary>
 	protected Animator EnemyAnimator
 	{
 		get
 		{
-			return enemy != null ? enemy.GetComponentInChildren<Animator>() : null;
+			return GetComponentInChildren<Animator>();
 		}
 	}
 
@@ -119,7 +120,7 @@ public class EnemyView : MonoBehaviour
 	/// <summary>
 	/// Plays the state of the enemy's animator named after the state, from the given normalized
 	/// time. A wound first shows the boss's next wound sprite and plays the wound state that goes
-	/// with it ("Wound", "Wound2", ...). Nothing plays while no enemy is shown.
+	/// with it ("Wound", "Wound2", ...).
 	/// </summary>
 	public void PlayAnimation(EnemyState state, float time)
 	{

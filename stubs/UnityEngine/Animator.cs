@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.Animator, AnimatorStateInfo and Animation (Unity 5 engine): nothing is
 // animated. Play remembers the state per layer and its normalized time runs with the (scaled)
-// clock at the animator's speed; a state's clip is blank, 1 s long; the controller has no clips and
-// clips fire no animation events. A legacy Animation has no clip, so it never plays.
+// clock at the animator's speed; a state's clip is blank, 1 s long. The events of the clip that
+// the controller gives a state are sent to the animator's object each frame the normalized time
+// passes them (each loop of a looping clip). A legacy Animation has no clip, so it never plays.
 using System;
 using System.Collections.Generic;
 
@@ -20,6 +21,7 @@ namespace UnityEngine
             public float startNormalized;
             public float startTime;
             public bool stopped;
+            public float firedTo;
         }
 
         // Read-only, so a copy made by Instantiate starts afresh, as a new animator does.
@@ -28,18 +30,19 @@ namespace UnityEngine
         private RuntimeAnimatorController controller;
         private float playbackSpeed = 1f;
 
-        /// <summary>The controller; a blank one with no clips.</summary>
+        /// <summary>The controller; a blank one with no clips unless one is given.</summary>
         public RuntimeAnimatorController runtimeAnimatorController
         {
             get
             {
                 if (ReferenceEquals(controller, null))
                 {
-                    controller = (RuntimeAnimatorController)Activator.CreateInstance(typeof(RuntimeAnimatorController), true);
+                    controller = new RuntimeAnimatorController();
                     controller.name = name;
                 }
                 return controller;
             }
+            set { controller = value; }
         }
 
         /// <summary>Playback speed; normalized time runs this many times as fast as the clock.</summary>
@@ -66,6 +69,7 @@ namespace UnityEngine
             current.startNormalized = normalizedTime;
             current.startTime = Time.time;
             current.stopped = false;
+            current.firedTo = normalizedTime;
         }
 
         /// <summary>Where the layer's current state is: its name, normalized time and length.</summary>
@@ -91,6 +95,36 @@ namespace UnityEngine
             {
                 Rebase(pair.Value);
                 pair.Value.stopped = true;
+            }
+        }
+
+        /// <summary>Sends the events of each layer's clip that the normalized time passed since the last frame (none while not live).</summary>
+        internal void FireEvents(bool live)
+        {
+            foreach (var current in new List<LayerState>(layers.Values))
+            {
+                var from = current.firedTo;
+                var to = NormalizedTime(current);
+                current.firedTo = to;
+                var clip = ReferenceEquals(controller, null) ? null : controller.ClipOf(current.state);
+                if (clip == null || to <= from || !live) continue;
+                foreach (var evt in clip.events)
+                {
+                    var at = evt.time / clip.length;
+                    if (clip.wrapMode != WrapMode.Loop) { if (from < at && at <= to) Fire(evt); continue; }
+                    for (var loop = (float)Math.Floor(from - at) + 1f; loop + at <= to; loop++) Fire(evt);
+                }
+            }
+        }
+
+        private void Fire(AnimationEvent evt)
+        {
+            foreach (var c in gameObject.components.ToArray())
+            {
+                if (!(c is MonoBehaviour m) || !Engine.IsLive(m)) continue;
+                var method = Engine.Method(m.GetType(), evt.functionName, 1);
+                if (method != null) Engine.Send(m, evt.functionName, evt.Argument(method.GetParameters()[0].ParameterType));
+                else Engine.Send(m, evt.functionName);
             }
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Texture, Texture2D, RenderTexture, WebCamTexture, Graphics, Sprite,
-// AudioClip, Font, AnimationClip and RuntimeAnimatorController (Unity 5 engine): assets are blank;
+// AudioClip, Font, AnimationClip with its AnimationEvents and RuntimeAnimatorController (Unity 5
+// engine): assets are blank, but a clip's events are the game's logic and fire as it plays;
 // textures hold real pixel buffers (rows from the bottom, as in Unity), PNG goes through
 // ImageSharp. Nothing is drawn or heard.
 using System;
@@ -306,21 +307,81 @@ namespace UnityEngine
         private Font() { }
     }
 
-    /// <summary>An animation; a blank clip is 1 s long and fires no events.</summary>
+    /// <summary>How a clip goes on at its end.</summary>
+    public enum WrapMode
+    {
+        /// <summary>Plays once.</summary>
+        Once = 1,
+        /// <summary>Starts again from the beginning.</summary>
+        Loop = 2,
+    }
+
+    /// <summary>A call a clip makes at a time: the named function on the animator's object, with one argument.</summary>
+    public class AnimationEvent
+    {
+        /// <summary>Seconds into the clip.</summary>
+        public float time { get; set; }
+
+        /// <summary>The function called.</summary>
+        public string functionName { get; set; }
+
+        /// <summary>The argument of a function that takes an int or an enum.</summary>
+        public int intParameter { get; set; }
+
+        /// <summary>The argument of a function that takes a float.</summary>
+        public float floatParameter { get; set; }
+
+        /// <summary>The argument of a function that takes a string.</summary>
+        public string stringParameter { get; set; }
+
+        /// <summary>The argument given to a function that takes one of the type.</summary>
+        internal object Argument(Type type)
+        {
+            if (type.IsEnum) return Enum.ToObject(type, intParameter);
+            if (type == typeof(int)) return intParameter;
+            if (type == typeof(float)) return floatParameter;
+            if (type == typeof(string)) return stringParameter;
+            return this;
+        }
+    }
+
+    /// <summary>An animation; a blank clip is 1 s long. Its events are the game's logic and fire as it plays.</summary>
     public class AnimationClip : Object
     {
-        private AnimationClip() { }
+        private readonly List<AnimationEvent> clipEvents = new List<AnimationEvent>();
 
         /// <summary>Length in seconds.</summary>
         public float length { get { return 1f; } }
+
+        /// <summary>Whether the clip loops.</summary>
+        public WrapMode wrapMode { get; set; } = WrapMode.Once;
+
+        /// <summary>The clip's events, by time.</summary>
+        public AnimationEvent[] events { get { return clipEvents.ToArray(); } }
+
+        /// <summary>Adds an event to the clip.</summary>
+        public void AddEvent(AnimationEvent evt) { clipEvents.Add(evt); }
     }
 
-    /// <summary>An animator's state machine; a blank controller has no clips.</summary>
+    /// <summary>
+    /// An animator's state machine; a blank controller has no clips. What a controller asset
+    /// holds, the clip of a state, is given with <see cref="AddState"/> (not a Unity API).
+    /// </summary>
     public class RuntimeAnimatorController : Object
     {
-        private RuntimeAnimatorController() { }
+        private readonly Dictionary<string, AnimationClip> states = new Dictionary<string, AnimationClip>();
 
         /// <summary>Every clip the controller uses.</summary>
-        public AnimationClip[] animationClips { get { return new AnimationClip[0]; } }
+        public AnimationClip[] animationClips { get { return new List<AnimationClip>(states.Values).ToArray(); } }
+
+        /// <summary>Gives the named state its clip, as the controller asset would.</summary>
+        public void AddState(string state, AnimationClip clip) { states[state] = clip; }
+
+        /// <summary>The clip of the named state, or null.</summary>
+        internal AnimationClip ClipOf(string state)
+        {
+            AnimationClip clip;
+            return state != null && states.TryGetValue(state, out clip) ? clip : null;
+        }
     }
 }

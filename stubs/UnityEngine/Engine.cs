@@ -1,6 +1,6 @@
 // Stand-in for the Unity 5 player loop (not a Unity API): the live scene, messages sent by name,
-// activation, frames of a fixed 1/30 s with Start, Update, coroutines, Invoke and end-of-frame
-// destroys. The host and the tests drive it.
+// activation, frames of a fixed 1/30 s with Start, Update, animation events, coroutines, Invoke
+// and end-of-frame destroys. The host and the tests drive it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,6 +28,7 @@ namespace UnityEngine
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         internal static List<Component> roots = new List<Component>();
         internal static int prefabDepth;
+        internal static int loadingDepth;
 
         /// <summary>Raised at the end of each frame, after destroys (the host reads input here).</summary>
         public static event Action OnFrameEnd;
@@ -56,8 +57,8 @@ namespace UnityEngine
 
         /// <summary>
         /// Creates the scene's root objects as a scene load does: every object first, each with its
-        /// components, then what the scene wires by hand, then their serialized references are
-        /// filled, then Awake and OnEnable.
+        /// components, then what the scene file holds (wire: values and children, which get no
+        /// messages yet), then the null serialized references are filled, then Awake and OnEnable.
         /// </summary>
         public static GameObject[] LoadScene((string name, Type[] components)[] objects, Action<GameObject[]> wire = null)
         {
@@ -74,9 +75,11 @@ namespace UnityEngine
             }
             finally { prefabDepth--; }
             foreach (var go in made) SetPrefab(go, false);
-            wire?.Invoke(made.ToArray());
+            loadingDepth++;
+            try { wire?.Invoke(made.ToArray()); }
+            finally { loadingDepth--; }
             roots.AddRange(made.SelectMany(g => g.components));
-            foreach (var go in made) foreach (var c in go.components.ToArray()) Placeholders.Fill(c);
+            foreach (var go in made) foreach (var c in Descendants(go, true).SelectMany(g => g.components).ToArray()) Placeholders.Fill(c);
             foreach (var go in made) Awaken(go);
             return made.ToArray();
         }
@@ -275,6 +278,8 @@ namespace UnityEngine
                 if (result is System.Collections.IEnumerator routine) m.StartCoroutine(routine);
             }
             foreach (var m in LiveBehaviours()) if (IsLive(m) && m.started) Send(m, "Update");
+            foreach (var a in scene.ToArray().Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.components.OfType<Animator>().ToArray()))
+                a.FireEvents(IsLive(a));
             foreach (var m in LiveBehaviours()) if (IsLive(m) && m.started) Send(m, "LateUpdate");
             RunCoroutines(false);
             foreach (var inv in invocations.Where(i => Time.time >= i.at).ToArray())

@@ -33,9 +33,10 @@ namespace UnityEngine
                 && !typeof(System.Delegate).IsAssignableFrom(t) && (IsGameType(t) || !t.IsValueType);
         }
 
-        /// <summary>Fills a component added at run time, then wakes it if its object is active in the scene.</summary>
+        /// <summary>Fills a component added at run time, then wakes it if its object is active in the scene; a file's data being loaded is filled after.</summary>
         internal static void FillNew(Component component)
         {
+            if (Engine.loadingDepth > 0) return;
             Fill(component);
             Engine.Awaken(component.gameObject);
         }

@@ -62,7 +62,7 @@ public class AudioAdsFacebookTests : GameTest
         Boot();
         // The results prefab holds a score level, and its menu button a Reward button with an
         // Animator and an icon.
-        var menuButton = (ScoreMenuButton)Get(PauseResultsTests.ResultsPrefab(), "menuButtonPrefab");
+        var menuButton = (ScoreMenuButton)Get(Manager<ResourceManager>.Instance.Load<ScoreMenuRenderer>(), "menuButtonPrefab");
         var reward = Child(menuButton.gameObject, "rewardButton", typeof(Button), typeof(Animator), typeof(Image));
         SetItems(menuButton, "buttons", new (string, object)[] { ("type", ScoreMenuRenderer.MenuButton.Reward), ("button", reward.GetComponent<Button>()), ("icon", reward.GetComponent<Image>()) });
 

@@ -23,6 +23,7 @@ public class BattleTests : GameTest
         var locale = Settings<LocaleSettings>.Instance;
 
         // Before the beat window opens: a hint, nothing cleared.
+        WaitForBeatWindow(false);
         Engine.Tap(pair[0]);
         Engine.Step();
         Assert.Equal(locale.ElementWrongTempo, Tip());
@@ -30,20 +31,21 @@ public class BattleTests : GameTest
         Engine.Wait(1f);
 
         // In the window a lone planet is refused and a group is cleared.
-        Beat(true);
+        WaitForBeatWindow(true);
         Engine.Tap(single);
         Engine.Step();
         Assert.Equal(locale.ElementSingleTouch, Tip());
         Assert.Empty(ComboTexts());
         Engine.Wait(1f);
 
+        WaitForBeatWindow(true);
         Engine.Tap(pair[0]);
         Engine.Step();
         Assert.Equal(Enumerable.Repeat("GOOD", pair.Count), ComboTexts());
-        Beat(false);
-        Engine.Wait(0.5f);
 
         // Once the countdown runs, a tap out of the window costs time.
+        Engine.Wait(0.5f);
+        WaitForBeatWindow(false);
         var health = HealthBar();
         Engine.Tap(Board().Values.First());
         Engine.Step();
@@ -53,9 +55,6 @@ public class BattleTests : GameTest
     [Fact]
     public void GroupOfFourToSevenTurnsTheTappedPlanetIntoASquare()
     {
-        var square = Prefab("Square", typeof(Animator), typeof(SpriteRenderer));
-        var sprite = square.GetComponent<SpriteRenderer>().sprite = Sprite.Create(null, default(Rect), default(Vector2));
-        Set(Settings<GameSettings>.Instance, "squarePlanetPrefab", square);
         StartBattle();
 
         List<GameObject> group;
@@ -63,7 +62,7 @@ public class BattleTests : GameTest
             Hit(Groups().First(g => g.Count == 2 || g.Count == 3));
         Hit(group);
 
-        Assert.Same(sprite, group[0].transform.Find("PuzzlePlanet/Sp").GetComponent<SpriteRenderer>().sprite);
+        Assert.Same(Settings<GameSettings>.Instance.GetPlanetPrefab(BLOCK_DEFINE.SQUARE).GetComponent<SpriteRenderer>().sprite, group[0].transform.Find("PuzzlePlanet/Sp").GetComponent<SpriteRenderer>().sprite);
         Assert.False(group[0].transform.Find("PuzzlePlanet").GetComponent<SpriteRenderer>().enabled);
     }
 
@@ -130,19 +129,19 @@ public class BattleTests : GameTest
         Assert.True(Manager<UnitManager>.Instance.GetTeamMembers()[UnitColor.Yellow].DefaultTeamCharacter);
     }
 
-    // ---- The battle rig and what its scene and prefab files hold ----
+    // ---- The battle rig ----
 
     /// <summary>The battle rig's root objects, as the host's scene lists them.</summary>
     private static readonly (string, Type[])[] Rig = Program.SceneRoots.SkipWhile(r => r.Item1 != "BattleController").ToArray();
 
     /// <summary>
     /// Loads the rig with what its scene and the prefabs hold, starts a new game, shows the team as
-    /// the home screen does, presses Play and waits until the first enemy is in and the board built.
+    /// the home screen does, presses Play and waits until the first enemy's entering clip is over
+    /// and the board built.
     /// </summary>
     private static void StartBattle()
     {
         var roots = LoadScene(Rig);
-        BattleData();
 
         // The boot: a new save, the background and bolt views; then the home screen's team.
         Manager<DataManager>.Instance.Restart();
@@ -154,46 +153,8 @@ public class BattleTests : GameTest
         Engine.Wait(0.6f);
 
         Manager<SceneManager>.Instance.Goto(Scene.Battle);
-        Engine.Wait(0.5f);
-        // The enemy's entering clip ends with this animation event.
-        roots[1].SendMessage("OnEnemyShow");
-        Engine.Wait(1f);
-    }
-
-    /// <summary>
-    /// What the battle's prefab files hold (the board's planet, a renderer with its sprite as first
-    /// child; each enemy prefab tagged with its enemy's id) and what the loaded battle rig's scene
-    /// holds (health sliders, each battle effect with its prefab, damage fonts, a music setting).
-    /// </summary>
-    internal static void BattleData()
-    {
-        var planet = Prefab("Planet", typeof(Animator), typeof(PlanetRenderer));
-        var sprite = Child(planet, "PuzzlePlanet", typeof(SpriteRenderer));
-        sprite.transform.SetAsFirstSibling();
-        Set(planet.GetComponent<PlanetRenderer>(), "planet", sprite.GetComponent<SpriteRenderer>());
-        Set(Settings<GameSettings>.Instance, "referencePlanetPrefab", planet);
-        for (uint id = 1; id <= 3; id++)
-        {
-            var path = Settings<EnemySettings>.Instance.ModelPrefabFilename(id);
-            Set(id == 3 ? (object)Resources.Load<BossModelObject>("Prefabs/Enemies/" + path) : Resources.Load<MonsterModelObject>("Prefabs/Monsters/" + path), "modelObjectTag", id);
-        }
-
-        foreach (var slider in new[] { "unitHealthSlider", "unitHealthShadeSlider" })
-            ((GameObject)Get(Object.FindObjectOfType<BattleController>(), slider)).GetComponent<Slider>().maxValue = 1000f;
-        SetItems(Object.FindObjectOfType<EffectController>(), "effects", Enum.GetValues(typeof(BattleEffect)).Cast<BattleEffect>().Skip(1).Select(effect =>
-        {
-            var prefab = Resources.Load<GameObject>("Prefabs/Effects/" + effect);
-            if (effect == BattleEffect.Combo)
-            {
-                Child(prefab, "Text_Number", typeof(Text));
-                Child(prefab, "Text_Combo", typeof(Text));
-            }
-            if (effect == BattleEffect.DefeatBonus) Child(prefab, "Lightening_Group", typeof(RandomComponentActive));
-            return new (string, object)[] { ("Effect", effect), ("Prefab", prefab) };
-        }).ToArray());
-        SetItems(Object.FindObjectOfType<EnemyController>(), "damageFonts",
-            Enumerable.Range(0, 4).Select(i => new (string, object)[] { ("index", i), ("font", Activator.CreateInstance(typeof(Font), true)) }).ToArray());
-        Set(Object.FindObjectOfType<BattleLogic>(), "musicSettings", new List<BattleLogic.MusicSetting> { new BattleLogic.MusicSetting { Level = 1 } });
+        Engine.Wait(2.5f);
+        Assert.NotEmpty(Board());
     }
 
     // ---- What the player sees and does ----
@@ -235,18 +196,11 @@ public class BattleTests : GameTest
         return groups;
     }
 
-    /// <summary>Opens or closes the beat window as the reference planet's clip does, by its animation event.</summary>
-    private static void Beat(bool open)
-    {
-        GameObject.Find("ReferencePlanet").SendMessage(open ? "OnPlanetEnabled" : "OnPlanetDisabled");
-    }
-
     /// <summary>Taps the group's first planet in a beat window and waits until the board has refilled.</summary>
     private static void Hit(List<GameObject> group)
     {
-        Beat(true);
+        WaitForBeatWindow(true);
         Engine.Tap(group[0]);
-        Beat(false);
         Engine.Wait(0.5f);
     }
 
@@ -256,6 +210,7 @@ public class BattleTests : GameTest
         var puzzle = Object.FindObjectOfType<PuzzleRenderer>();
         for (int i = 0; i < 20 && !puzzle.IsShowMask; i++)
         {
+            WaitForBeatWindow(false);
             Engine.Tap(Board().Values.First());
             Engine.Step();
         }

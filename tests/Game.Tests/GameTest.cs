@@ -1,8 +1,6 @@
+global using static SceneData;
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -25,12 +23,13 @@ public abstract class GameTest
         Directory.CreateDirectory(DataFolder);
         Engine.NewScene();
         Manager.ResetAllManagers();
+        Resources.Made = PrefabData.Apply;
     }
 
-    /// <summary>Creates root objects as the scene would, each with its components.</summary>
+    /// <summary>Creates root objects as the host's scene does, each with its components and the scene's values.</summary>
     protected static GameObject[] LoadScene(params (string, Type[])[] roots)
     {
-        return Engine.LoadScene(roots);
+        return Program.LoadScene(roots);
     }
 
     /// <summary>
@@ -81,60 +80,11 @@ public abstract class GameTest
         Engine.Step(2);
     }
 
-    // ---- Prefab and scene data, set as their files would hold it ----
-
-    /// <summary>A new object under the parent, with the components.</summary>
-    protected static GameObject Child(GameObject parent, string name, params Type[] components)
+    /// <summary>Runs frames until the beat window of the reference planet's clip is open, or closed.</summary>
+    protected static void WaitForBeatWindow(bool open)
     {
-        var child = new GameObject(name, components);
-        child.transform.SetParent(parent.transform, false);
-        return child;
-    }
-
-    /// <summary>A new object standing in for a prefab file: under an inactive holder, so it gets no messages.</summary>
-    protected static GameObject Prefab(string name, params Type[] components)
-    {
-        var holder = new GameObject("Prefabs");
-        holder.SetActive(false);
-        return Child(holder, name, components);
-    }
-
-    /// <summary>The field of the type or of a base type, public or not, instance or static.</summary>
-    protected static FieldInfo Field(Type type, string name)
-    {
-        for (; type != null; type = type.BaseType)
-        {
-            var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null) return field;
-        }
-        throw new MissingFieldException(name);
-    }
-
-    /// <summary>The value of the target's (private) field.</summary>
-    protected static object Get(object target, string field) { return Field(target.GetType(), field).GetValue(target); }
-
-    /// <summary>Sets the target's (private) field.</summary>
-    protected static void Set(object target, string field, object value) { Field(target.GetType(), field).SetValue(target, value); }
-
-    /// <summary>Sets an array or list field to items of its element type, each made from its field values.</summary>
-    protected static void SetItems(object target, string field, params (string, object)[][] items)
-    {
-        var info = Field(target.GetType(), field);
-        var type = info.FieldType.IsArray ? info.FieldType.GetElementType() : info.FieldType.GetGenericArguments()[0];
-        var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(type));
-        foreach (var values in items)
-        {
-            var item = Activator.CreateInstance(type, true);
-            foreach (var (name, value) in values) Set(item, name, value);
-            list.Add(item);
-        }
-        if (!info.FieldType.IsArray)
-            info.SetValue(target, list);
-        else
-        {
-            var array = Array.CreateInstance(type, list.Count);
-            list.CopyTo(array, 0);
-            info.SetValue(target, array);
-        }
+        var puzzle = UnityEngine.Object.FindObjectOfType<PuzzleController>();
+        for (int i = 0; i < 60 && (bool)Get(puzzle, "blockEnabled") != open; i++) Engine.Step();
+        Assert.Equal(open, (bool)Get(puzzle, "blockEnabled"));
     }
 }

@@ -27,7 +27,7 @@ public class HomeUpgradeDebugTests : GameTest
         foreach (var button in new[] { "gachaButton", "giftButton", "rankingButton", "settingButton" })
             Assert.True(((Button)Get(home, button)).gameObject.activeInHierarchy, button + " is hidden");
 
-        Engine.Tap(Engine.FindByPath("UnitRenderer/Character03(Clone)")); // the green member
+        Engine.Tap(Engine.FindByPath("UnitRenderer/Ch003(Clone)")); // the green member
         Engine.Wait(2f);
         Assert.Equal(Scene.Team, Manager<SceneManager>.Instance.Current);
         var team = Object.FindObjectOfType<TeamViewRenderer>();
@@ -38,7 +38,7 @@ public class HomeUpgradeDebugTests : GameTest
     [Fact]
     public void PlanetsClearedInGamesUnlockAndLevelTheirCharacterOnAScreenBeforeTheResults()
     {
-        Boot(() => PauseResultsTests.ResultsPrefab());
+        Boot();
         var events = Manager<EventManager>.Instance;
         var green = Manager<UnitManager>.Instance.Get(7); // levels at 30, 30+70, ... cleared green planets
 
@@ -63,7 +63,7 @@ public class HomeUpgradeDebugTests : GameTest
     [Fact]
     public void BattleHelpShowsTheTutorialUntilEscapeAndTheQuestButtonShowsTheQuest()
     {
-        BootWithSave(data => { data.ShowQuestTutorial = false; data.ShowBattleTutorial = false; }, BattleTests.BattleData);
+        BootWithSave(data => { data.ShowQuestTutorial = false; data.ShowBattleTutorial = false; });
         Manager<SceneManager>.Instance.Goto(Scene.Battle);
         Engine.Wait(2f);
         var help = ButtonAt("SceneController/helpButton");

@@ -17,7 +17,7 @@ public class PauseResultsTests : GameTest
     [Fact]
     public void PauseFromButtonEscapeOrLostFocusResumesRestartsOrAbandonsToTheResults()
     {
-        Boot(true);
+        BootHome();
         Click("playButton");
         EnemyShown();
         Click("UI_Tutorial(Clone)/closeButton"); // the first battle's help window
@@ -56,7 +56,7 @@ public class PauseResultsTests : GameTest
     [Fact]
     public void ResultsShowTheRoundAndTheBestWhichIsSavedAndConfirmGoesHome()
     {
-        Boot(false);
+        BootHome();
         // A round that beat the best, with the numbers the battle leaves (unsaved).
         Round(1200, 1200, 5, 7);
         Assert.Equal(new[] { "1200", "5", "7", "1200", null }, new[] { "scoreText", "comboNumberText", "lighteningNumberText", "newBestScore", "normalBestScore" }.Select(Shown));
@@ -68,7 +68,7 @@ public class PauseResultsTests : GameTest
         // Restart the program on the saved game: a lower round shows the saved best.
         Engine.NewScene();
         Manager.ResetAllManagers();
-        Boot(false);
+        BootHome();
         Round(120, Manager<DataManager>.Instance.HighestScore, 0, 0);
         Assert.Equal(new[] { "120", "1200", null }, new[] { "scoreText", "normalBestScore", "newBestScore" }.Select(Shown));
     }
@@ -76,7 +76,7 @@ public class PauseResultsTests : GameTest
     [Fact]
     public void EscapeOnTheHomeScreenSendsTheAppToTheBack()
     {
-        Boot(false);
+        BootHome();
         var output = new StringWriter();
         var console = Console.Out;
         Console.SetOut(output);
@@ -87,39 +87,19 @@ public class PauseResultsTests : GameTest
         Assert.Equal(Scene.Main, Manager<SceneManager>.Instance.Current);
     }
 
-    // ---- The scene, and what its scene and prefab files hold ----
-
-    /// <summary>
-    /// Loads the host's scene with what the results prefab holds (a score level) and, for a battle,
-    /// what the battle's prefabs and scene hold (as BattleTests sets them), and runs it to the home
-    /// screen.
-    /// </summary>
-    private static void Boot(bool battle)
+    /// <summary>Loads the host's scene and runs it to the home screen.</summary>
+    private static void BootHome()
     {
-        Boot(() =>
-        {
-            ResultsPrefab();
-            if (battle) BattleTests.BattleData();
-        });
+        Boot();
         Assert.Equal(Scene.Main, Manager<SceneManager>.Instance.Current);
-    }
-
-    /// <summary>What the results prefab holds: one score level, with its ranking group and portraits.</summary>
-    internal static ScoreMenuRenderer ResultsPrefab()
-    {
-        var results = Manager<ResourceManager>.Instance.Load<ScoreMenuRenderer>();
-        SetItems(results, "scoreLevelEntities", new (string, object)[] { ("maximum", ulong.MaxValue), ("ranking", Child(results.gameObject, "ranking")),
-            ("portrait", Child(results.gameObject, "portrait", typeof(Image)).GetComponent<Image>()), ("defaultPortrait", Child(results.gameObject, "defaultPortrait", typeof(Image)).GetComponent<Image>()) });
-        return results;
     }
 
     // ---- What the player sees and does ----
 
-    /// <summary>The enemy's entering clip ends with this animation event; then the board is in.</summary>
+    /// <summary>Waits until the enemy's entering clip is over; then the board is in.</summary>
     private static void EnemyShown()
     {
-        Engine.FindByPath("EnemyController").SendMessage("OnEnemyShow");
-        Engine.Wait(1f);
+        Engine.Wait(1.5f);
         Assert.Equal(Scene.Battle, Manager<SceneManager>.Instance.Current);
     }
 
@@ -154,10 +134,8 @@ public class PauseResultsTests : GameTest
             .ToDictionary(t => (int.Parse(t.name.Split('_')[0]), int.Parse(t.name.Split('_')[1])), t => t.Find("PuzzlePlanet").GetComponent<SpriteRenderer>());
         var pair = board.First(p => p.Value.enabled && new[] { (p.Key.Item1 + 1, p.Key.Item2), (p.Key.Item1, p.Key.Item2 + 1) }
             .Any(n => board.TryGetValue(n, out var next) && next.enabled && next.sprite == p.Value.sprite));
-        var reference = GameObject.Find("ReferencePlanet");
-        reference.SendMessage("OnPlanetEnabled");
+        WaitForBeatWindow(true);
         Engine.Tap(pair.Value.transform.parent.gameObject);
-        reference.SendMessage("OnPlanetDisabled");
         Engine.Wait(0.5f);
     }
 

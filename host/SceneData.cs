@@ -1,0 +1,135 @@
+// What the game's one scene file holds that a job reads (Unity's scene file is not written): the
+// values and children that the scene gives its root objects, set as the scene is loaded, and the
+// helpers that the scene and prefab data are written with.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+/// <summary>The scene's values on its root objects.</summary>
+public static class SceneData
+{
+    /// <summary>Gives each root object that the scene holds its values and children.</summary>
+    public static void Apply(GameObject[] roots)
+    {
+        foreach (var root in roots)
+        {
+            switch (root.name)
+            {
+                case "AudioController":
+                    // The scene gives AudioController the two sources on its own object.
+                    var sources = root.GetComponents<AudioSource>();
+                    Set(root.GetComponent<AudioController>(), "audioMusicSource", sources[0]);
+                    Set(root.GetComponent<AudioController>(), "audioEffectSource", sources[1]);
+                    break;
+                case "BattleController":
+                    foreach (var slider in new[] { "unitHealthSlider", "unitHealthShadeSlider" })
+                    {
+                        var bar = Child(root, slider, typeof(Slider));
+                        bar.GetComponent<Slider>().maxValue = 1000f;
+                        Set(root.GetComponent<BattleController>(), slider, bar);
+                    }
+                    // An effect prefab for each battle effect, shown in the battle's effect layer.
+                    var layer = Child(root, "Effects");
+                    SetItems(root.GetComponent<EffectController>(), "effects", Enum.GetValues(typeof(BattleEffect)).Cast<BattleEffect>().Skip(1)
+                        .Select(effect => Values(("Effect", effect), ("Parent", layer), ("Prefab", Resources.Load<GameObject>("Prefabs/Effects/" + effect)))).ToArray());
+                    SetItems(root.GetComponent<EffectController>(), "poolInfos", Values(("Effect", BattleEffect.Combo)), Values(("Effect", BattleEffect.Miss)), Values(("Effect", BattleEffect.HitText)));
+                    break;
+                case "EnemyController":
+                    // A damage font for each team member's place.
+                    SetItems(root.GetComponent<EnemyController>(), "damageFonts", Enumerable.Range(0, 4).Select(i => Values(("index", i), ("font", Asset<Font>("Damage" + i)))).ToArray());
+                    // The enemy's clips: it enters, and once in, it is shown.
+                    root.GetComponent<Animator>().runtimeAnimatorController = Controller((EnemyState.Enter.ToString(), Clip(false, (1f, "OnEnemyShow", 0))));
+                    break;
+                case "BattleLogic":
+                    Set(root.GetComponent<BattleLogic>(), "idleTempo", 8f);
+                    Set(root.GetComponent<BattleLogic>(), "playTempo", 16f);
+                    SetItems(root.GetComponent<BattleLogic>(), "musicSettings",
+                        Values(("Level", 1f)), Values(("Level", 2f), ("Speed", 1.1f), ("Pitch", 1.05f)), Values(("Level", 3f), ("Speed", 1.2f), ("Pitch", 1.1f)));
+                    SetItems(root.GetComponent<BattleLogic>(), "comboAttackSettings",
+                        Values(("Combo", 5), ("Rate", 1.2f)), Values(("Combo", 10), ("Rate", 1.5f)), Values(("Combo", 20), ("Rate", 2f)));
+                    break;
+            }
+        }
+    }
+
+    // ---- Helpers the scene and prefab data are written with ----
+
+    /// <summary>A new object under the parent, with the components (of the scene or prefab being loaded).</summary>
+    public static GameObject Child(GameObject parent, string name, params Type[] components)
+    {
+        var child = new GameObject(name, components);
+        child.transform.SetParent(parent.transform, false);
+        return child;
+    }
+
+    /// <summary>A blank asset of the type, named.</summary>
+    public static T Asset<T>(string name) where T : Object
+    {
+        var asset = (T)Activator.CreateInstance(typeof(T), true);
+        asset.name = name;
+        return asset;
+    }
+
+    /// <summary>A controller whose states play the clips.</summary>
+    public static RuntimeAnimatorController Controller(params (string state, AnimationClip clip)[] states)
+    {
+        var controller = new RuntimeAnimatorController();
+        foreach (var (state, clip) in states) controller.AddState(state, clip);
+        return controller;
+    }
+
+    /// <summary>A clip (looping or not) with events: time, function and its int or enum argument.</summary>
+    public static AnimationClip Clip(bool loop, params (float time, string function, int argument)[] events)
+    {
+        var clip = new AnimationClip { wrapMode = loop ? WrapMode.Loop : WrapMode.Once };
+        foreach (var (time, function, argument) in events) clip.AddEvent(new AnimationEvent { time = time, functionName = function, intParameter = argument });
+        return clip;
+    }
+
+    /// <summary>The field of the type or of a base type, public or not, instance or static.</summary>
+    public static FieldInfo Field(Type type, string name)
+    {
+        for (; type != null; type = type.BaseType)
+        {
+            var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (field != null) return field;
+        }
+        throw new MissingFieldException(name);
+    }
+
+    /// <summary>The value of the target's (private) field.</summary>
+    public static object Get(object target, string field) { return Field(target.GetType(), field).GetValue(target); }
+
+    /// <summary>Sets the target's (private) field.</summary>
+    public static void Set(object target, string field, object value) { Field(target.GetType(), field).SetValue(target, value); }
+
+    /// <summary>Field values of one item.</summary>
+    public static (string, object)[] Values(params (string, object)[] values) { return values; }
+
+    /// <summary>Sets an array or list field to items of its element type, each made from its field values.</summary>
+    public static void SetItems(object target, string field, params (string, object)[][] items)
+    {
+        var info = Field(target.GetType(), field);
+        var type = info.FieldType.IsArray ? info.FieldType.GetElementType() : info.FieldType.GetGenericArguments()[0];
+        var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(type));
+        foreach (var values in items)
+        {
+            var item = Activator.CreateInstance(type, true);
+            foreach (var (name, value) in values) Set(item, name, value);
+            list.Add(item);
+        }
+        if (!info.FieldType.IsArray)
+            info.SetValue(target, list);
+        else
+        {
+            var array = Array.CreateInstance(type, list.Count);
+            list.CopyTo(array, 0);
+            info.SetValue(target, array);
+        }
+    }
+}
