@@ -1,6 +1,7 @@
 // Stand-in for what a Unity 5 scene or prefab file would hold (not a Unity API): fills each null
-// serialized field of a component or ScriptableObject made at run time with a placeholder, and
-// copies serialized fields for Instantiate.
+// serialized field of a component or ScriptableObject made at run time with a placeholder (a
+// component's field gets the owner's child named after it where there is one), and copies
+// serialized fields for Instantiate.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -57,7 +58,7 @@ namespace UnityEngine
                         if (f.FieldType.IsValueType && IsSerializableClass(f.FieldType)) { Fill(current); f.SetValue(target, current); }
                         continue;
                     }
-                    var value = Make(f.FieldType, f.Name, owner);
+                    var value = Make(f.FieldType, f.Name, owner, target is Component);
                     if (value != null) f.SetValue(target, value);
                 }
             }
@@ -74,17 +75,22 @@ namespace UnityEngine
             return null;
         }
 
-        private static object Make(Type type, string name, GameObject owner)
+        private static object Make(Type type, string name, GameObject owner, bool shared)
         {
             if (type == typeof(string)) return "";
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
             var cycle = making.LastOrDefault(type.IsInstanceOfType);
             if (cycle != null) return cycle;
-            if (type == typeof(GameObject)) return Child(name, owner);
+            // A component's field points at the owner's child named after it, where there is one: a
+            // widget of a prefab that several components share.
+            var named = shared ? owner?.transform.children.FirstOrDefault(c => c.name == name && !c.gameObject.destroyed)?.gameObject : null;
+            if (type == typeof(GameObject)) return named ?? Child(name, owner);
             if (typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract || type.ContainsGenericParameters) return null;
+                var widget = named?.GetComponent(type);
+                if (widget != null) return widget;
                 if (IsGameType(type) && typeof(MonoBehaviour).IsAssignableFrom(type))
                 {
                     var inScene = Engine.roots.Where(c => c && type.IsInstanceOfType(c)).ToArray();

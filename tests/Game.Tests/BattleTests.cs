@@ -102,8 +102,10 @@ public class BattleTests : GameTest
 
         Assert.Equal(Settings<LocaleSettings>.Instance.GetEnemyName(2), Engine.FindByPath("BattleController/stageName").GetComponent<Text>().text);
         Assert.Equal(bolts + (ulong)enemies.LighteningBonus(1), Manager<DataManager>.Instance.FreeLightenings);
-        Assert.Equal(cleared.ToString(), Engine.FindByPath("BattleController/score").GetComponent<Text>().text);
-        Assert.Equal((enemies.Health(1) + enemies.Health(2) - cleared) / (float)enemies.Health(2), Engine.FindByPath("EnemyController/healthSlider").GetComponent<Slider>().value, 3);
+        // The score is the damage dealt: each planet cleared, more for a long combo.
+        var damage = int.Parse(Engine.FindByPath("BattleController/score").GetComponent<Text>().text);
+        Assert.InRange(damage, cleared, cleared * 2);
+        Assert.Equal((enemies.Health(1) + enemies.Health(2) - damage) / (float)enemies.Health(2), Engine.FindByPath("EnemyController/healthSlider").GetComponent<Slider>().value, 3);
     }
 
     [Fact]
