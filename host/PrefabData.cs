@@ -1,5 +1,6 @@
 // What the game's prefab and data asset files hold that a job reads (Unity's prefab files are not
 // written): given once to each path as Resources.Load first makes it (Resources.Made).
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -28,6 +29,7 @@ public static class PrefabData
         else if (folder == "Prefabs/Characters/" && !name.EndsWith("_FX"))
         {
             // A character stands on the planet of its colour.
+            Child(prefab, "body", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>().sprite = Sprite(name);
             var character = prefab.AddComponent<CharacterModelObject>();
             Settings<CharacterSettings>.Instance.EachCharacterEntity(model =>
             {
@@ -39,8 +41,22 @@ public static class PrefabData
         }
         else if (folder == "Prefabs/Monsters/" || folder == "Prefabs/Enemies/")
         {
-            // Each enemy's prefab is tagged with its enemy's id.
-            EnemyModelObject enemy = folder == "Prefabs/Enemies/" ? prefab.AddComponent<BossModelObject>() : (EnemyModelObject)prefab.AddComponent<MonsterModelObject>();
+            // Each enemy's prefab is tagged with its enemy's id. A monster dresses its body in its
+            // own picture; a boss shows three wounds in turn on its body.
+            var body = Child(prefab, "body", typeof(SpriteRenderer));
+            body.GetComponent<SpriteRenderer>().sprite = Sprite(name);
+            EnemyModelObject enemy;
+            if (folder == "Prefabs/Enemies/")
+            {
+                enemy = prefab.AddComponent<BossModelObject>();
+                Set(enemy, "woundTarget", body.GetComponent<SpriteRenderer>());
+                Set(enemy, "woundSprites", Enumerable.Range(1, 3).Select(wound => Sprite(name + "Wound" + wound)).ToArray());
+            }
+            else
+            {
+                enemy = prefab.AddComponent<MonsterModelObject>();
+                SetItems(enemy, "spriteGroups", Values(("renderer", body.GetComponent<SpriteRenderer>()), ("sprite", body.GetComponent<SpriteRenderer>().sprite)));
+            }
             Settings<EnemySettings>.Instance.EachEnemyEntity(model =>
             {
                 if (Settings<EnemySettings>.Instance.ModelPrefabFilename(model.Id) == name) Set(enemy, "modelObjectTag", model.Id);
@@ -54,10 +70,87 @@ public static class PrefabData
                 Set(prefab.AddComponent<BoltViewRenderer>(), "boltText", bolts.GetComponent<Text>());
                 break;
             case "Prefabs/UI/UI_Score":
-                // The results' levels by score, each with its ranking group and portraits.
-                SetItems(prefab.AddComponent<ScoreMenuRenderer>(), "scoreLevelEntities", new[] { ("Rookie", 0UL, 500UL), ("Pilot", 500UL, 2000UL), ("Hero", 2000UL, ulong.MaxValue) }
+                // The results' levels by score, each with its ranking group and portraits, and the
+                // menu's button prefab.
+                var results = prefab.AddComponent<ScoreMenuRenderer>();
+                SetItems(results, "scoreLevelEntities", new[] { ("Rookie", 0UL, 500UL), ("Pilot", 500UL, 2000UL), ("Hero", 2000UL, ulong.MaxValue) }
                     .Select(level => Values(("title", "scoreLevel" + level.Item1), ("minimum", level.Item2), ("maximum", level.Item3), ("ranking", Child(prefab, "ranking" + level.Item1)),
                         ("portrait", Child(prefab, "portrait" + level.Item1, typeof(Image)).GetComponent<Image>()), ("defaultPortrait", Child(prefab, "defaultPortrait" + level.Item1, typeof(Image)).GetComponent<Image>()))).ToArray());
+                Set(results, "menuButtonPrefab", Resources.Load<ScoreMenuButton>("Prefabs/UI/UI_MenuButton"));
+                break;
+            case "Prefabs/UI/UI_MenuButton":
+                // A button for each kind of menu entry; the entry shows the one of its kind.
+                SetItems(prefab.AddComponent<ScoreMenuButton>(), "buttons", Enum.GetValues(typeof(ScoreMenuRenderer.MenuButton)).Cast<ScoreMenuRenderer.MenuButton>().Select(type =>
+                {
+                    var button = Child(prefab, type.ToString(), typeof(Button), typeof(Animator), typeof(Image));
+                    return Values(("type", type), ("button", button.GetComponent<Button>()), ("icon", button.GetComponent<Image>()));
+                }).ToArray());
+                break;
+            case "Prefabs/UI/UI_Shop":
+                // A button for each thing the shop sells, with its amount, price and bonus labels.
+                SetItems(prefab.AddComponent<ShopViewRenderer>(), "buttons", Enum.GetValues(typeof(ShopViewRenderer.ShopButtonType)).Cast<ShopViewRenderer.ShopButtonType>().Select(type =>
+                {
+                    var button = Child(prefab, type.ToString(), typeof(Button));
+                    return Values(("type", type), ("buyButton", button.GetComponent<Button>()), ("amountText", Child(button, "amountText", typeof(Text)).GetComponent<Text>()),
+                        ("buttonText", Child(button, "buttonText", typeof(Text)).GetComponent<Text>()), ("bonusText", Child(button, "bonusText", typeof(Text)).GetComponent<Text>()));
+                }).ToArray());
+                break;
+            case "Prefabs/UI/UI_Window":
+                // The modal windows share one window. The language window has an option for
+                // each language, named in it; the skill window a place and a level label for each
+                // team member.
+                SetItems(prefab.AddComponent<LanguageWindowRenderer>(), "languageOptionButtons", new[] { (Locale.enUS, "English"), (Locale.zhTW, "繁體中文") }.Select(language =>
+                {
+                    var option = Child(prefab, language.Item1.ToString(), typeof(Button), typeof(Image));
+                    Child(option, "text", typeof(Text)).GetComponent<Text>().text = language.Item2;
+                    return Values(("language", language.Item1), ("button", option.GetComponent<Button>()), ("background", option.GetComponent<Image>()), ("text", option.GetComponentInChildren<Text>()));
+                }).ToArray());
+                var skill = prefab.AddComponent<SkillWindowRenderer>();
+                Set(skill, "characterContainer", Enumerable.Range(1, 4).Select(place => Child(prefab, "character" + place)).ToArray());
+                Set(skill, "skillLevelTexts", Enumerable.Range(1, 4).Select(place => Child(prefab, "skillLevel" + place, typeof(Text)).GetComponent<Text>()).ToArray());
+                break;
+            case "Prefabs/UI/UI_Character":
+                // The character views share one prefab: the scene behind with a backdrop for each
+                // colour, the stats with a star for each level, and the scroll view whose content
+                // holds a grid for each character.
+                var team = prefab.AddComponent<TeamViewRenderer>();
+                var views = new Component[] { team, prefab.AddComponent<GachaViewRenderer>(), prefab.AddComponent<CharacterUnlockRenderer>() };
+                var scroll = Child(prefab, "fixableSnapScrollview", typeof(ScrollRect), typeof(FixableSnapScrollview));
+                var content = Child(scroll, "characterGridContainer", typeof(GridLayoutGroup));
+                Set(scroll.GetComponent<FixableSnapScrollview>(), "grid", content.GetComponent<GridLayoutGroup>());
+                Set(scroll.GetComponent<FixableSnapScrollview>(), "rect", content.GetComponent<RectTransform>());
+                foreach (var view in views)
+                {
+                    Set(view, "characterSceneView", prefab.GetComponent<CharacterSceneView>());
+                    Set(view, "characterStatsView", prefab.GetComponent<CharacterStatsView>());
+                    if (!(view is CharacterUnlockRenderer)) Set(view, "characterGridContainer", content);
+                }
+                SetItems(prefab.GetComponent<CharacterSceneView>(), "viewColorMappings",
+                    Enum.GetValues(typeof(UnitColor)).Cast<UnitColor>().Select(color => Values(("color", color), ("obj", Child(prefab, color + "View")))).ToArray());
+                Set(prefab.GetComponent<CharacterStatsView>(), "levelObjects", Enumerable.Range(1, 5).Select(level => Child(prefab, "level" + level)).ToArray());
+                break;
+            case "Prefabs/UI/UI_Home":
+                // The home screen marks a team colour with a new character.
+                SetItems(prefab.AddComponent<MainSceneRenderer>(), "newDotMappings",
+                    Enum.GetValues(typeof(UnitColor)).Cast<UnitColor>().Select(color => Values(("color", color), ("obj", Child(prefab, color + "NewDot")))).ToArray());
+                break;
+            case "Prefabs/UI/UI_Tutorial":
+                // A page for each place the tutorial is opened.
+                SetItems(prefab.AddComponent<TutorialWindowRenderer>(), "positionMappings",
+                    Enum.GetValues(typeof(TutorialWindowRenderer.Position)).Cast<TutorialWindowRenderer.Position>().Select(position => Values(("position", position), ("page", Child(prefab, position + "Page")))).ToArray());
+                break;
+            case "Prefabs/UI/UI_Ranking":
+                Set(prefab.AddComponent<RankingSceneRenderer>(), "rankingEntityRenderer", Resources.Load<RankingEntityRenderer>("Prefabs/UI/UI_RankingEntity"));
+                break;
+            case "Prefabs/UI/UI_RankingEntity":
+                // The crowns of the first three places.
+                Set(prefab.AddComponent<RankingEntityRenderer>(), "placeCrownSprites", new[] { Sprite("GoldCrown"), Sprite("SilverCrown"), Sprite("BronzeCrown") });
+                break;
+            case "Prefabs/UI/UI_Debugger":
+                // The drawer's bolt buttons and its choice of levels.
+                var debugger = prefab.AddComponent<GameDebuggerRenderer>();
+                SetItems(debugger, "gainBoltsButtons", new uint[] { 10, 100, 1000 }.Select(bolts => Values(("bolts", bolts), ("button", Child(prefab, "gain" + bolts + "Button", typeof(Button)).GetComponent<Button>()))).ToArray());
+                Child(prefab, "characterLevelDropdown", typeof(Dropdown)).GetComponent<Dropdown>().options = Enumerable.Range(0, 6).Select(level => new Dropdown.OptionData(level.ToString())).ToList();
                 break;
             case "Prefabs/Planets/Planet":
                 // A board planet: its picture first. Its input clip beats once a second, the

@@ -1,6 +1,6 @@
 // The start: does what Unity does for the game's one scene and no more. It creates the scene's
 // root objects, lets the engine stand-in fill their references, and runs frames, reading
-// commands on stdin (click, tap, key escape, touch, wait, pause, resume, show, quit).
+// commands on stdin (click, tap, set, key escape, touch, wait, pause, resume, show, quit).
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -98,6 +98,14 @@ public static class Program
                     Engine.Step((int)Math.Ceiling(seconds / Engine.FrameSeconds));
                 else Console.WriteLine("error: wait takes seconds");
                 break;
+            case "set":
+                var setting = arg.Split(' ', 2);
+                var field = Engine.FindByPath(setting[0]);
+                var value = setting.Length > 1 ? setting[1] : "";
+                if (field?.GetComponents<Dropdown>().FirstOrDefault() is Dropdown dropdown && int.TryParse(value, out var index) && index >= 0 && index < dropdown.options.Count) dropdown.value = index;
+                else if (field?.GetComponents<InputField>().FirstOrDefault() is InputField input) input.text = value;
+                else Console.WriteLine("error: no drop-down with that option or text field " + arg);
+                break;
             case "pause": Engine.ApplicationPause(true); break;
             case "resume": Engine.ApplicationPause(false); break;
             case "show":
@@ -105,6 +113,10 @@ public static class Program
                     Console.WriteLine(Engine.PathOf(text.gameObject) + ": " + text.text);
                 foreach (var shown in UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.enabled && b.interactable))
                     Console.WriteLine("button " + Engine.PathOf(shown.gameObject));
+                foreach (var list in UnityEngine.Object.FindObjectsOfType<Dropdown>().Where(d => d.enabled && d.interactable))
+                    Console.WriteLine("set " + Engine.PathOf(list.gameObject) + ": " + list.value + " of " + string.Join(", ", list.options.Select((o, i) => i + " " + o.text)));
+                foreach (var text in UnityEngine.Object.FindObjectsOfType<InputField>().Where(i => i.enabled && i.interactable))
+                    Console.WriteLine("set " + Engine.PathOf(text.gameObject) + ": " + text.text);
                 foreach (var tap in UnityEngine.Object.FindObjectsOfType<ClickEvent>().Where(c => c.enabled && c.interactable))
                 {
                     var picture = tap.GetComponentsInChildren<SpriteRenderer>().FirstOrDefault(r => r.enabled && r.sprite != null);

@@ -26,6 +26,48 @@ public static class SceneData
                     Set(root.GetComponent<AudioController>(), "audioMusicSource", sources[0]);
                     Set(root.GetComponent<AudioController>(), "audioEffectSource", sources[1]);
                     break;
+                case "SceneController":
+                    // The results and team screens share what the camera records of this area.
+                    foreach (var screen in new[] { "scoreSceneParameters", "teamSceneParameters" })
+                    {
+                        var parameters = Get(root.GetComponent<SceneController>(), screen);
+                        Set(parameters, "shareCapturedArea", new Rect(0, 0, 90, 160));
+                        Set(root.GetComponent<SceneController>(), screen, parameters);
+                    }
+                    break;
+                case "StoreController":
+                    // The bolts and the packs of them that the shop sells.
+                    Set(root.GetComponent<StoreController>(), "currencyItemName", "Bolts");
+                    Set(root.GetComponent<StoreController>(), "currencyItemId", "bolts");
+                    SetItems(root.GetComponent<StoreController>(), "packs", new[] { 30, 80, 170, 360, 750 }.Select((amount, index) => Values(
+                        ("shopButtonType", ShopViewRenderer.ShopButtonType.Pack01 + index), ("androidProductId", "bolts_" + amount), ("name", amount + " Bolts"),
+                        ("description", "A pack of " + amount + " bolts"), ("amount", amount))).ToArray());
+                    break;
+                case "Camera":
+                    // The camera records ten frames a second into a buffer of two seconds.
+                    var recorder = root.GetComponent<Recorder>();
+                    foreach (var (field, value) in new (string, object)[] { ("frameRate", 10), ("repeat", 0), ("quality", 50), ("bufferWidth", 90), ("bufferHeight", 160), ("bufferSize", 2f) })
+                        Set(recorder, field, value);
+                    break;
+                case "TestCharacterUpgradings":
+                    // The upgrade rig's cases, true to the characters' tables: a default member, a
+                    // drawn one part of the way to its next level, one unlocked by green planets and
+                    // one still for sale.
+                    SetItems(root.GetComponent<TestCharacterUpgradings>(), "testCases",
+                        Values(("testCharacterId", 1u), ("setUnlockedNumber", 1UL), ("assertCharacterLevel", 1), ("assertCharacterProgress", 0u), ("assertCharacterRequirement", 2u),
+                            ("assertDefaultMember", true), ("assertDefaultUnlocked", true), ("assertCharacterUseable", true)),
+                        Values(("testCharacterId", 5u), ("setUnlockedNumber", 4UL), ("assertCharacterLevel", 2), ("assertCharacterProgress", 1u), ("assertCharacterRequirement", 3u),
+                            ("assertCharacterUseable", true)),
+                        Values(("testCharacterId", 7u), ("setUnlockedNumber", 30UL), ("assertCharacterLevel", 1), ("assertCharacterProgress", 30u), ("assertCharacterRequirement", 100u),
+                            ("assertCharacterUseable", true)),
+                        Values(("testCharacterId", 6u), ("assertCharacterRequirement", 1u), ("assertCharacterPurchasable", true)));
+                    break;
+                case "TestAnimationController":
+                    // The viewer's stage: a character and an enemy that change state on a tap, and
+                    // a button to show the next of each.
+                    foreach (var part in new[] { "characterContainer", "enemyContainer", "Button_NextCharacter", "Button_NextEnemy" })
+                        Child(root, part, typeof(ClickEvent));
+                    break;
                 case "BattleController":
                     foreach (var slider in new[] { "unitHealthSlider", "unitHealthShadeSlider" })
                     {

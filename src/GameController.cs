@@ -216,6 +216,7 @@ public class GameController : MonoBehaviour
 			// Save below, so the override is persisted.
 			Manager<DataManager>.Instance.ShowBattleTutorial = Settings<DebugSettings>.Instance.Tutorial;
 			Manager<DataManager>.Instance.ShowCharacterTutorial = Settings<DebugSettings>.Instance.Tutorial;
+			Manager<ResourceManager>.Instance.Load<GameDebuggerRenderer>().Setup();
 		}
 
 		// Set last open timestamp.

@@ -1,7 +1,7 @@
 // Stand-in for what a Unity 5 scene or prefab file would hold (not a Unity API): fills each null
-// serialized field of a component or ScriptableObject made at run time with a placeholder (a
-// component's field gets the owner's child named after it where there is one), and copies
-// serialized fields for Instantiate.
+// serialized field of a component or ScriptableObject made at run time with a placeholder (the
+// owner's child named after the field where there is one; a serializable class's under a child
+// named after it), and copies serialized fields for Instantiate.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -42,49 +42,55 @@ namespace UnityEngine
             Engine.Awaken(component.gameObject);
         }
 
-        /// <summary>Fills the null serialized fields of an object (component, ScriptableObject or serializable class).</summary>
-        internal static void Fill(object target)
+        /// <summary>
+        /// Fills the null serialized fields of an object (component, ScriptableObject or
+        /// serializable class); the placeholders of a serializable class's fields go under the child
+        /// named after the field that holds it, as a prefab groups them.
+        /// </summary>
+        internal static void Fill(object target, GameObject owner = null)
         {
             if (!IsGameType(target.GetType())) return;
             making.Add(target);
             try
             {
-                var owner = (target as Component)?.gameObject ?? OwnerInChain();
+                owner = owner ?? (target as Component)?.gameObject;
                 foreach (var f in SerializedFields(target.GetType()))
                 {
                     var current = f.GetValue(target);
                     if (current is Object o ? !ReferenceEquals(o, null) : current != null)
                     {
-                        if (f.FieldType.IsValueType && IsSerializableClass(f.FieldType)) { Fill(current); f.SetValue(target, current); }
+                        if (f.FieldType.IsValueType && IsSerializableClass(f.FieldType)) { Fill(current, Group(f.Name, owner)); f.SetValue(target, current); }
                         continue;
                     }
-                    var value = Make(f.FieldType, f.Name, owner, target is Component);
+                    var value = Make(f.FieldType, f.Name, owner);
                     if (value != null) f.SetValue(target, value);
                 }
             }
             finally { making.Remove(target); }
         }
 
-        private static GameObject OwnerInChain()
+        /// <summary>The owner's child named after a serializable class's field, made if there is none.</summary>
+        private static GameObject Group(string name, GameObject owner)
         {
-            for (int i = making.Count - 1; i >= 0; i--)
-            {
-                if (making[i] is ScriptableObject) return null;
-                if (making[i] is Component c) return c.gameObject;
-            }
-            return null;
+            return owner == null ? null : Named(name, owner) ?? Child(name, owner);
         }
 
-        private static object Make(Type type, string name, GameObject owner, bool shared)
+        /// <summary>The owner's child with the name, if any.</summary>
+        private static GameObject Named(string name, GameObject owner)
+        {
+            return owner?.transform.children.FirstOrDefault(c => c.name == name && !c.gameObject.destroyed)?.gameObject;
+        }
+
+        private static object Make(Type type, string name, GameObject owner)
         {
             if (type == typeof(string)) return "";
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
             var cycle = making.LastOrDefault(type.IsInstanceOfType);
             if (cycle != null) return cycle;
-            // A component's field points at the owner's child named after it, where there is one: a
-            // widget of a prefab that several components share.
-            var named = shared ? owner?.transform.children.FirstOrDefault(c => c.name == name && !c.gameObject.destroyed)?.gameObject : null;
+            // A field points at the owner's child named after it, where there is one: a widget of a
+            // prefab that several components share.
+            var named = Named(name, owner);
             if (type == typeof(GameObject)) return named ?? Child(name, owner);
             if (typeof(Component).IsAssignableFrom(type))
             {
@@ -118,7 +124,7 @@ namespace UnityEngine
             if (IsSerializableClass(type))
             {
                 var instance = Activator.CreateInstance(type, true);
-                Fill(instance);
+                Fill(instance, Group(name, owner));
                 return instance;
             }
             return null;

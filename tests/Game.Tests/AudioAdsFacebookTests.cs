@@ -33,13 +33,7 @@ public class AudioAdsFacebookTests : GameTest
     [Fact]
     public void LanguagePickedInSettingsChangesTheTextsOnLeavingAndAfterARestart()
     {
-        Boot(() =>
-        {
-            // The language window's prefab holds a button for each language.
-            var window = Manager<ResourceManager>.Instance.Load<LanguageWindowRenderer>();
-            var zhTW = Child(window.gameObject, "zhTW", typeof(Button), typeof(Image));
-            SetItems(window, "languageOptionButtons", new (string, object)[] { ("language", Locale.zhTW), ("button", zhTW.GetComponent<Button>()), ("background", zhTW.GetComponent<Image>()) });
-        });
+        Boot();
         var english = Settings<LocaleSettings>.Instance.MenuGachaText;
         Click((Button)Get(Get(OpenSettings(), "languageActionOption"), "button"));
         Click(ButtonAt("zhTW"));
@@ -60,11 +54,6 @@ public class AudioAdsFacebookTests : GameTest
     public void WatchedRewardAdPaysBoltsInTheSettingsRangeOncePerVisitOfTheResults()
     {
         Boot();
-        // The results prefab holds a score level, and its menu button a Reward button with an
-        // Animator and an icon.
-        var menuButton = (ScoreMenuButton)Get(Manager<ResourceManager>.Instance.Load<ScoreMenuRenderer>(), "menuButtonPrefab");
-        var reward = Child(menuButton.gameObject, "rewardButton", typeof(Button), typeof(Animator), typeof(Image));
-        SetItems(menuButton, "buttons", new (string, object)[] { ("type", ScoreMenuRenderer.MenuButton.Reward), ("button", reward.GetComponent<Button>()), ("icon", reward.GetComponent<Image>()) });
 
         // A battle sets the stage when it starts and goes to the results when it ends.
         Manager<BattleManager>.Instance.ResetCurrentStage();
@@ -126,7 +115,7 @@ public class AudioAdsFacebookTests : GameTest
     /// <summary>The Reward button shown in a menu slot of the results.</summary>
     private static Button RewardButton()
     {
-        var button = Engine.FindByPath("menuButtonPrefab(Clone)/rewardButton");
+        var button = Engine.FindByPath("UI_MenuButton(Clone)/Reward");
         Assert.True(button != null, "the results show no Reward button");
         return button.GetComponent<Button>();
     }

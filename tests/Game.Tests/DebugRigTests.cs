@@ -58,12 +58,8 @@ public class DebugRigTests : GameTest
     public void AnimationViewerCyclesStatesOnATapAndShowsTheNextModelOnItsButton()
     {
         var rig = LoadScene(("TestAnimationController", new[] { typeof(TestAnimationController) }))[0].GetComponent<TestAnimationController>();
-        // The viewer's scene: two containers and two buttons, each with a ClickEvent.
         var characters = (GameObject)Get(rig, "characterContainer");
-        characters.AddComponent<ClickEvent>();
-        ((GameObject)Get(rig, "enemyContainer")).AddComponent<ClickEvent>();
-        var next = new GameObject("Button_NextCharacter", typeof(ClickEvent));
-        new GameObject("Button_NextEnemy", typeof(ClickEvent));
+        var next = Engine.FindByPath("Button_NextCharacter");
         Engine.Step();
 
         Engine.Tap(characters);

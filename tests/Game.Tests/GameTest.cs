@@ -32,14 +32,10 @@ public abstract class GameTest
         return Program.LoadScene(roots);
     }
 
-    /// <summary>
-    /// Makes the scene's root objects as the host does, sets what the scene and prefab files hold
-    /// (assets), and runs it to the home screen; gives the roots.
-    /// </summary>
-    protected static GameObject[] Boot(Action assets = null)
+    /// <summary>Makes the scene's root objects as the host does and runs it to the home screen; gives the roots.</summary>
+    protected static GameObject[] Boot()
     {
         var roots = Program.LoadScene();
-        assets?.Invoke();
         Engine.Wait(3f);
         return roots;
     }
@@ -48,7 +44,7 @@ public abstract class GameTest
     /// Leaves the save of a player who has played a game and done the gacha and gift tutorials
     /// (with the progress made), then boots the scene on it as <see cref="Boot"/> does.
     /// </summary>
-    protected static DataManager BootWithSave(Action<DataManager> progress = null, Action assets = null)
+    protected static DataManager BootWithSave(Action<DataManager> progress = null)
     {
         LoadScene(("GameController", new[] { typeof(GameController) }), ("UnitController", new[] { typeof(UnitController) }));
         var data = Manager<DataManager>.Instance;
@@ -60,7 +56,7 @@ public abstract class GameTest
         data.Save();
         Engine.NewScene();
         Manager.ResetAllManagers();
-        Boot(assets);
+        Boot();
         return data;
     }
 

@@ -17,12 +17,7 @@ public class HomeUpgradeDebugTests : GameTest
     [Fact]
     public void PlayedHomeScreenShowsItsButtonsAndATappedTeamMemberOpensTheTeamView()
     {
-        BootWithSave(assets: () =>
-        {
-            // The team view's character grids sit in its scroll view.
-            var team = Manager<ResourceManager>.Instance.Load<TeamViewRenderer>();
-            Set(team, "characterGridContainer", Child(((Component)Get(team, "fixableSnapScrollview")).gameObject, "content"));
-        });
+        BootWithSave();
         var home = Object.FindObjectOfType<MainSceneRenderer>();
         foreach (var button in new[] { "gachaButton", "giftButton", "rankingButton", "settingButton" })
             Assert.True(((Button)Get(home, button)).gameObject.activeInHierarchy, button + " is hidden");

@@ -23,13 +23,12 @@ public class RecorderTests : GameTest
     });
 
     /// <summary>
-    /// The scene's camera with its Recorder (10 fps, a 1 s buffer of 90x160), handed to
+    /// The scene's camera with its Recorder (10 fps, a 2 s buffer of 90x160), handed to
     /// RecorderManager with the capture area as the results screen does.
     /// </summary>
     private static RecorderManager SetupRecorder(Rect area)
     {
         var recorder = LoadScene(("Camera", new[] { typeof(Camera), typeof(Recorder) }))[0].GetComponent<Recorder>();
-        recorder.Setup(0, 0, 90, 160, 10, 90, 160, 1f, 0, 50);
         Manager<RecorderManager>.Instance.Setup(recorder, area);
         return Manager<RecorderManager>.Instance;
     }
@@ -61,7 +60,7 @@ public class RecorderTests : GameTest
         var gif = File.ReadAllBytes(recorders.AvailableCapturedFilepath);
         using (var image = SixLabors.ImageSharp.Image.Load(gif))
         {
-            Assert.Equal(10, image.Frames.Count);
+            Assert.Equal(20, image.Frames.Count);
         }
 
         recorders.Upload(parameters);

@@ -56,13 +56,8 @@ public class StoreBonusTests : GameTest, IDisposable
     [Fact]
     public void ShopPackPaysItsBoltsWatchPaysAdBoltsAndRestoreEndsInItsMessage()
     {
-        // The scene's StoreController holds one pack; the shop prefab a Watch and a Pack01 button.
-        var roots = Program.LoadScene();
-        SetItems(roots.Single(r => r.name == "StoreController").GetComponent<StoreController>(), "packs",
-            new (string, object)[] { ("shopButtonType", ShopViewRenderer.ShopButtonType.Pack01), ("androidProductId", "bolts_30"), ("amount", 30) });
+        Boot();
         var shop = Manager<ResourceManager>.Instance.Load<ShopViewRenderer>();
-        SetItems(shop, "buttons", ShopButton(shop, ShopViewRenderer.ShopButtonType.Watch), ShopButton(shop, ShopViewRenderer.ShopButtonType.Pack01));
-        Engine.Wait(3);
         var data = Manager<DataManager>.Instance;
 
         Manager<SceneManager>.Instance.Enter(Scene.Gacha);
@@ -73,10 +68,7 @@ public class StoreBonusTests : GameTest, IDisposable
         try
         {
             SoomlaStore.PayNextPurchases(true);
-            // The button's listener is StoreController's binding. The button itself shows Locked
-            // and is not interactable: the billing stand-in's market supplies no price text.
-            Engine.FindByPath("UI_Shop(Clone)/Pack01").GetComponent<Button>().onClick.Invoke();
-            Engine.Step(2);
+            Click(Engine.FindByPath("UI_Shop(Clone)/Pack01").GetComponent<Button>());
         }
         finally { SoomlaStore.PayNextPurchases(false); }
         Assert.Equal(paid + 30, data.PaidLightenings);
@@ -144,13 +136,5 @@ public class StoreBonusTests : GameTest, IDisposable
         foreach (var field in typeof(StoreEvents).GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => typeof(System.Delegate).IsAssignableFrom(f.FieldType)))
             field.SetValue(null, null);
         typeof(SoomlaStore).GetProperty("Initialized").SetValue(null, false);
-    }
-
-    /// <summary>A shop prefab button entry of the type: a button named after it with its texts.</summary>
-    private static (string, object)[] ShopButton(ShopViewRenderer shop, ShopViewRenderer.ShopButtonType type)
-    {
-        var button = Child(shop.gameObject, type.ToString(), typeof(Button));
-        return new (string, object)[] { ("type", type), ("buyButton", button.GetComponent<Button>()) }
-            .Concat(new[] { "amountText", "buttonText", "bonusText" }.Select(text => (text, (object)Child(button, text, typeof(Text)).GetComponent<Text>()))).ToArray();
     }
 }
