@@ -96,29 +96,52 @@ public static class PrefabData
                 }).ToArray());
                 break;
             case "Prefabs/UI/UI_Window":
-                // The modal windows share one window. The language window has an option for
-                // each language, named in it; the skill window a place and a level label for each
+                // The modal windows share one window; the language and skill windows add a panel
+                // of their own, hidden until they open it. The language panel has an option for
+                // each language, named in it; the skill panel a place and a level label for each
                 // team member.
-                SetItems(prefab.AddComponent<LanguageWindowRenderer>(), "languageOptionButtons", new[] { (Locale.enUS, "English"), (Locale.zhTW, "繁體中文") }.Select(language =>
+                var languagePanel = Child(prefab, "languagePanel");
+                var skillPanel = Child(prefab, "skillPanel");
+                var language = prefab.AddComponent<LanguageWindowRenderer>();
+                SetItems(language, "languageOptionButtons", new[] { (Locale.enUS, "English"), (Locale.zhTW, "繁體中文") }.Select(option =>
                 {
-                    var option = Child(prefab, language.Item1.ToString(), typeof(Button), typeof(Image));
-                    Child(option, "text", typeof(Text)).GetComponent<Text>().text = language.Item2;
-                    return Values(("language", language.Item1), ("button", option.GetComponent<Button>()), ("background", option.GetComponent<Image>()), ("text", option.GetComponentInChildren<Text>()));
+                    var button = Child(languagePanel, option.Item1.ToString(), typeof(Button), typeof(Image));
+                    Child(button, "text", typeof(Text)).GetComponent<Text>().text = option.Item2;
+                    return Values(("language", option.Item1), ("button", button.GetComponent<Button>()), ("background", button.GetComponent<Image>()), ("text", button.GetComponentInChildren<Text>()));
                 }).ToArray());
                 var skill = prefab.AddComponent<SkillWindowRenderer>();
-                Set(skill, "characterContainer", Enumerable.Range(1, 4).Select(place => Child(prefab, "character" + place)).ToArray());
-                Set(skill, "skillLevelTexts", Enumerable.Range(1, 4).Select(place => Child(prefab, "skillLevel" + place, typeof(Text)).GetComponent<Text>()).ToArray());
+                Set(skill, "skillText", Child(skillPanel, "skillText", typeof(Text)).GetComponent<Text>());
+                Set(skill, "characterContainer", Enumerable.Range(1, 4).Select(place => Child(skillPanel, "character" + place)).ToArray());
+                Set(skill, "skillLevelTexts", Enumerable.Range(1, 4).Select(place => Child(skillPanel, "skillLevel" + place, typeof(Text)).GetComponent<Text>()).ToArray());
+                foreach (var (window, panel) in new (ModalWindowRenderer, GameObject)[] { (language, languagePanel), (skill, skillPanel) })
+                {
+                    Set(window, "modalWindowObject", panel);
+                    Set(window, "modalWindowObjects", new[] { languagePanel, skillPanel });
+                    panel.SetActive(false);
+                }
                 break;
             case "Prefabs/UI/UI_Character":
                 // The character views share one prefab: the scene behind with a backdrop for each
                 // colour, the stats with a star for each level, and the scroll view whose content
                 // holds a grid for each character.
                 var team = prefab.AddComponent<TeamViewRenderer>();
-                var views = new Component[] { team, prefab.AddComponent<GachaViewRenderer>(), prefab.AddComponent<CharacterUnlockRenderer>() };
+                var gacha = prefab.AddComponent<GachaViewRenderer>();
+                var views = new Component[] { team, gacha, prefab.AddComponent<CharacterUnlockRenderer>() };
                 var scroll = Child(prefab, "fixableSnapScrollview", typeof(ScrollRect), typeof(FixableSnapScrollview));
                 var content = Child(scroll, "characterGridContainer", typeof(GridLayoutGroup));
+                scroll.GetComponent<ScrollRect>().content = content.GetComponent<RectTransform>();
                 Set(scroll.GetComponent<FixableSnapScrollview>(), "grid", content.GetComponent<GridLayoutGroup>());
                 Set(scroll.GetComponent<FixableSnapScrollview>(), "rect", content.GetComponent<RectTransform>());
+                // Each view hides the buttons of the others.
+                var buttons = new[] { "confirmButton", "closeButton", "closeMask", "useButton", "buyButton", "helpButton", "shareButton", "skillButton" }.ToDictionary(button => button, button => Child(prefab, button, typeof(Button)));
+                var confirmText = Child(buttons["confirmButton"], "confirmText", typeof(Text)).GetComponent<Text>();
+                Set(team, "confirmText", confirmText);
+                Set(gacha, "confirmText", confirmText);
+                Set(gacha, "useText", Child(buttons["useButton"], "useText", typeof(Text)).GetComponent<Text>());
+                Set(team, "priceText", Child(buttons["buyButton"], "priceText", typeof(Text)).GetComponent<Text>());
+                Set(team, "hiddenGameObjects", new[] { buttons["closeMask"], buttons["useButton"] });
+                Set(gacha, "hiddenGameObjects", new[] { "buyButton", "helpButton", "shareButton", "skillButton" }.Select(button => buttons[button]).ToArray());
+                Set(views[2], "hiddenGameObjects", buttons.Values.Skip(1).ToArray());
                 foreach (var view in views)
                 {
                     Set(view, "characterSceneView", prefab.GetComponent<CharacterSceneView>());
@@ -130,9 +153,13 @@ public static class PrefabData
                 Set(prefab.GetComponent<CharacterStatsView>(), "levelObjects", Enumerable.Range(1, 5).Select(level => Child(prefab, "level" + level)).ToArray());
                 break;
             case "Prefabs/UI/UI_Home":
-                // The home screen marks a team colour with a new character.
-                SetItems(prefab.AddComponent<MainSceneRenderer>(), "newDotMappings",
-                    Enum.GetValues(typeof(UnitColor)).Cast<UnitColor>().Select(color => Values(("color", color), ("obj", Child(prefab, color + "NewDot")))).ToArray());
+                // The home screen and the pause menu share one prefab, each hiding what is only the
+                // other's. The home screen marks a team colour with a new character.
+                var home = prefab.AddComponent<MainSceneRenderer>();
+                SetItems(home, "newDotMappings", Enum.GetValues(typeof(UnitColor)).Cast<UnitColor>().Select(color => Values(("color", color), ("obj", Child(prefab, color + "NewDot")))).ToArray());
+                Set(home, "hiddenGameObjects", new[] { "abandonButton", "abandonText", "closeButton", "maskButton", "restartButton", "restartText" }.Select(name => Child(prefab, name)).ToArray());
+                Set(prefab.AddComponent<PauseSceneRenderer>(), "hiddenGameObjects", new[] { "gachaButton", "gachaText", "gachaTimesObject", "gachaTimesText", "giftButton", "giftText",
+                    "giftEffectText", "playButton", "rankingButton", "rankingText", "rankingEffectText", "settingEffectText" }.Select(name => Child(prefab, name)).ToArray());
                 break;
             case "Prefabs/UI/UI_Tutorial":
                 // A page for each place the tutorial is opened.

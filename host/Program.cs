@@ -1,6 +1,6 @@
 // The start: does what Unity does for the game's one scene and no more. It creates the scene's
 // root objects, lets the engine stand-in fill their references, and runs frames, reading
-// commands on stdin (click, tap, set, key escape, touch, wait, pause, resume, show, quit).
+// commands on stdin (click, tap, drag, set, key escape, touch, wait, pause, resume, show, quit).
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -105,6 +105,18 @@ public static class Program
                 if (field?.GetComponents<Dropdown>().FirstOrDefault() is Dropdown dropdown && int.TryParse(value, out var index) && index >= 0 && index < dropdown.options.Count) dropdown.value = index;
                 else if (field?.GetComponents<InputField>().FirstOrDefault() is InputField input) input.text = value;
                 else Console.WriteLine("error: no drop-down with that option or text field " + arg);
+                break;
+            case "drag":
+                var swipe = arg.Split(' ', 2);
+                var scroll = Engine.FindByPath(swipe[0])?.GetComponents<ScrollRect>().FirstOrDefault();
+                if (scroll == null || swipe.Length < 2 || !float.TryParse(swipe[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var pixels))
+                    Console.WriteLine("error: drag takes a scroll view and pixels " + arg);
+                else
+                {
+                    foreach (var begin in scroll.gameObject.GetComponents<UnityEngine.EventSystems.IBeginDragHandler>()) begin.OnBeginDrag(new UnityEngine.EventSystems.PointerEventData());
+                    scroll.Drag(pixels);
+                    foreach (var end in scroll.gameObject.GetComponents<UnityEngine.EventSystems.IEndDragHandler>()) end.OnEndDrag(new UnityEngine.EventSystems.PointerEventData());
+                }
                 break;
             case "pause": Engine.ApplicationPause(true); break;
             case "resume": Engine.ApplicationPause(false); break;

@@ -13,6 +13,15 @@ namespace UnityEngine.UI
 
         /// <summary>Whether the content scrolls sideways.</summary>
         public bool horizontal { get; set; } = true;
+
+        /// <summary>What scrolls.</summary>
+        public RectTransform content { get; set; }
+
+        /// <summary>Moves the content sideways by a drag of the given pixels (not a Unity API: the drag the host sends).</summary>
+        public void Drag(float x)
+        {
+            if (horizontal && content != null) content.anchoredPosition = new Vector2(content.anchoredPosition.x + x, content.anchoredPosition.y);
+        }
     }
 
     /// <summary>Base of the components that lay out their children.</summary>

@@ -19,6 +19,8 @@ namespace UnityEngine
         {
             this.name = name;
             isPrefab = Engine.MakingPrefab;
+            // An object of a scene or prefab file's data answers for the engine parts it lacks.
+            placeholder = Engine.loadingDepth > 0;
             AddComponentInternal(typeof(RectTransform), false);
             Engine.Register(this);
             foreach (var type in components) AddComponent(type);

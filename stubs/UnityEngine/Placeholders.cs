@@ -95,7 +95,7 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract || type.ContainsGenericParameters) return null;
-                var widget = named?.GetComponent(type);
+                var widget = named?.GetComponent(type) ?? (named != null && !IsGameType(type) ? named.AddComponentInternal(type, false) : null);
                 if (widget != null) return widget;
                 if (IsGameType(type) && typeof(MonoBehaviour).IsAssignableFrom(type))
                 {
