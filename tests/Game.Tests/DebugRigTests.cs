@@ -37,9 +37,15 @@ public class DebugRigTests : GameTest
     [Fact]
     public void UpgradeCheckLogsEachCaseAndTheValuesThatDiffer()
     {
+        // The rig's own cases, and one more that expects a level the character has not reached.
         var rig = LoadScene(("TestCharacterUpgradings", new[] { typeof(TestCharacterUpgradings) }))[0].GetComponent<TestCharacterUpgradings>();
-        SetItems(rig, "testCases", new (string, object)[] { ("testCharacterId", 1u), ("setUnlockedNumber", 1UL), ("assertCharacterLevel", 99),
+        var cases = (Array)Get(rig, "testCases");
+        SetItems(rig, "testCases", new (string, object)[] { ("testCharacterId", 1u), ("setUnlockedNumber", 1UL), ("assertCharacterLevel", 99), ("assertCharacterRequirement", 2u),
             ("assertDefaultMember", true), ("assertDefaultUnlocked", true), ("assertCharacterUseable", true) });
+        var all = Array.CreateInstance(cases.GetType().GetElementType(), cases.Length + 1);
+        cases.CopyTo(all, 0);
+        all.SetValue(((Array)Get(rig, "testCases")).GetValue(0), cases.Length);
+        Set(rig, "testCases", all);
         var output = new StringWriter();
         var errors = new StringWriter();
         var (stdout, stderr) = (Console.Out, Console.Error);
@@ -50,8 +56,10 @@ public class DebugRigTests : GameTest
 
         Assert.True(Settings<DebugSettings>.Instance.Enabled);
         Assert.Contains("=== Case 1: " + Manager<UnitManager>.Instance.Get(1).Name + " (1) ===", output.ToString());
+        Assert.Contains("=== Case " + all.Length + ": ", output.ToString());
+        // Only the added case's level differs: the rig's own cases hold for the characters' tables.
         Assert.Contains("assertCharacterLevel failed!\n\tExpected: 99, but actually: 1", errors.ToString());
-        Assert.DoesNotContain("assertDefaultMember failed!", errors.ToString());
+        Assert.True(System.Text.RegularExpressions.Regex.Matches(errors.ToString(), "failed!").Count == 1, errors.ToString());
     }
 
     [Fact]

@@ -90,8 +90,8 @@ public class HomeUpgradeDebugTests : GameTest
     {
         Settings<DebugSettings>.Instance.ForceDebugMode();
         Boot();
-        Manager<ResourceManager>.Instance.Load<GameDebuggerRenderer>().Setup();
         var drawer = Object.FindObjectOfType<GameDebuggerRenderer>();
+        Assert.True(drawer != null, "debug mode opened no drawer");
         var green = Manager<UnitManager>.Instance.Get(7); // levels at 30, 30+70, 30+70+150... green planets
 
         var selector = (Dropdown)Get(drawer, "characterSelectorDropdown");
