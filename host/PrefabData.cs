@@ -65,9 +65,8 @@ public static class PrefabData
         switch (path)
         {
             case "Prefabs/UI/UI_Lightening":
-                var bolts = Child(prefab, "boltText", typeof(Text));
-                bolts.GetComponent<Text>().text = "0";
-                Set(prefab.AddComponent<BoltViewRenderer>(), "boltText", bolts.GetComponent<Text>());
+                // The bolt label starts at 0; BoltViewRenderer's boltText is this child.
+                Child(prefab, "boltText", typeof(Text)).GetComponent<Text>().text = "0";
                 break;
             case "Prefabs/UI/UI_Score":
                 // The results' levels by score, each with its ranking group and portraits, and the

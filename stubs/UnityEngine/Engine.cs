@@ -79,7 +79,7 @@ namespace UnityEngine
             try { wire?.Invoke(made.ToArray()); }
             finally { loadingDepth--; }
             roots.AddRange(made.SelectMany(g => g.components));
-            foreach (var go in made) foreach (var c in Descendants(go, true).SelectMany(g => g.components).ToArray()) Placeholders.Fill(c);
+            foreach (var go in made) Placeholders.FillAll(go);
             foreach (var go in made) Awaken(go);
             return made.ToArray();
         }

@@ -42,6 +42,12 @@ namespace UnityEngine
             Engine.Awaken(component.gameObject);
         }
 
+        /// <summary>Fills every component of the object and of everything below it.</summary>
+        internal static void FillAll(GameObject go)
+        {
+            foreach (var c in Engine.Descendants(go, true).SelectMany(g => g.components).ToArray()) Fill(c);
+        }
+
         /// <summary>
         /// Fills the null serialized fields of an object (component, ScriptableObject or
         /// serializable class); the placeholders of a serializable class's fields go under the child

@@ -48,7 +48,7 @@ namespace UnityEngine
                     finally { Engine.prefabDepth--; }
                     assets[path] = found;
                     ApplyMade(path, found);
-                    foreach (var g in Engine.Descendants((GameObject)found, true)) foreach (var c in g.components.ToArray()) Placeholders.Fill(c);
+                    Placeholders.FillAll((GameObject)found);
                 }
                 var prefab = (GameObject)found;
                 if (type == typeof(GameObject)) return prefab;
