@@ -218,7 +218,7 @@ public class BattleController : MonoBehaviour
 	{
 	}
 
-	public bool NextStage(EnemyModel model)
+	public bool NextStage(uint stageId, EnemyModel model)
 	{
 		// The old enemy is read before SetStage so analytics report the stage just completed. The
 		// return value is true when the background sprite changes.
@@ -235,7 +235,7 @@ public class BattleController : MonoBehaviour
 			(ulong)this.puzzleController.GetTotalBlock(),
 			Manager<UnitManager>.Instance.Team,
 			Manager<UnitManager>.Instance.GetTeamMembers());
-		Manager<BattleManager>.Instance.SetStage(model.Id);
+		Manager<BattleManager>.Instance.SetStage(stageId);
 		Manager<EventManager>.Instance.OnStageReached(Manager<BattleManager>.Instance.Stage.GetStageOrder());
 		Manager<GameCenterManager>.Instance.CheckStage((int)Manager<BattleManager>.Instance.Stage.GetStageOrder());
 		return oldModel.BackgroundSprite != model.BackgroundSprite;

@@ -148,12 +148,12 @@ public class BigDataTest : MonoBehaviour {
     /// turn.
     /// </summary>
     float CalculateCrossAttackTime() {
-        var attacks = new Dictionary<EnemyModel, long>();
+        var attacks = new Dictionary<uint, long>();
         Manager<BattleManager>.Instance.EachAttackingStage(delegate(uint id, long remaining) {
-            var enemy = Manager<EnemyManager>.Instance.Get(id);
+            var enemy = Manager<EnemyManager>.Instance.Get(Settings<StageSettings>.Instance.EnemyId(id));
             if (enemy != null) {
-                // Dictionary.Add throws if two stage ids resolve to the same enemy model.
-                attacks.Add(enemy, remaining);
+                // Dictionary.Add throws if the same stage is given twice.
+                attacks.Add(id, remaining);
             }
         });
         if (!attacks.Any()) {
@@ -174,10 +174,10 @@ public class BigDataTest : MonoBehaviour {
             // scores against the stage set by the previous one.
             var enemyDamage = (enemy.LeftRounds - 1) * enemy.Health / enemy.Rounds;
             attackRecord.score += enemyDamage;
-            Manager<BattleManager>.Instance.SetStage(attack.Key.Id);
+            Manager<BattleManager>.Instance.SetStage(attack.Key);
         }
         // Last() is safe here because the empty case returned earlier.
-        attackRecord.stage = attacks.Last().Key.Id;
+        attackRecord.stage = attacks.Last().Key;
         return t;
     }
 

@@ -215,14 +215,14 @@ public class EnemyController : MonoBehaviour
         yield return new WaitForSeconds(0.75f);
 
         // 死亡前的处理
-        var attacks = new Dictionary<EnemyModel, long>();
+        var attacks = new Dictionary<uint, long>();
         Manager<BattleManager>.Instance.EachAttackingStage((uint id, long remaining) =>
         {
-            var key = Manager<EnemyManager>.Instance.Get(id);
+            var key = Manager<EnemyManager>.Instance.Get(Settings<StageSettings>.Instance.EnemyId(id));
             if (key != null)
             {
-                // Add throws if the same model is returned for two ids.
-                attacks.Add(key, remaining);
+                // Add throws if the same stage is given twice.
+                attacks.Add(id, remaining);
             }
         });
         // Set only for the caller of GetIsDamage, which reads it once and then resets it.
@@ -276,7 +276,7 @@ public class EnemyController : MonoBehaviour
         return returnValue;
     }
 
-    private IEnumerator CrossAttack(IDictionary<EnemyModel, long> attacks)
+    private IEnumerator CrossAttack(IDictionary<uint, long> attacks)
     {
         // 渐变，速度加速
         float timeScale = 1.2f + attacks.Count * 0.1f;
@@ -286,12 +286,12 @@ public class EnemyController : MonoBehaviour
         {
             Manager<BattleManager>.Instance.ChangeSpeed(timeScale - index * 0.05f);
 
-            EnemyModel model = attack.Key;
-            bool isDifferentPlanet = battleController.NextStage(model);
+            EnemyModel model = Manager<EnemyManager>.Instance.Get(Settings<StageSettings>.Instance.EnemyId(attack.Key));
+            bool isDifferentPlanet = battleController.NextStage(attack.Key, model);
             // The last entry leaves without the fly, bonus and score steps below, so the chain
             // ends on it. This needs the dictionary to hand back entries in the order they were
             // added.
-            bool isLast = (model == attacks.Keys.Last());
+            bool isLast = (attack.Key == attacks.Keys.Last());
             // Damage shown for this chained enemy is its max health minus the remaining value
             // stored for that stage.
             int damage = Manager<BattleManager>.Instance.Enemy.Health - (int)attack.Value;

@@ -4,8 +4,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The enemies: two monsters and the final boss. An enemy's id is also the id of the stage it
-/// stands on (see <see cref="StageSettings"/>).
+/// The enemies: two monsters and the final boss, each standing on the stages that name it (see
+/// <see cref="StageSettings"/>).
 /// </summary>
 public class EnemySettings : ScriptableObject {
 

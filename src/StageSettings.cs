@@ -4,8 +4,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The stages, each holding one enemy and naming the stage after it. A stage's id is its enemy's
-/// id. The last stage (the final boss) names itself as the next stage, so the chain ends there.
+/// The stages, each holding one enemy and naming the stage after it: the two monsters in turn,
+/// then the final boss. The last stage names itself as the next stage, so the chain ends there.
 /// </summary>
 public class StageSettings : ScriptableObject {
 
@@ -31,7 +31,24 @@ public class StageSettings : ScriptableObject {
 	protected StageEntity[] stages = new StageEntity[] {
 		new StageEntity { id = 1, enemyId = 1, nextStage = 2 },
 		new StageEntity { id = 2, enemyId = 2, nextStage = 3 },
-		new StageEntity { id = 3, enemyId = 3, nextStage = 3 },
+		new StageEntity { id = 3, enemyId = 1, nextStage = 4 },
+		new StageEntity { id = 4, enemyId = 2, nextStage = 5 },
+		new StageEntity { id = 5, enemyId = 1, nextStage = 6 },
+		new StageEntity { id = 6, enemyId = 2, nextStage = 7 },
+		new StageEntity { id = 7, enemyId = 1, nextStage = 8 },
+		new StageEntity { id = 8, enemyId = 2, nextStage = 9 },
+		new StageEntity { id = 9, enemyId = 1, nextStage = 10 },
+		new StageEntity { id = 10, enemyId = 2, nextStage = 11 },
+		new StageEntity { id = 11, enemyId = 1, nextStage = 12 },
+		new StageEntity { id = 12, enemyId = 2, nextStage = 13 },
+		new StageEntity { id = 13, enemyId = 1, nextStage = 14 },
+		new StageEntity { id = 14, enemyId = 2, nextStage = 15 },
+		new StageEntity { id = 15, enemyId = 1, nextStage = 16 },
+		new StageEntity { id = 16, enemyId = 2, nextStage = 17 },
+		new StageEntity { id = 17, enemyId = 1, nextStage = 18 },
+		new StageEntity { id = 18, enemyId = 2, nextStage = 19 },
+		new StageEntity { id = 19, enemyId = 1, nextStage = 20 },
+		new StageEntity { id = 20, enemyId = 3, nextStage = 20 },
 	};
 
 	/// <summary>

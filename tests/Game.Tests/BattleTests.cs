@@ -87,6 +87,7 @@ public class BattleTests : GameTest
     public void KillMovesToTheNextStageAndPaysItsBolts()
     {
         StartBattle();
+        Manager<BattleManager>.Instance.SetStage(3); // the first monster again, after two kills
         var enemies = Settings<EnemySettings>.Instance;
         var cleared = 0;
         while (cleared < enemies.Health(1))
@@ -100,6 +101,7 @@ public class BattleTests : GameTest
         // The team's attack, the kill, the hyperspace to the next monster and the overflow hit on it.
         Engine.Wait(8f);
 
+        Assert.Equal(4u, Manager<BattleManager>.Instance.Stage.Id);
         Assert.Equal(Settings<LocaleSettings>.Instance.GetEnemyName(2), Engine.FindByPath("BattleController/stageName").GetComponent<Text>().text);
         Assert.Equal(bolts + (ulong)enemies.LighteningBonus(1), Manager<DataManager>.Instance.FreeLightenings);
         // The score is the damage dealt: each planet cleared, more for a long combo.

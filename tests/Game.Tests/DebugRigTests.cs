@@ -30,7 +30,7 @@ public class DebugRigTests : GameTest
         }
 
         var record = JsonDocument.Parse(File.ReadAllText(Path.Combine(folder, "Test.json"))).RootElement.GetProperty("records")[0];
-        Assert.InRange(record.GetProperty("stage").GetInt32(), 1, 3);
+        Assert.InRange(record.GetProperty("stage").GetInt32(), 1, 20);
         Assert.True(record.GetProperty("score").GetInt64() > 0);
     }
 
