@@ -76,6 +76,8 @@ public static class PrefabData
                     .Select(level => Values(("title", "scoreLevel" + level.Item1), ("minimum", level.Item2), ("maximum", level.Item3), ("ranking", Child(prefab, "ranking" + level.Item1)),
                         ("portrait", Child(prefab, "portrait" + level.Item1, typeof(Image)).GetComponent<Image>()), ("defaultPortrait", Child(prefab, "defaultPortrait" + level.Item1, typeof(Image)).GetComponent<Image>()))).ToArray());
                 Set(results, "menuButtonPrefab", Resources.Load<ScoreMenuButton>("Prefabs/UI/UI_MenuButton"));
+                // The photo taken on the results is kept in the data folder under this name.
+                Set(results, "avatarImageFilename", "avatar.png");
                 break;
             case "Prefabs/UI/UI_MenuButton":
                 // A button for each kind of menu entry; the entry shows the one of its kind.
@@ -109,6 +111,10 @@ public static class PrefabData
                     return Values(("language", option.Item1), ("button", button.GetComponent<Button>()), ("background", button.GetComponent<Image>()), ("text", button.GetComponentInChildren<Text>()));
                 }).ToArray());
                 var skill = prefab.AddComponent<SkillWindowRenderer>();
+                Set(language, "optionOnColor", Color.white);
+                Set(language, "optionOffColor", Dimmed);
+                Set(skill, "characterUseableColor", Color.white);
+                Set(skill, "characterUnusableColor", Dimmed);
                 Set(skill, "skillText", Child(skillPanel, "skillText", typeof(Text)).GetComponent<Text>());
                 Set(skill, "characterContainer", Enumerable.Range(1, 4).Select(place => Child(skillPanel, "character" + place)).ToArray());
                 Set(skill, "skillLevelTexts", Enumerable.Range(1, 4).Select(place => Child(skillPanel, "skillLevel" + place, typeof(Text)).GetComponent<Text>()).ToArray());
@@ -141,6 +147,11 @@ public static class PrefabData
                 Set(team, "hiddenGameObjects", new[] { buttons["closeMask"], buttons["useButton"] });
                 Set(gacha, "hiddenGameObjects", new[] { "buyButton", "helpButton", "shareButton", "skillButton" }.Select(button => buttons[button]).ToArray());
                 Set(views[2], "hiddenGameObjects", buttons.Values.Skip(1).ToArray());
+                // Every character at its own size; one the player can't use yet dimmed.
+                foreach (var (field, value) in new (string, object)[] { ("initialScale", Vector3.one), ("hotspotScale", Vector3.one), ("initialColor", Dimmed), ("hotspotColor", Color.white) })
+                    Set(team, field, value);
+                Set(gacha, "characterScale", Vector3.one);
+                Set(gacha, "characterColor", Color.white);
                 foreach (var view in views)
                 {
                     Set(view, "characterSceneView", prefab.GetComponent<CharacterSceneView>());
@@ -169,8 +180,10 @@ public static class PrefabData
                 Set(prefab.AddComponent<RankingSceneRenderer>(), "rankingEntityRenderer", Resources.Load<RankingEntityRenderer>("Prefabs/UI/UI_RankingEntity"));
                 break;
             case "Prefabs/UI/UI_RankingEntity":
-                // The crowns of the first three places.
-                Set(prefab.AddComponent<RankingEntityRenderer>(), "placeCrownSprites", new[] { Sprite("GoldCrown"), Sprite("SilverCrown"), Sprite("BronzeCrown") });
+                // The crowns of the first three places; a score not placed yet shows a dash.
+                var entity = prefab.AddComponent<RankingEntityRenderer>();
+                Set(entity, "placeCrownSprites", new[] { Sprite("GoldCrown"), Sprite("SilverCrown"), Sprite("BronzeCrown") });
+                Set(entity, "defaultPlaceText", "-");
                 break;
             case "Prefabs/UI/UI_Debugger":
                 // The drawer's bolt buttons and its choice of levels.
@@ -202,6 +215,9 @@ public static class PrefabData
                 break;
         }
     }
+
+    /// <summary>The colour of what is off or can't be used yet: opaque grey.</summary>
+    private static readonly Color Dimmed = new Color(0.5f, 0.5f, 0.5f, 1f);
 
     /// <summary>A blank picture, named.</summary>
     private static Sprite Sprite(string name)

@@ -129,6 +129,8 @@ public static class Program
                     Console.WriteLine("set " + Engine.PathOf(list.gameObject) + ": " + list.value + " of " + string.Join(", ", list.options.Select((o, i) => i + " " + o.text)));
                 foreach (var text in UnityEngine.Object.FindObjectsOfType<InputField>().Where(i => i.enabled && i.interactable))
                     Console.WriteLine("set " + Engine.PathOf(text.gameObject) + ": " + text.text);
+                foreach (var image in UnityEngine.Object.FindObjectsOfType<Image>().Where(i => i.enabled && i.sprite != null))
+                    Console.WriteLine("image " + Engine.PathOf(image.gameObject) + ": " + image.sprite.name + (image.sprite.texture != null ? " " + image.sprite.texture.width + "x" + image.sprite.texture.height : ""));
                 foreach (var tap in UnityEngine.Object.FindObjectsOfType<ClickEvent>().Where(c => c.enabled && c.interactable))
                 {
                     var picture = tap.GetComponentsInChildren<SpriteRenderer>().FirstOrDefault(r => r.enabled && r.sprite != null);

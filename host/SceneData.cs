@@ -35,6 +35,13 @@ public static class SceneData
                         Set(root.GetComponent<SceneController>(), screen, parameters);
                     }
                     break;
+                case "RankingController":
+                    // The ranking asks for a hundred scores and portraits of 128 pixels, and checks
+                    // the network every ten seconds that a request goes unanswered.
+                    Set(root.GetComponent<RankingController>(), "facebookFetchSize", 100);
+                    Set(root.GetComponent<RankingController>(), "facebookImageSize", 128);
+                    Set(root.GetComponent<RankingController>(), "facebookRequestTimeout", 10f);
+                    break;
                 case "StoreController":
                     // The bolts and the packs of them that the shop sells.
                     Set(root.GetComponent<StoreController>(), "currencyItemName", "Bolts");

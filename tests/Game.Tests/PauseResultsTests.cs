@@ -74,6 +74,50 @@ public class PauseResultsTests : GameTest
     }
 
     [Fact]
+    public void RetryAfterDyingPastStageFifteenWatchesTheAdAndGoesOnWithThreeMoreTurns()
+    {
+        BootHome();
+        Click("playButton");
+        EnemyShown();
+        Click("UI_Tutorial(Clone)/closeButton");
+        Manager<BattleManager>.Instance.SetStage(16); // where the kills of a long game lead
+        HitAPair();
+        // The countdown runs out; the enemy survives the team's attack and its strike ends the game.
+        Engine.Wait(25f);
+        Assert.Equal(Scene.Score, Manager<SceneManager>.Instance.Current);
+        var score = Manager<DataManager>.Instance.CurrentScore;
+        var enemyHealth = Manager<BattleManager>.Instance.Enemy.CurrentHealth;
+
+        // The ad, then the same enemy with the health it had, the team's full again; once a game.
+        Click("UI_MenuButton(Clone)/Retry");
+        Engine.Wait(4f);
+        Assert.Equal(Scene.Battle, Manager<SceneManager>.Instance.Current);
+        Assert.Equal(16u, Manager<BattleManager>.Instance.Stage.Id);
+        Assert.Equal(enemyHealth, Manager<BattleManager>.Instance.Enemy.CurrentHealth);
+        Assert.Equal(1000f, BattleTests.HealthBar());
+        Assert.Equal(score, Manager<DataManager>.Instance.CurrentScore);
+        Assert.False(Object.FindObjectOfType<BattleController>().IsRetryAvailable());
+    }
+
+    [Fact]
+    public void ResultsOfferRetryElseDoubleElseRewardThenGachaElseRating()
+    {
+        BootHome();
+        // Slot 2: Retry past stage 15, else Double for more than 50 bolts, else the plain reward.
+        Assert.Equal(new[] { "Retry" }, Slots(Round(100, 200, 0, 51, 16)));
+        Assert.Equal(new[] { "Double" }, Slots(Round(100, 200, 0, 51, 15)));
+        Assert.Equal(new[] { "Reward" }, Slots(Round(100, 200, 0, 50, 1)));
+        // Slot 3: Rating for a new best over 1000 while the gacha is not offered (its tutorial is
+        // still to come), Gacha once it is done and the bolts pay a draw.
+        Assert.Equal(new[] { "Reward", "Rating" }, Slots(Round(1001, 1001, 0, 0, 1)));
+        Assert.Equal(new[] { "Reward" }, Slots(Round(1000, 1000, 0, 0, 1)));
+        var data = Manager<DataManager>.Instance;
+        data.ShowGachaTutorial = data.ShowGiftTutorial = false;
+        data.FreeLightenings = Settings<GachaSettings>.Instance.CostPerDraw;
+        Assert.Equal(new[] { "Reward", "Gacha" }, Slots(Round(1001, 1001, 0, 0, 1)));
+    }
+
+    [Fact]
     public void EscapeOnTheHomeScreenSendsTheAppToTheBack()
     {
         BootHome();
@@ -114,17 +158,25 @@ public class PauseResultsTests : GameTest
         return menu != null;
     }
 
-    /// <summary>Ends a round with the numbers as the battle leaves them in the data, then waits for the results.</summary>
-    private static void Round(ulong score, ulong best, ulong combos, ulong bolts)
+    /// <summary>Ends a round on the stage with the numbers as the battle leaves them in the data, then waits for the results.</summary>
+    private static GameObject Round(ulong score, ulong best, ulong combos, ulong bolts, uint stage = 1)
     {
+        if (Manager<SceneManager>.Instance.Current == Scene.Score) Click("UI_Score(Clone)/confirmButton");
         var data = Manager<DataManager>.Instance;
         data.CurrentScore = score;
         data.HighestScore = best;
         data.RoundCombo = combos;
         data.RoundLightenings = bolts;
-        Manager<BattleManager>.Instance.ResetCurrentStage();
+        Manager<BattleManager>.Instance.SetStage(stage);
         Manager<SceneManager>.Instance.Goto(Scene.Score);
         Engine.Wait(4f);
+        return Engine.FindByPath("UI_Score(Clone)/menuButtonContainer");
+    }
+
+    /// <summary>The kind of each menu button shown after the quest's, in order.</summary>
+    private static string[] Slots(GameObject menu)
+    {
+        return menu.transform.Cast<Transform>().Skip(1).Select(slot => slot.Cast<Transform>().Single(b => b.gameObject.activeSelf && Enum.IsDefined(typeof(ScoreMenuRenderer.MenuButton), b.name)).name).ToArray();
     }
 
     /// <summary>Taps two neighbouring planets of one colour in a beat window, as the reference planet's clip opens it.</summary>
