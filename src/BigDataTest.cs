@@ -106,7 +106,7 @@ public class BigDataTest : MonoBehaviour {
         }
 
         Manager<BattleManager>.Instance.ClearSkippingTable();
-        attackRecord.stage = Manager<BattleManager>.Instance.Enemy.Id;
+        attackRecord.stage = Manager<BattleManager>.Instance.Stage.Id;
         // Fixed 0.3 seconds for the hyperspace effect before the combo plays.
         attackRecord.time = 0.3f;        // Hyperspace
 
@@ -156,6 +156,8 @@ public class BigDataTest : MonoBehaviour {
                 attacks.Add(id, remaining);
             }
         });
+        // Copied, so cleared as the battle clears them: the next attack gives only its own stages.
+        Manager<BattleManager>.Instance.ClearAttackingStages();
         if (!attacks.Any()) {
             return 0;
         }
