@@ -148,8 +148,8 @@ public class GameController : MonoBehaviour
 		// Register quest callbacks.
 		Manager<EventManager>.Instance.OnQuestFinished(this.OnQuestFinished);
 
-		// Unmark as abandoned when user enters battle scene.
-		Manager<SceneManager>.Instance.OnEnter(Scene.Battle, _ => { Manager<BattleManager>.Instance.UnmarkGameAbandoned(); });
+		// Unmark as abandoned when user enters battle scene (not when the pause menu leaves to it).
+		Manager<SceneManager>.Instance.OnEnter(Scene.Battle, entering => { if (entering) Manager<BattleManager>.Instance.UnmarkGameAbandoned(); });
 
 		// Mark as check progress.
 		Manager<SceneManager>.Instance.OnEnter(Scene.Main, _ =>

@@ -46,13 +46,14 @@ public class PauseResultsTests : GameTest
         Assert.Equal(1000f, BattleTests.HealthBar());
         EnemyShown();
 
-        // Abandon, confirmed, ends in the results.
+        // Abandon, confirmed, ends in the results, with no Retry even past stage 15.
+        Manager<BattleManager>.Instance.SetStage(16);
         Click("pauseButton");
         Click("UI_Home(Clone)/abandonButton");
         Click("UI_Window(Clone)/confirmButton");
         Engine.Wait(5f);
         Assert.Equal(Scene.Score, Manager<SceneManager>.Instance.Current);
-        Assert.NotNull(Engine.FindByPath("UI_Score(Clone)/confirmButton"));
+        Assert.Equal(new[] { "Reward" }, Slots(Engine.FindByPath("UI_Score(Clone)/menuButtonContainer")));
     }
 
     [Fact]
