@@ -179,7 +179,7 @@ public class BattleTests : GameTest
     }
 
     /// <summary>The board's groups of linked planets of one colour, the first of each being where the search began.</summary>
-    private static List<List<GameObject>> Groups()
+    internal static List<List<GameObject>> Groups()
     {
         var board = Board();
         var seen = new HashSet<(int, int)>();
@@ -201,7 +201,7 @@ public class BattleTests : GameTest
     }
 
     /// <summary>Taps the group's first planet in a beat window and waits until the board has refilled.</summary>
-    private static void Hit(List<GameObject> group)
+    internal static void Hit(List<GameObject> group)
     {
         WaitForBeatWindow(true);
         Engine.Tap(group[0]);

@@ -77,7 +77,7 @@ public class PauseResultsTests : GameTest
     }
 
     [Fact]
-    public void RetryAfterDyingPastStageFifteenWatchesTheAdAndGoesOnWithThreeMoreTurns()
+    public void RetryAfterDyingPastStageFifteenWatchesTheAdAndGoesOnWithTheSameEnemyOnce()
     {
         BootHome();
         Click("playButton");
@@ -182,16 +182,10 @@ public class PauseResultsTests : GameTest
         return menu.transform.Cast<Transform>().Skip(1).Select(slot => slot.Cast<Transform>().Single(b => b.gameObject.activeSelf && Enum.IsDefined(typeof(ScoreMenuRenderer.MenuButton), b.name)).name).ToArray();
     }
 
-    /// <summary>Taps two neighbouring planets of one colour in a beat window, as the reference planet's clip opens it.</summary>
+    /// <summary>Taps a group of one colour in a beat window, as the battle tests do.</summary>
     private static void HitAPair()
     {
-        var board = Object.FindObjectOfType<PuzzleRenderer>().transform.Cast<Transform>().Where(t => t.gameObject.activeSelf && t.name.Contains('_'))
-            .ToDictionary(t => (int.Parse(t.name.Split('_')[0]), int.Parse(t.name.Split('_')[1])), t => t.Find("PuzzlePlanet").GetComponent<SpriteRenderer>());
-        var pair = board.First(p => p.Value.enabled && new[] { (p.Key.Item1 + 1, p.Key.Item2), (p.Key.Item1, p.Key.Item2 + 1) }
-            .Any(n => board.TryGetValue(n, out var next) && next.enabled && next.sprite == p.Value.sprite));
-        WaitForBeatWindow(true);
-        Engine.Tap(pair.Value.transform.parent.gameObject);
-        Engine.Wait(0.5f);
+        BattleTests.Hit(BattleTests.Groups().First(g => g.Count >= 2));
     }
 
     private static void Escape()
