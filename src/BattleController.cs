@@ -172,12 +172,14 @@ public class BattleController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The tempo animator is turned on only after the puzzle unpause routine has finished.
+	/// The tempo animator is turned on only after the puzzle unpause routine has finished. The
+	/// combo state machine that Pause stopped starts again.
 	/// </summary>
 	IEnumerator Resume()
 	{
 		this.ChangeStageName(Manager<BattleManager>.Instance.Enemy.Name);
 		Manager<BattleManager>.Instance.StartBattle();
+		this.comboStreakAutomata.Start();
 		this.onPause = false;
 		yield return StartCoroutine(this.puzzleController.Pause(true));
 		this.tempoAnimator.gameObject.SetActive(true);

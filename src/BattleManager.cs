@@ -291,11 +291,11 @@ public class BattleManager : Manager<BattleManager>
                 int remain = elapsed % tempo;
 
                 // The early return also skips the increment, so elapsed stays on the boundary
-                // until the player stops attacking.
-                if (remain != 0 || IsPlayerAttacking)
+                // until the player stops attacking. Off the boundary, elapsed goes on counting.
+                if (remain == 0 && IsPlayerAttacking)
                     return;
 
-                if (!IsPlayerAttacking)
+                if (remain == 0)
                 {
                     if (IsEnemyDefeated())
                     {

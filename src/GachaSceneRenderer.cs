@@ -40,7 +40,7 @@ public class GachaSceneRenderer : GameInterfaceRenderer<GachaSceneRenderer>
 	}
 
 	/// <summary>
-	/// The shop button is disabled but keeps its listeners, so binding it again adds a second
+	/// Disables the buttons and removes their listeners, so binding them again adds no second
 	/// handler.
 	/// </summary>
 	public void Unbind()
@@ -51,6 +51,7 @@ public class GachaSceneRenderer : GameInterfaceRenderer<GachaSceneRenderer>
 
 		closeButton.onClick.RemoveAllListeners();
 		confirmButton.onClick.RemoveAllListeners();
+		shopButton.onClick.RemoveAllListeners();
 	}
 
 	public void BindCloseHandler(CloseButtonHandler handler)

@@ -513,9 +513,8 @@ public class GameController : MonoBehaviour
 		// Gets the remaining time since last gift is available.
 		if(receivedTimestamps.Count == 0)
 		{
-			// With no gift received yet, the target is always "now plus interval", so
-			// GetNextGiftRemainingTicks stays near the full interval instead of reaching zero.
-			return System.DateTime.UtcNow.Ticks + remainingTicks;
+			// With no gift received yet, the interval is measured from the first play.
+			return (long)Manager<DataManager>.Instance.FirstPlayTimestamp + remainingTicks;
 		}
 		// Interval is measured from the most recent receive time, so the gift becomes available
 		// that many seconds after the last one. Example: last received at T, interval 3600 s gives

@@ -136,7 +136,7 @@ public class GenuineManager : Manager<GenuineManager> {
 	/// <summary>
 	/// Decodes a saved tuple using the padding it was saved with, then encodes it again using the
 	/// attribute's current padding. The tuple's segments are added only for the length of that one
-	/// decode and removed again straight after.
+	/// decode and removed again straight after, also when the decode throws.
 	/// </summary>
 	public void Restore(IManager manager, PropertyTuple tuple) {
 		ulong data = 0;
@@ -163,11 +163,14 @@ public class GenuineManager : Manager<GenuineManager> {
 		lowerPartSegments.Add(name, lowerData);
 		upperPartChecksums.Add(name, upperChecksum);
 		lowerPartChecksums.Add(name, lowerChecksum);
-		data = DereorderData(Decode(name, attribute.key, padding));
-		lowerPartChecksums.Remove(name);
-		upperPartChecksums.Remove(name);
-		lowerPartSegments.Remove(name);
-		upperPartSegments.Remove(name);
+		try {
+			data = DereorderData(Decode(name, attribute.key, padding));
+		} finally {
+			lowerPartChecksums.Remove(name);
+			upperPartChecksums.Remove(name);
+			lowerPartSegments.Remove(name);
+			upperPartSegments.Remove(name);
+		}
 
 		Encode(name, ReorderData(data), attribute.key, attribute.padding);
 	}

@@ -119,6 +119,11 @@ public class MainSceneRenderer : GameInterfaceRenderer<MainSceneRenderer> {
 	/// </summary>
 	protected Dictionary<UnitColor, ClickEvent> teamClickEvents;
 
+	/// <summary>
+	/// Whether each button hidden by a running lightening effect was shown before it.
+	/// </summary>
+	protected Dictionary<Button, bool> lighteningEffectButtonStates;
+
 	public void Open(bool animation, bool showTutorialFinger, bool showGachaButton, bool showGiftButton, bool showLowerButtons, IDictionary<UnitColor, bool> states) {
 		gachaText.text = Settings<LocaleSettings>.Instance.MenuGachaText;
 		giftText.text = Settings<LocaleSettings>.Instance.MenuGiftText;
@@ -166,11 +171,12 @@ public class MainSceneRenderer : GameInterfaceRenderer<MainSceneRenderer> {
 	}
 
 	public void Unbind() {
-		// Destroys the ClickEvent components but leaves their entries in the dictionary, so a
-		// later Add for the same color throws.
+		// Destroys the ClickEvent components and forgets them, so the same colors can be added
+		// again.
 		foreach (var pair in teamClickEvents) {
 			Destroy(pair.Value);
 		}
+		teamClickEvents.Clear();
 
 		gachaButton.onClick.RemoveAllListeners();
 		giftButton.onClick.RemoveAllListeners();
@@ -182,6 +188,7 @@ public class MainSceneRenderer : GameInterfaceRenderer<MainSceneRenderer> {
 
 	protected override MainSceneRenderer Initialize() {
 	    teamClickEvents = new Dictionary<UnitColor, ClickEvent>();
+		lighteningEffectButtonStates = new Dictionary<Button, bool>();
 
 		return this;
 	}
@@ -336,8 +343,11 @@ public class MainSceneRenderer : GameInterfaceRenderer<MainSceneRenderer> {
 			.Default(giftEffectAnimator);
 
 		// Read before hiding, so the button returns to its earlier state rather than always
-		// reappearing.
-		var isActive = button.gameObject.activeInHierarchy;
+		// reappearing. While an earlier effect still hides it, that effect's reading is kept.
+		if (!lighteningEffectButtonStates.ContainsKey(button)) {
+			lighteningEffectButtonStates[button] = button.gameObject.activeInHierarchy;
+		}
+		var isActive = lighteningEffectButtonStates[button];
 
 		StartCoroutine(Coroutine.Chain(
 			this,
@@ -350,6 +360,7 @@ public class MainSceneRenderer : GameInterfaceRenderer<MainSceneRenderer> {
 			}),
 			Coroutine.WaitForAnimator(animator),
 			Coroutine.Do(() => {
+				lighteningEffectButtonStates.Remove(button);
 				button.gameObject.SetActive(isActive);
 				animator.gameObject.SetActive(false);
 			})

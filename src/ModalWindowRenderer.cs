@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Base for modal windows. Open wires cancel, confirm and mask to the animated close;
-/// CloseModalWindow removes the confirm and cancel listeners.
+/// CloseModalWindow removes the confirm, cancel and mask listeners.
 /// </summary>
 public abstract class ModalWindowRenderer : GameInterfaceRenderer<ModalWindowRenderer> {
 	public delegate void CancelButtonHandler();
@@ -91,8 +91,8 @@ public abstract class ModalWindowRenderer : GameInterfaceRenderer<ModalWindowRen
 			this,
 			Coroutine.Do(() => {
 				animator.Play(onWindowOut);
-				// The confirm and cancel listeners are removed before the animation plays, so
-				// further taps cannot start a second close. Mask listeners stay attached.
+				// The confirm, cancel and mask listeners are removed before the animation plays,
+				// so further taps cannot start a second close.
 				UnbindModalHandlers();
 			}),
 			Coroutine.WaitForAnimator(animator),
@@ -114,5 +114,6 @@ public abstract class ModalWindowRenderer : GameInterfaceRenderer<ModalWindowRen
 			confirmButton.onClick.RemoveAllListeners();
 		}
 		cancelButton.onClick.RemoveAllListeners();
+		mask.onClick.RemoveAllListeners();
 	}
 }

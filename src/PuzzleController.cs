@@ -1078,6 +1078,9 @@ public class PuzzleController : MonoBehaviour
 						                OnClickNormal(-1, pos, true);
 						StartCoroutine(ProcessDrop(cleanBlock, blockType));
 						OnClickBarrier();
+						// The barrier has left the board; ProcessDrop releases setWaiting.
+						nowBarrierNum--;
+						return false;
 					}
 					setWaiting = false;
 					return false;

@@ -204,6 +204,11 @@ public class Recorder : MonoBehaviour {
 		}
 
 		/// <summary>
+		/// True while the worker's thread is still running.
+		/// </summary>
+		public bool IsAlive { get { return thread.IsAlive; } }
+
+		/// <summary>
 		/// Takes effect only between frames. Run still calls Finish but skips OnTextureSaved.
 		/// </summary>
 		public void Stop() {
@@ -269,8 +274,8 @@ public class Recorder : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Stops workers but keeps them in the list. A stopped worker still finishes its file without
-	/// reporting it.
+	/// Stops workers but keeps them in the list until the next save. A stopped worker still
+	/// finishes its file without reporting it.
 	/// </summary>
 	public void Flush() {
 		if(state == State.PreProcessing) {
@@ -323,6 +328,8 @@ public class Recorder : MonoBehaviour {
 			texture.ReadPixels(rect, 0, 0);
 			texture.Apply();
 			RenderTexture.active = null;
+			// Read back, the frame's render texture is no longer needed.
+			Flush(frame);
 
 			gifframes.Add(new GifFrame() {
 				width = texture.width,
@@ -336,8 +343,9 @@ public class Recorder : MonoBehaviour {
 
 		Flush(texture);
 		// Paused before the worker starts, so the recorder can be set up or record again while
-		// encoding runs.
+		// encoding runs. Workers that have finished their file are let go.
 		state = State.Paused;
+		workers.RemoveAll(worker => !worker.IsAlive);
 		workers.Add(new Worker(workerPriority) {
 			filepath = filepath,
 			encoder = encoder,

@@ -107,6 +107,13 @@ public class ResourceManager : Manager<ResourceManager>
                 })
             ));
         }
+        else if (resource == null)
+        {
+            // Still loading: the handler gets the resource once the first request has cached it.
+            instance.StartCoroutine(Coroutine.Chain(instance,
+                Coroutine.Until(() => resourceCacheStore.ContainsKey(key), true),
+                Coroutine.Do(() => handler(resourceCacheStore[key] as ResourceType))));
+        }
         else
         {
             handler(resource as ResourceType);
@@ -160,11 +167,12 @@ public class ResourceManager : Manager<ResourceManager>
             resourceLoadingRequests.Remove(key);
         }
 
-        // Remove resource from cached-store and unload it if defined exist.
+        // Remove resource from cached-store and unload it if defined exist. A prefab's component
+        // is no single asset, so the assets no longer referenced are unloaded.
         if (resourceCacheStore.TryGetValue(key, out resource))
         {
             resourceCacheStore.Remove(key);
-            Resources.UnloadAsset(resource);
+            Resources.UnloadUnusedAssets();
         }
     }
 
@@ -202,14 +210,10 @@ public class ResourceManager : Manager<ResourceManager>
         }
         else
         {
-            foreach (var kv in resourceCacheStore)
-            {
-                // Cached assets are unloaded before the references are dropped. Pending requests
-                // are only forgotten.
-                Resources.UnloadAsset(kv.Value);
-            }
-
+            // The references are dropped, then the assets no longer referenced are unloaded.
+            // Pending requests are only forgotten.
             resourceCacheStore.Clear();
+            Resources.UnloadUnusedAssets();
         }
 
         // Recreate loading store or cancel on-loading tasks.

@@ -38,16 +38,16 @@ public class RollingText : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The step per frame comes from the target alone, not from the remaining distance. Example:
-	/// target 1234, multiplier 0.02 gives 24.68, floored to 24, about 52 frames from zero. A zero
-	/// step becomes 1 so counting always moves.
+	/// The step per frame comes from the target's size alone, not from the remaining distance.
+	/// Example: target 1234 (or -1234), multiplier 0.02 gives 24.68, floored to 24, about 52 frames
+	/// from zero. A zero step becomes 1 so counting always moves.
 	/// </summary>
 	private void ResetInterval() {
 		if(forceInt) {
-			interval = Mathf.FloorToInt(targetNumber * multiplier);
+			interval = Mathf.FloorToInt(Mathf.Abs(targetNumber) * multiplier);
 		}
 		else {
-			interval = targetNumber * multiplier;
+			interval = Mathf.Abs(targetNumber) * multiplier;
 		}
 
 		if(interval == 0.0f) {

@@ -581,32 +581,32 @@ public class SceneController : MonoBehaviour
     }   
 
     /// <summary>
-    /// Spends the draw cost first and draws only if Deduct succeeds. The drawn model is handed to
-    /// handler with a callback that moves on to the Team scene once the draw animation has played.
+    /// Spends the draw cost once there is a character to draw, and draws only if Deduct succeeds.
+    /// The drawn model is handed to handler with a callback that moves on to the Team scene once
+    /// the draw animation has played.
     /// </summary>
     protected void Draw(CharacterDrawHandler handler)
     {
-        if (Deduct())
-        {
-            uint target = 0;
-            uint drawSum = 0;
-            uint totalWeights = 0;
-            
-            Dictionary<uint, uint> drawCandidates = new Dictionary<uint, uint>();
-            // Only characters marked Drawable count, and their weights make up totalWeights, so
-            // the pick range and the walk below use the same set of candidates.
-            Settings<GachaSettings>.Instance.EachEntityEvent((id, weight) => {
-                if (Manager<UnitManager>.Instance.Get(id).Drawable)
-                {
-                    totalWeights += weight;
-                    drawCandidates.Add(id, weight);
-                }
-            });        
-            if (drawCandidates.Count == 0 || totalWeights == 0)
+        uint target = 0;
+        uint drawSum = 0;
+        uint totalWeights = 0;
+        
+        Dictionary<uint, uint> drawCandidates = new Dictionary<uint, uint>();
+        // Only characters marked Drawable count, and their weights make up totalWeights, so
+        // the pick range and the walk below use the same set of candidates.
+        Settings<GachaSettings>.Instance.EachEntityEvent((id, weight) => {
+            if (Manager<UnitManager>.Instance.Get(id).Drawable)
             {
-                Debug.LogError("Gacha is not available");
+                totalWeights += weight;
+                drawCandidates.Add(id, weight);
             }
-            
+        });        
+        if (drawCandidates.Count == 0 || totalWeights == 0)
+        {
+            Debug.LogError("Gacha is not available");
+        }
+        else if (Deduct())
+        {
             // Weighted pick over a cumulative sum: the loop adds up weights in dictionary order
             // and takes the first candidate whose running total passes target. With weights 5, 3
             // and 2 (total 10), a target of 6 passes at the second running total of 8, so the

@@ -143,10 +143,13 @@ public class ScoreMenuRenderer : GameInterfaceRenderer<ScoreMenuRenderer> {
     }
 
     /// <summary>
-    /// Clears the menu-button map so ShowMenuButton can add the same types again on the next round.
-    /// The camera button's listeners are not removed here.
+    /// Destroys the menu buttons and clears their map so ShowMenuButton can add the same types
+    /// again on the next round. The camera button's listeners are not removed here.
     /// </summary>
     public void Unbind() {
+        foreach (var button in buttons.Values) {
+            Destroy(button.gameObject);
+        }
         buttons.Clear();
         avatarOffButton.onClick.RemoveAllListeners();
         avatarOnButton.onClick.RemoveAllListeners();

@@ -81,8 +81,8 @@ namespace UnityEngine
             return request;
         }
 
-        /// <summary>Unloads an asset (nothing to free here).</summary>
-        public static void UnloadAsset(Object assetToUnload) { }
+        /// <summary>Unloads the assets nothing references (nothing to free here): done at once.</summary>
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
     }
 
     /// <summary>A data asset.</summary>

@@ -111,6 +111,27 @@ public class BattleTests : GameTest
     }
 
     [Fact]
+    public void BarrierTappedInTheCountdownLeavesTheBoardAndHoldsTapsUntilTheDropEnds()
+    {
+        // The first monster made to drop barriers wherever it may, up to the board's most.
+        Set(((Array)Get(Settings<EnemySettings>.Instance, "enemies")).GetValue(0), "barrierPermille", 1000u);
+        StartBattle();
+        var puzzle = Object.FindObjectOfType<PuzzleController>();
+        for (int i = 0; i < 10 && Barriers().Count == 0; i++)
+            Hit(Groups().First(g => g.Count == 2 || g.Count == 3)); // the countdown runs from the first
+        Assert.NotEmpty(Barriers());
+
+        WaitForBeatWindow(true);
+        Engine.Tap(Board()[Barriers()[0]]);
+        Engine.Step();
+        Assert.True((bool)Get(puzzle, "setWaiting"), "taps are taken while the board drops");
+        Engine.Wait(0.5f);
+        Assert.False((bool)Get(puzzle, "setWaiting"));
+        // The count that caps new barriers is the board's.
+        Assert.Equal(Barriers().Count, (int)Get(puzzle, "nowBarrierNum"));
+    }
+
+    [Fact]
     public void ChosenCharacterIsSavedAsItsColoursTeamMember()
     {
         LoadScene(("UnitController", new[] { typeof(UnitController) }));
@@ -219,6 +240,13 @@ public class BattleTests : GameTest
             Engine.Step();
         }
         Assert.True(puzzle.IsShowMask);
+    }
+
+    /// <summary>The board's barriers by their cell.</summary>
+    private static List<(int, int)> Barriers()
+    {
+        var colours = (int[,])Get(Object.FindObjectOfType<PuzzleController>(), "colorMaps");
+        return Board().Keys.Where(k => colours[k.Item1, k.Item2] == (int)BLOCK_DEFINE.BARRIER).ToList();
     }
 
     private static string Tip() { return Engine.FindByPath("TipsRenderer/tipsText")?.GetComponent<Text>().text; }

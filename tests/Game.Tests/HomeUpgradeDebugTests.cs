@@ -22,6 +22,15 @@ public class HomeUpgradeDebugTests : GameTest
         foreach (var button in new[] { "gachaButton", "giftButton", "rankingButton", "settingButton" })
             Assert.True(((Button)Get(home, button)).gameObject.activeInHierarchy, button + " is hidden");
 
+        // A window's mask runs its handler once, however often it is tapped while the window closes.
+        var handled = 0;
+        var window = ModalWindowHelper.Open(Manager<ResourceManager>.Instance.Load<MessageWindowRenderer>().Setup(MessageWindowRenderer.Content.Facebook, () => handled++));
+        var mask = (Button)Get(window, "mask");
+        mask.onClick.Invoke();
+        mask.onClick.Invoke();
+        Engine.Wait(1f);
+        Assert.Equal(1, handled);
+
         Engine.Tap(Engine.FindByPath("UnitRenderer/Ch003(Clone)")); // the green member
         Engine.Wait(2f);
         Assert.Equal(Scene.Team, Manager<SceneManager>.Instance.Current);

@@ -34,6 +34,12 @@ public class PauseResultsTests : GameTest
         Assert.True(Paused());
         Escape();
         Assert.False(Paused());
+        // The resumed battle's combo state machine runs again: an input between beats moves to the
+        // attack phase, which the next beat resolves.
+        Object.FindObjectOfType<BattleController>().OnInput();
+        Assert.True(Manager<BattleManager>.Instance.IsAttackPhase());
+        Engine.Wait(2f);
+        Assert.True(Manager<BattleManager>.Instance.IsWaitingPhase());
         Engine.ApplicationPause(true);
         Engine.Wait(1f);
         Assert.True(Paused());

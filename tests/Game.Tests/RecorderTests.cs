@@ -55,6 +55,9 @@ public class RecorderTests : GameTest
         recorders.OnUploadFailed += r => failure = r;
         var parameters = new RecorderManager.GiphyTaskParameters { giphyApiKey = "key", filename = "capture.gif", uploadMediaType = "image/gif" };
 
+        var recorder = UnityEngine.Object.FindObjectOfType<Recorder>();
+        StepUntil(() => recorder.IsBufferFull);
+        var frames = ((Queue<RenderTexture>)Get(recorder, "frames")).ToArray(); // reused from now on
         recorders.RequestRecorderSave();
         StepUntil(() => recorders.IsFileAvailable);
         var gif = File.ReadAllBytes(recorders.AvailableCapturedFilepath);
@@ -62,6 +65,7 @@ public class RecorderTests : GameTest
         {
             Assert.Equal(20, image.Frames.Count);
         }
+        Assert.All(frames, frame => Assert.True(frame == null)); // freed once read into the file
 
         recorders.Upload(parameters);
         StepUntil(() => url != null || failure != null);
@@ -79,6 +83,12 @@ public class RecorderTests : GameTest
         finally { giphy.Fail = false; }
         Assert.Null(url);
         Assert.StartsWith("500", failure);
+
+        // A finished worker is let go at the next save.
+        var first = recorders.AvailableCapturedFilepath;
+        recorders.RequestRecorderSave();
+        StepUntil(() => recorders.IsFileAvailable && recorders.AvailableCapturedFilepath != first);
+        Assert.Single((System.Collections.IList)Get(recorder, "workers"));
     }
 
     [Fact]
