@@ -144,9 +144,9 @@ public class BattleLogic : MonoBehaviour
 		List<Index> indexs = new List<Index>();
 		for (int col = 0; col < mapColums; col++) {
 			for (int row = 0; row < mapRows; row++) {
-				// Candidates are special blocks or cells that already have a same-colour
-				// neighbour. An empty list is passed straight to Pick.
-				if (colorMaps[col, row] > 3) {
+				// Candidates are special blocks other than the barrier (7) or cells that already
+				// have a same-colour neighbour. An empty list is passed straight to Pick.
+				if (colorMaps[col, row] > 3 && colorMaps[col, row] != 7) {
 					indexs.Add(new Index(col, row));
 				} else if (!CheckSquare(col, row, colorMaps)) {
 					indexs.Add(new Index(col, row));

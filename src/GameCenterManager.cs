@@ -37,15 +37,15 @@ public class GameCenterManager : Manager<GameCenterManager> {
 		if (!auto || hasPermission) {
 			(Social.localUser).Authenticate ((bool authenticated) => {
 				if (authenticated) {
+					// Received the success event, before the handler, which may ask for it
+					this.authenticated = true;
+
 					if (handler != null) {
 						handler (true);
 					}
 					
 					// Save permission state
 					SaveGPGSState (true);
-					
-					// Received the success event
-					this.authenticated = true;
 				} else {
 					if (handler != null) {
 						handler (false);

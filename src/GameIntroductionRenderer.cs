@@ -27,7 +27,7 @@ public class GameIntroductionRenderer : GameInterfaceRenderer<GameIntroductionRe
     {
         // The time limit is the delay plus the longest clip on the animator.
         var untilTime = Time.time + delay + this.GetAnimatorTime(this.animator);
-        Show();
+        Open(this);
         StartCoroutine(Coroutine.Chain(this,
             Coroutine.Do(() => { handler(); }),
             Coroutine.Until<bool>(() => { return loaded(); }, true),

@@ -430,7 +430,7 @@ public class RankingController : MonoBehaviour {
 		else {
 			LoadImageFromUserId(uid, delegate(Texture texture) {
 				if(texture != null) {
-					facebookImageCache.Add(uid, texture);
+					facebookImageCache[uid] = texture;
 					rankingSceneRenderer.RefreshPortraitImage(uid, texture);
 				}
 			});

@@ -1488,8 +1488,8 @@ public class SceneController : MonoBehaviour
         while (true)
         {
             // Polls every 0.1 seconds and enables the button only while the checker holds and the
-            // ad is loaded. It reads the indexer without a null check, unlike the setup path.
-            if (checker() && Manager<AdvertisementManager>.Instance[placement].IsLoaded())
+            // ad exists and is loaded, as the setup path checks.
+            if (checker() && Manager<AdvertisementManager>.Instance[placement] != null && Manager<AdvertisementManager>.Instance[placement].IsLoaded())
             {
                 renderer.EnableMenuButton(button);
             }
