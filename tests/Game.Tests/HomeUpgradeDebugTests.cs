@@ -8,9 +8,9 @@ using Object = UnityEngine.Object;
 /// J2: the home screen of a player who has played shows the Gacha, Gift, Ranking and Setting
 /// buttons, a window's mask answers once, and a tapped team member opens the team view on that
 /// member. J16: green planets cleared in games (UnitManager.Load's subscriptions) unlock and then
-/// level their character, shown on the unlock screen before the results. J8: in battle, the help button opens the
-/// tutorial until Escape, and the quest button shows the quest in a message window. J29: the
-/// debug drawer's character button gives the chosen character the chosen level.
+/// level their character, shown on the unlock screen before the results. J8: in battle, the help
+/// button opens the tutorial until Escape, and the quest button shows the quest in a message
+/// window. J29: the debug drawer's character button gives the chosen character the chosen level.
 /// </summary>
 public class HomeUpgradeDebugTests : GameTest
 {
