@@ -1489,7 +1489,8 @@ public class SceneController : MonoBehaviour
         {
             // Polls every 0.1 seconds and enables the button only while the checker holds and the
             // ad exists and is loaded, as the setup path checks.
-            if (checker() && Manager<AdvertisementManager>.Instance[placement] != null && Manager<AdvertisementManager>.Instance[placement].IsLoaded())
+            Elnedor.Unity.Advertisements.Advertisement ad = Manager<AdvertisementManager>.Instance[placement];
+            if (checker() && ad != null && ad.IsLoaded())
             {
                 renderer.EnableMenuButton(button);
             }

@@ -8,9 +8,10 @@ using Object = UnityEngine.Object;
 
 /// <summary>
 /// The battle on the scene's battle rig: J4 (beat-timed taps clear groups, a group of four makes a
-/// Square, a tap out of the beat costs time, a barrier tapped in the countdown leaves the board), J5 (cleared groups hurt the enemy, a kill moves to
-/// the next stage and pays its bolts), J6 (the enemy's strike at zero health ends in the results),
-/// and J14 (a chosen character is saved as its colour's team member).
+/// Square, a tap out of the beat costs time, a barrier tapped in the countdown leaves the board),
+/// J5 (cleared groups hurt the enemy, a kill moves to the next stage and pays its bolts), J6 (the
+/// enemy's strike at zero health ends in the results), and J14 (a chosen character is saved as its
+/// colour's team member).
 /// </summary>
 public class BattleTests : GameTest
 {

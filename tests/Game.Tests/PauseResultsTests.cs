@@ -8,11 +8,11 @@ using Object = UnityEngine.Object;
 
 /// <summary>
 /// J9: the pause button, Escape and the app losing focus pause the battle, closing or Escape
-/// resumes it (its combo state machine and beat running again), Restart begins it again and Abandon ends in the results. J10: the results show the
-/// round's numbers and the saved best, and their confirm button goes home; J10/J12: Retry after
-/// dying past stage 15 goes on with the same battle, and the results' slots follow their rules.
-/// J26: Escape on the home screen sends the app to the back. Each starts the scene as the host
-/// does.
+/// resumes it (its combo state machine and beat running again), Restart begins it again and Abandon
+/// ends in the results. J10: the results show the round's numbers and the saved best, and their
+/// confirm button goes home; J10/J12: Retry after dying past stage 15 goes on with the same battle,
+/// and the results' slots follow their rules. J26: Escape on the home screen sends the app to the
+/// back. Each starts the scene as the host does.
 /// </summary>
 public class PauseResultsTests : GameTest
 {

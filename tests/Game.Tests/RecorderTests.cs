@@ -7,8 +7,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J23: a GIF saved from the recording (its frames and finished workers freed) and its upload to Giphy (the stand-in server); J22: a
-/// screenshot captured and shared with the score.
+/// J23: a GIF saved from the recording (its frames and finished workers freed) and its upload to
+/// Giphy (the stand-in server); J22: a screenshot captured and shared with the score.
 /// </summary>
 public class RecorderTests : GameTest
 {
