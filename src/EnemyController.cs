@@ -108,16 +108,16 @@ public class EnemyController : MonoBehaviour
 
         battleController.ChangeStageName(model.Name);
 
-        GameObject obj = enemyView.CreateEnemy(model);
+        GameObject enemy = enemyView.CreateEnemy(model);
         // The enemy starts at its far point with zero scale, then grows and moves to its near
         // point over 0.35 s.
-        obj.transform.position = transform.position + model.FarPosition;
-        obj.transform.localScale = Vector3.zero;
+        enemy.transform.position = transform.position + model.FarPosition;
+        enemy.transform.localScale = Vector3.zero;
         var newPosition = transform.position + model.NearPosition;
 
         // 敌人跳入画面的动画
-        ScaleTween.Once(obj, 0.75f, 0.35f);
-        PositionTween.To(obj, newPosition, 0.35f);
+        ScaleTween.Once(enemy, 0.75f, 0.35f);
+        PositionTween.To(enemy, newPosition, 0.35f);
 
         // 是终极boss
         bool isFinalBoss = Settings<EnemySettings>.Instance.IsFinalBoss(model.Id);
@@ -218,8 +218,8 @@ public class EnemyController : MonoBehaviour
         var attacks = new Dictionary<uint, long>();
         Manager<BattleManager>.Instance.EachAttackingStage((uint id, long remaining) =>
         {
-            var key = Manager<EnemyManager>.Instance.Get(Settings<StageSettings>.Instance.EnemyId(id));
-            if (key != null)
+            var enemy = Manager<EnemyManager>.Instance.Get(Settings<StageSettings>.Instance.EnemyId(id));
+            if (enemy != null)
             {
                 // Add throws if the same stage is given twice.
                 attacks.Add(id, remaining);
