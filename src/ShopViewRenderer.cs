@@ -233,14 +233,14 @@ public class ShopViewRenderer : GameInterfaceRenderer<ShopViewRenderer> {
         }
     }
 
-    public void SetItemAmount(ShopButtonType type, string price)
+    public void SetItemAmount(ShopButtonType type, string amount)
     {
         foreach (ShopButtonProperties button in Instance.buttons)
         {
             // amountText is optional per entry; entries without it are skipped.
             if (button.type == type && button.amountText != null)
             {
-                button.amountText.text = price;
+                button.amountText.text = amount;
             }
         }
     }
