@@ -149,19 +149,19 @@ public class GameDebuggerRenderer : GameInterfaceRenderer<GameDebuggerRenderer>
         {
             // Counts up from 0 until the character level matches the chosen level, then uses that
             // count as Collected. If no count ever gives that level, this loop never ends.
-            ulong level = 0;
+            ulong collected = 0;
             var characterId = charactersByIndex[characterSelectorDropdown.value];
             var targetLevel = characterLevelDropdown.value;
             var character = Manager<UnitManager>.Instance.Get(characterId);
-            while (targetLevel != character.GetCharacterLevel(level)) ++level;
-            character.Collected = level;
+            while (targetLevel != character.GetCharacterLevel(collected)) ++collected;
+            character.Collected = collected;
         });
 
-        foreach(var augment in gainBoltsButtons)
+        foreach(var gainBoltsButton in gainBoltsButtons)
         {
             // Copies the amount into a local so each listener keeps its own button's value.
-            var bolts = augment.bolts;
-            augment.button.onClick.AddListener(() =>
+            var bolts = gainBoltsButton.bolts;
+            gainBoltsButton.button.onClick.AddListener(() =>
             {
                 Manager<DataManager>.Instance.FreeLightenings += bolts;
             });
