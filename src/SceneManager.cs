@@ -212,22 +212,22 @@ public class SceneManager : Manager<SceneManager>
         // Handling about previous scene's leave event
         if (leaves.ContainsKey(prevScene))
         {
-            var handler = leaves[prevScene];
+            var handlers = leaves[prevScene];
 
-            foreach (var h in handler)
+            foreach (var handler in handlers)
             {
-                h(leaving);
+                handler(leaving);
             }
         }
 
         // Handling about next scene's enter event
         if (enters.ContainsKey(nextScene))
         {
-            var handler = enters[nextScene];
+            var handlers = enters[nextScene];
 
-            foreach (var h in handler)
+            foreach (var handler in handlers)
             {
-                h(entering);
+                handler(entering);
             }
         }
     }
