@@ -536,7 +536,7 @@ public class SceneController : MonoBehaviour
         gachaSceneRenderer.BindConfirmHandler(() => Draw(gachaSceneRenderer));
         gachaSceneRenderer.BindShopHandler(() => OpenShopWindow());
         
-        OnEnterScene += (bool leaving) => {
+        OnEnterScene += (bool _) => {
             Manager<EventManager>.Instance.OnEscapeAction(() => Manager<SceneManager>.Instance.Leave());            
             gachaSceneRenderer.Open(Settings<GachaSettings>.Instance.CostPerDraw);
             
@@ -872,7 +872,7 @@ public class SceneController : MonoBehaviour
         {
             UnitColor color = tuple.Key;
             mainSceneRenderer.RenderTeamCharacter(color, unitRenderer.Render(tuple.Value.GetModelObject().gameObject, (int)tuple.Key));
-            mainSceneRenderer.BindTeamHandler(color, (GameObject obj) => {
+            mainSceneRenderer.BindTeamHandler(color, (GameObject _) => {
                 mainSceneProperties.isButtonsLocked = true;
                 mainSceneRenderer.DisableAllButtons();
                 Manager<AudioManager>.Instance.Play(AudioSoundClip.BtnPress);
