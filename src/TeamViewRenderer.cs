@@ -85,7 +85,7 @@ public class TeamViewRenderer : GameInterfaceRenderer<TeamViewRenderer>
 	protected GameObject skillButtonGlow;
 	// Behaviour handler
 
-	protected TeamViewRenderer.BuyCheckHandler onBuyCheck;
+	protected BuyCheckHandler onBuyCheck;
 
     // Implements
     public void Open()
@@ -338,7 +338,7 @@ public class TeamViewRenderer : GameInterfaceRenderer<TeamViewRenderer>
     protected void OnScrollviewUpdate(FixableSnapScrollview _)
     {
         CharacterModel model = this.GetCurrentModel();
-        Int32 index = this.fixableSnapScrollview.Index;
+        int index = this.fixableSnapScrollview.Index;
         CharacterGridRenderer[] grids = this.GetComponentsInChildren<CharacterGridRenderer>();
 
         string characterName = model.Name;
@@ -404,8 +404,8 @@ public class TeamViewRenderer : GameInterfaceRenderer<TeamViewRenderer>
             LocaleSettings.Format(Settings<LocaleSettings>.Instance.LocaleProgressFormat, progressParameters),
             model.AcquisitionMethodDescription,
             model.Level,
-            (Single)model.LevelUpgradeProgress,
-            (Single)model.LevelUpgradeRequirement,
+            model.LevelUpgradeProgress,
+            model.LevelUpgradeRequirement,
             model.LevelUpgradeRequirement != 0,
             model.UnlockedByAchievement
         );
