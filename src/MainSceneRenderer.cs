@@ -144,8 +144,8 @@ public class MainSceneRenderer : GameInterfaceRenderer<MainSceneRenderer> {
 		// KeyNotFoundException.
 		foreach (var mapping in newDotMappings)
 			mapping.obj.SetActive(states[mapping.color]);
-		foreach (var obj in hiddenGameObjects)
-			obj.SetActive(false);
+		foreach (var hiddenObject in hiddenGameObjects)
+			hiddenObject.SetActive(false);
 
 		Open(this);
 
@@ -249,9 +249,9 @@ public class MainSceneRenderer : GameInterfaceRenderer<MainSceneRenderer> {
 	/// Makes a team character tappable with a box collider raised 1 unit so it covers the body
 	/// above its pivot. A second call for the same color throws on Add.
 	/// </summary>
-	public void RenderTeamCharacter(UnitColor color, GameObject obj) {
-		var clickEvent = obj.AddComponent<ClickEvent>();
-		var collider = obj.AddComponent<BoxCollider2D>();
+	public void RenderTeamCharacter(UnitColor color, GameObject character) {
+		var clickEvent = character.AddComponent<ClickEvent>();
+		var collider = character.AddComponent<BoxCollider2D>();
 		collider.size = new Vector2(1.75f, 2.5f);
 		collider.offset = new Vector2(0, 1f);
 		teamClickEvents.Add(color, clickEvent);
