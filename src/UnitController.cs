@@ -18,7 +18,7 @@ public class UnitController : MonoBehaviour {
   private EnemyController enemyController;
 
   private PuzzleController puzzleController;
-private EnemyView EnemyView;
+  private EnemyView enemyView;
   private UnitRenderer unitRenderer;
 
   private BattleLogic battleLogic;
@@ -88,7 +88,7 @@ private EnemyView EnemyView;
     battleController = FindObjectOfType<BattleController>();
     enemyController = FindObjectOfType<EnemyController>();
     puzzleController = FindObjectOfType<PuzzleController>();
-    this.EnemyView = FindObjectOfType<EnemyView>();
+    this.enemyView = FindObjectOfType<EnemyView>();
     unitRenderer = FindObjectOfType<UnitRenderer>();
     battleLogic = FindObjectOfType<BattleLogic>();
     Manager<BattleManager>.Instance.OnPlayerDefeated += OnDefeated;
@@ -102,7 +102,7 @@ private EnemyView EnemyView;
     var delay = 0f;
     foreach (var unit in unitRenderer.Units) {
       // The delay variable grows by 0.05 per unit, but every tween is started with a delay of 0.
-      Elnedor.Unity.Tween.ScaleTween.PingPongOnce(unit, 0.9f, 0.2f, 0, Holoville.HOTween.EaseType.Linear, null);
+      ScaleTween.PingPongOnce(unit, 0.9f, 0.2f, 0, Holoville.HOTween.EaseType.Linear, null);
       delay += 0.05f;
     }
   }
@@ -168,8 +168,8 @@ private EnemyView EnemyView;
 
   private void OnFocusComplete(Holoville.HOTween.TweenEvent evt) {
     // The parms order matches the PingPongOnce call in PlayFocus: unit, character, index.
-    var model = (CharacterModel)((object[])evt.parms)[1];
-    var idx = (int)((object[])evt.parms)[2];
+    var model = (CharacterModel)evt.parms[1];
+    var idx = (int)evt.parms[2];
     var lv = "LV" + model.GetAttackLevel((uint)effectTotal[idx]);
     var time = Manager<BattleManager>.Instance.GameTime;
     unitRenderer.PlayAnimation(idx, CharacterState.Focus, time);
@@ -334,8 +334,8 @@ private EnemyView EnemyView;
     // The units fall off screen before health is reset and the scene switches to the score screen.
     yield return StartCoroutine(PlayDefeat());
     battleController.ResetUserHealth();
-    this.EnemyView.OutEnemyMask();
-    this.EnemyView.AfterOutEnemyMask();
+    this.enemyView.OutEnemyMask();
+    this.enemyView.AfterOutEnemyMask();
     Manager<SceneManager>.Instance.Goto(Scene.Score);
   }
 
