@@ -48,8 +48,7 @@ public class SkillManager : Manager<SkillManager>
         if(model.Modifier == SkillModifier.Percent)
         {
             // Value is a percentage, so a value of 20 applied to 150 gives 30.
-            var v = model.Value*0.01f*value;
-            return v;
+            return model.Value*0.01f*value;
         }
 
         return 0.0f;
