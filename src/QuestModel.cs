@@ -118,11 +118,11 @@ public class QuestModel
 
 	protected ulong OrderProgressMask()
 	{
-		var mask = new ulong[] {
+		var masks = new ulong[] {
 				ResetOrderProgress,    0x3FUL,
 				0x1FFUL, 0xFFFUL};
 		var parameter = Settings<QuestSettings>.Instance.Parameter(id);
-		foreach (var m in mask) {
+		foreach (var m in masks) {
 			if ((parameter & ~m) == 0) {
 				return m;
 			}
