@@ -16,8 +16,8 @@ public abstract class Manager {
 	}
 
 	public static void ResetAllManagers() {
-		foreach(IManager x in Managers) {
-			x.Reset();
+		foreach(IManager manager in Managers) {
+			manager.Reset();
 		}
 	}
 
@@ -33,7 +33,7 @@ public abstract class Manager<Type> : Manager, IManager where Type : new() {
 		internal static readonly Type Instance = new Type();
 	}
 
-	protected bool pa = false;
+	protected bool initialized = false;
 
 	/// <summary>
 	/// Initialize runs before registration, so the first Reset happens inside the base constructor,
@@ -53,18 +53,18 @@ public abstract class Manager<Type> : Manager, IManager where Type : new() {
 	public abstract void Reset();
 
 	/// <summary>
-	/// The pa flag keeps Initialize and Finallize from each resetting twice in a row.
+	/// The initialized flag keeps Initialize and Finallize from each resetting twice in a row.
 	/// </summary>
 	public virtual void Initialize() {
-		if(!pa) {
-			pa = true;
+		if(!initialized) {
+			initialized = true;
 			Reset();
 		}
 	}
 
 	public virtual void Finallize() {
-		if(pa) {
-			pa = false;
+		if(initialized) {
+			initialized = false;
 			Reset();
 		}
 	}
