@@ -64,9 +64,9 @@ public class CharacterUnlockRenderer : GameInterfaceRenderer<CharacterUnlockRend
 		// Hide containers.
 		var characterGridRenderers = GetComponentsInChildren<CharacterGridRenderer>(true);
 
-		foreach (var gameObject in hiddenGameObjects)
+		foreach (var hiddenGameObject in hiddenGameObjects)
 		{
-			gameObject.SetActive(false);
+			hiddenGameObject.SetActive(false);
 		}
 
 		// Enable Unlock Animation for character planet.

@@ -104,8 +104,8 @@ public abstract class ModalWindowRenderer : GameInterfaceRenderer<ModalWindowRen
 	}
 
 	protected void CloseModalWindows() {
-		foreach (var obj in modalWindowObjects) {
-			obj.SetActive(false);
+		foreach (var windowObject in modalWindowObjects) {
+			windowObject.SetActive(false);
 		}
 	}
 

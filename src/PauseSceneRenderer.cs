@@ -66,8 +66,8 @@ public class PauseSceneRenderer : GameInterfaceRenderer<PauseSceneRenderer> {
 		restartText.text = Settings<LocaleSettings>.Instance.MenuRestartText;
 		settingText.text = Settings<LocaleSettings>.Instance.MenuSettingText;
 
-		foreach (var obj in hiddenGameObjects)
-			obj.SetActive(false);
+		foreach (var hiddenGameObject in hiddenGameObjects)
+			hiddenGameObject.SetActive(false);
 
 		Open(this);
 
