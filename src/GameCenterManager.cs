@@ -84,7 +84,7 @@ public class GameCenterManager : Manager<GameCenterManager> {
 				return IsAuthenticated();
 			}, true),
 			Coroutine.Do(() => {
-				GooglePlayGames.PlayGamesPlatform.Instance.ShowAchievementsUI((GooglePlayGames.BasicApi.UIStatus obj) => {
+				GooglePlayGames.PlayGamesPlatform.Instance.ShowAchievementsUI((GooglePlayGames.BasicApi.UIStatus status) => {
 					handler();
 				});
 			})
