@@ -91,13 +91,13 @@ public class TestAnimationController : MonoBehaviour {
         animator.Play(enemyState.ToString());
     }
 
-    void OnNextCharacterClick(GameObject obj) {
+    void OnNextCharacterClick(GameObject button) {
         // Wraps back to the first prefab after characterCount.
         characterIndex = (characterIndex + 1) % characterCount;
         CreateCharacter();
     }
 
-    void OnNextEnemyClick(GameObject obj) {
+    void OnNextEnemyClick(GameObject button) {
         enemyIndex = (enemyIndex + 1) % enemyCount;
         CreateEnemy();
     }
