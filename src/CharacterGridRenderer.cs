@@ -84,11 +84,11 @@ public class CharacterGridRenderer : GameInterfaceRenderer<CharacterGridRenderer
 	/// </summary>
 	public void UpdateCharacterEffect(float ratio, Vector3 initialScale, Vector3 hotspotScale, Color initialColor, Color hotspotColor, bool focused)
 	{
-		var model = GetComponentInChildren<CharacterModelObject>();
+		var modelObject = GetComponentInChildren<CharacterModelObject>();
 
 		var sprites = GetComponentsInChildren<SpriteRenderer>();
 
-		if (model.Model.Useable)
+		if (modelObject.Model.Useable)
 		{
 			foreach (var sprite in sprites)
 			{
@@ -106,7 +106,7 @@ public class CharacterGridRenderer : GameInterfaceRenderer<CharacterGridRenderer
 		gameObject.transform.localScale = initialScale + (hotspotScale - initialScale) * ratio;
 
 		// Focus is applied only to useable models, so an unusable card always plays idle.
-		ChangeFocusState(focused && model.Model.Useable);
+		ChangeFocusState(focused && modelObject.Model.Useable);
 	}
 
 	protected override CharacterGridRenderer Initialize()
@@ -127,11 +127,11 @@ public class CharacterGridRenderer : GameInterfaceRenderer<CharacterGridRenderer
 
 	protected void ChangeFocusState(bool focused)
 	{
-		var model = GetComponentInChildren<CharacterModelObject>();
+		var modelObject = GetComponentInChildren<CharacterModelObject>();
 
 		if (focused)
 		{
-			model.PlayFocusAnimation();
+			modelObject.PlayFocusAnimation();
 
 			if (attackEffectObject != null)
 			{
@@ -139,12 +139,12 @@ public class CharacterGridRenderer : GameInterfaceRenderer<CharacterGridRenderer
 
 				// The effect's animator state is named from the character level, for example "LV3"
 				// for level 3.
-				attackEffectObject.GetComponent<Animator>().Play("LV" + model.Model.Level);
+				attackEffectObject.GetComponent<Animator>().Play("LV" + modelObject.Model.Level);
 			}
 		}
 		else
 		{
-			model.PlayIdleAnimation();
+			modelObject.PlayIdleAnimation();
 
 			if (attackEffectObject != null)
 			{
