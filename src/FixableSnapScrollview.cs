@@ -27,11 +27,11 @@ public class FixableSnapScrollview : MonoBehaviour, IBeginDragHandler, IEndDragH
 			var width = (int) grid.cellSize.x;
 			var pad = grid.padding.left;
 			var point = 0 - (int) rect.anchoredPosition.x;
-			var num = grid.transform.childCount;
+			var count = grid.transform.childCount;
 
 			if(point <= pad) return 0;
-			if(point > width * num + pad) return System.Math.Max(0, num - 1);
-			else return System.Math.Min(num - 1, (point - pad) / width);
+			if(point > width * count + pad) return System.Math.Max(0, count - 1);
+			else return System.Math.Min(count - 1, (point - pad) / width);
 		}
 		// Jumps straight to the cell without easing and cancels any drag in progress.
 		set {
@@ -102,10 +102,10 @@ public class FixableSnapScrollview : MonoBehaviour, IBeginDragHandler, IEndDragH
 
 	public void Resize() {
 		var width = grid.cellSize.x;
-		var num = grid.transform.childCount;
+		var count = grid.transform.childCount;
 		var pad = grid.padding.left + grid.padding.right;
 
-		rect.sizeDelta = new Vector2(width * num + pad, rect.sizeDelta.y);
+		rect.sizeDelta = new Vector2(width * count + pad, rect.sizeDelta.y);
 	}
 
 	/// <summary>
@@ -123,9 +123,9 @@ public class FixableSnapScrollview : MonoBehaviour, IBeginDragHandler, IEndDragH
 	protected int FindSnapPoint(int x) {
 		var width = (int) grid.cellSize.x;
 		var pad = grid.padding.left;
-		var num = grid.transform.childCount;
+		var count = grid.transform.childCount;
 		var offset = width / 2;
 
-		return -(pad + width * System.Math.Max(0, System.Math.Min(x, num - 1)) + offset);
+		return -(pad + width * System.Math.Max(0, System.Math.Min(x, count - 1)) + offset);
 	}
 }
