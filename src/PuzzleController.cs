@@ -996,8 +996,7 @@ public class PuzzleController : MonoBehaviour
 
 	private void ChangeBlockPos(GameObject blockObj, Index newPos)
 	{
-		string name = newPos.X + "_" + newPos.Y;
-		blockObj.name = name;
+		blockObj.name = newPos.X + "_" + newPos.Y;
 	}
 	
 	private bool OnClickSuccess(GameObject block, bool isCombo = false)
@@ -1187,12 +1186,12 @@ public class PuzzleController : MonoBehaviour
 	
 	/// <summary>
 	/// Marks the listed cells -1 for ProcessDrop and moves every cell except the tapped one toward
-	/// the tapped position. The tempo flag suppresses the click sound for cells cleared by a
+	/// the tapped position. The isCombo flag suppresses the click sound for cells cleared by a
 	/// special effect.
 	/// </summary>
-	private void ProcessNormal(Index index, IList<Index> removeList, bool tempo)
+	private void ProcessNormal(Index index, IList<Index> removeList, bool isCombo)
 	{
-		if(!tempo)
+		if(!isCombo)
 		{
 			Manager<AudioManager>.Instance.Play( AudioSoundClip.BallClick );
 		}
@@ -1492,9 +1491,7 @@ public class PuzzleController : MonoBehaviour
 		// Lightening chance is in thousandths; the inclusive comparison means a permille of 0
 		// still passes when the draw is 0.
 		var addLightening = RandomHelper.Number(0, 1000) <= permille;
-		GameObject newMatch = AddNewBlockOnTop((int)pos.X, (int)pos.Y, color, addLightening);
-		
-		return newMatch;
+		return AddNewBlockOnTop(pos.X, pos.Y, color, addLightening);
 	}
 
 	/// <summary>
@@ -1578,10 +1575,10 @@ public class PuzzleController : MonoBehaviour
 		Index pos = GetBlockPos(match);
 		int matchColumn = pos.X;
 		int index = pos.Y;
-		// Holds the row count despite its name; the loop runs over rows of one column.
-		int columns = Settings<GameSettings>.Instance.Rows;
+		// The loop runs over rows of one column.
+		int rows = Settings<GameSettings>.Instance.Rows;
 
-		for(int row = index + 1; row < columns; row++)
+		for(int row = index + 1; row < rows; row++)
 		{
 			GameObject target = cells[matchColumn, row];
 			GameObject cell = cells[matchColumn, index];
