@@ -126,7 +126,7 @@ public class BattleLogic : MonoBehaviour
 		for (int col = 0; col < mapColums; col++) {
 			for (int row = 0; row < mapRows; row++) {
 				int now = colorMaps[col, row];
-				if (now > 3 && now != 7) {
+				if (now > 3 && now != (int)BLOCK_DEFINE.BARRIER) {
 					return false;
 				}
 				if (!CheckSquare(col, row, colorMaps)) {
@@ -146,7 +146,7 @@ public class BattleLogic : MonoBehaviour
 			for (int row = 0; row < mapRows; row++) {
 				// Candidates are special blocks other than the barrier (7) or cells that already
 				// have a same-colour neighbour. An empty list is passed straight to Pick.
-				if (colorMaps[col, row] > 3 && colorMaps[col, row] != 7) {
+				if (colorMaps[col, row] > 3 && colorMaps[col, row] != (int)BLOCK_DEFINE.BARRIER) {
 					indexs.Add(new Index(col, row));
 				} else if (!CheckSquare(col, row, colorMaps)) {
 					indexs.Add(new Index(col, row));
@@ -169,7 +169,7 @@ public class BattleLogic : MonoBehaviour
 			if (tmpCol < 0 || tmpRow < 0 || tmpCol >= mapColums || tmpRow >= mapRows) {
 				continue; 
 			}
-			if ((currentColor == colorMaps[tmpCol, tmpRow]) && currentColor != 7) {
+			if ((currentColor == colorMaps[tmpCol, tmpRow]) && currentColor != (int)BLOCK_DEFINE.BARRIER) {
 				return false;
 			}
 		}
@@ -178,8 +178,7 @@ public class BattleLogic : MonoBehaviour
 
 	public int CountDamage(int blockNum, int combo)
 	{
-		int damage = this.CountFormula(blockNum, combo);
-		return damage;
+		return this.CountFormula(blockNum, combo);
 	}
 
 	public float CountComboRate(int combo)
