@@ -73,24 +73,24 @@ public class PuzzleRenderer : MonoBehaviour
     /// <returns>作成されたゲームオブジェクト</returns>
     public GameObject Create(GameObject prefab, Sprite sprite)
     {
-        var obj = Instantiate(prefab);
-        obj.transform.SetParent(this.transform, false);
+        var element = Instantiate(prefab);
+        element.transform.SetParent(this.transform, false);
 
         if (null != sprite)
         {
-            obj.transform.GetComponentInChildren<SpriteRenderer>().sprite = sprite;
+            element.transform.GetComponentInChildren<SpriteRenderer>().sprite = sprite;
         }
 
-        return obj;
+        return element;
     }
 
     /// <summary>
     /// ブロックをプールに戻す
     /// </summary>
-    /// <param name="obj">ブロック</param>
-    public void Recycle(GameObject obj)
+    /// <param name="block">ブロック</param>
+    public void Recycle(GameObject block)
     {
-        MonoSingleton<GameObjectPool>.Instance.Recycle(PLANET, obj);
+        MonoSingleton<GameObjectPool>.Instance.Recycle(PLANET, block);
     }
 
     /// <summary>
