@@ -63,8 +63,7 @@ public class PlanetRenderer : MonoBehaviour
 
             // Normalized time counts whole loops, so a looping state can return values above 1,
             // for example 2.25 during its third pass.
-            var current = animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
-            return current;
+            return animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
         }
         set
         {
@@ -193,9 +192,9 @@ public class PlanetRenderer : MonoBehaviour
             var renderers = this.special.GetComponentsInChildren<SpriteRenderer>();
             // Every sprite under the special piece moves too, otherwise parts of it would be drawn
             // on the old layer.
-            foreach (var planet in renderers)
+            foreach (var spriteRenderer in renderers)
             {
-                planet.sortingLayerName = name;
+                spriteRenderer.sortingLayerName = name;
             }
         }
     }
