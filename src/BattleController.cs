@@ -199,8 +199,7 @@ public class BattleController : MonoBehaviour
 
 	public void BackgroundForward()
 	{
-		BackgroundViewRenderer pending = Manager<ResourceManager>.Instance.Load<BackgroundViewRenderer>();
-		pending.PlayForwardAnimation();
+		Manager<ResourceManager>.Instance.Load<BackgroundViewRenderer>().PlayForwardAnimation();
 	}
 
 	public void PreparedCountScoreCombo(int comboNow)
@@ -212,7 +211,7 @@ public class BattleController : MonoBehaviour
 	{
 		// Damage is raised by the Extension skill bonus, rounded up. For example, 10 damage with a
 		// 2.5 bonus adds 3, giving a score of 13.
-		damage += (int)Mathf.Ceil(Manager<SkillManager>.Instance.Apply(Skill.Extension, (float)damage));
+		damage += (int)Mathf.Ceil(Manager<SkillManager>.Instance.Apply(Skill.Extension, damage));
 		this.ChangeScore(damage);
 	}
 
@@ -247,9 +246,9 @@ public class BattleController : MonoBehaviour
 	{
 		Manager<BattleManager>.Instance.StartBattle();
 		this.comboStreakAutomata.Start();
-		EnemyModel pending = Manager<BattleManager>.Instance.Enemy;
-		pending.ResetHealth();
-		this.enemyController.UpdateEnemy (pending);
+		EnemyModel enemy = Manager<BattleManager>.Instance.Enemy;
+		enemy.ResetHealth();
+		this.enemyController.UpdateEnemy (enemy);
 		this.BackgroundForward();
 		Manager<BattleManager>.Instance.UpdateRound();
 	}
@@ -367,7 +366,7 @@ public class BattleController : MonoBehaviour
 		Manager<EventManager>.Instance.OnScoreReached(score);
 		Manager<GameCenterManager>.Instance.Check(GameCenterAchievementMethod.ScoreMaster, (int)score);
 		this.effectController.CreateByTime(BattleEffect.Score, new Vector3(), 1f);
-		this.score.Play((float)score);
+		this.score.Play(score);
 	}
 
 	public void HyperSpace(Action callback = null)
