@@ -99,23 +99,23 @@ public class EffectController : MonoBehaviour
     /// </summary>
     public GameObject CreateByTime(BattleEffect effect, Vector3 position = default(Vector3), float time = 1)
     {
-        GameObject obj = Create(effect, position);
+        GameObject effectObject = Create(effect, position);
         if (time > 0)
         {
             // Pooled effects are handed back to their pool when the time runs out; the others are
             // destroyed. A time of zero or less keeps the object alive.
-            PoolInfo item = poolInfos.Where(i => i.Effect == effect).FirstOrDefault();
-            if (item != null)
+            PoolInfo poolInfo = poolInfos.Where(i => i.Effect == effect).FirstOrDefault();
+            if (poolInfo != null)
             {
-                StartCoroutine(RecycleEffect(effect.ToString(), obj, time));
+                StartCoroutine(RecycleEffect(effect.ToString(), effectObject, time));
             }
             else
             {
-                StartCoroutine(RemoveEffect(obj, time));
+                StartCoroutine(RemoveEffect(effectObject, time));
             }
 
         }
-        return obj;
+        return effectObject;
     }
 
 
@@ -130,21 +130,21 @@ public class EffectController : MonoBehaviour
             return null;
         }
 
-        PoolInfo item = poolInfos.Where(i => i.Effect == effect).FirstOrDefault();
-        if (item != null)
+        PoolInfo poolInfo = poolInfos.Where(i => i.Effect == effect).FirstOrDefault();
+        if (poolInfo != null)
         {
-            GameObject obj = MonoSingleton<GameObjectPool>.Instance.Get(effect.ToString());
+            GameObject effectObject = MonoSingleton<GameObjectPool>.Instance.Get(effect.ToString());
             // Pooled objects always get the position, even zero. Newly made ones only move when
             // the position is non-zero (see SetEffect).
-            obj.transform.localPosition = position;
-            PlayAnimation(obj);
-            return obj;
+            effectObject.transform.localPosition = position;
+            PlayAnimation(effectObject);
+            return effectObject;
         }
         else
         {
-            GameObject obj = this.Create(model.Parent, model.Prefab, position);
-            PlayAnimation(obj);
-            return obj;
+            GameObject effectObject = this.Create(model.Parent, model.Prefab, position);
+            PlayAnimation(effectObject);
+            return effectObject;
         }
     }
 
@@ -171,15 +171,15 @@ public class EffectController : MonoBehaviour
     public GameObject Create(BattleEffect effect, GameObject parent, Vector3 position = default(Vector3))
     {
         GameObject prefab = GetPrefab(effect);
-        GameObject obj = Instantiate(prefab);
+        GameObject effectObject = Instantiate(prefab);
 
         if (null != parent)
         {
-            obj.name = effect.ToString();
-            obj.transform.SetParent(parent.transform, false);
+            effectObject.name = effect.ToString();
+            effectObject.transform.SetParent(parent.transform, false);
         }
 
-        SetEffect(obj, position);
+        SetEffect(effectObject, position);
         // This returns the parent, not the new object.
         return parent;
     }
@@ -187,16 +187,16 @@ public class EffectController : MonoBehaviour
     /// <summary>
     /// 设置特效属性
     /// </summary>
-    private void SetEffect(GameObject obj, Vector3 position)
+    private void SetEffect(GameObject effectObject, Vector3 position)
     {
         // A zero position is read as "keep the prefab's position", so an effect can't be placed
         // exactly at the origin this way.
         if (position != Vector3.zero)
         {
-            obj.transform.localPosition = position;
+            effectObject.transform.localPosition = position;
         }
 
-        var particle = obj.GetComponentInChildren<ParticleSystem>();
+        var particle = effectObject.GetComponentInChildren<ParticleSystem>();
         if (null != particle)
         {
             particle.Play();
@@ -256,21 +256,21 @@ public class EffectController : MonoBehaviour
     /// <summary>
     /// 移除对象
     /// </summary>
-    private IEnumerator RemoveEffect(GameObject obj, float time)
+    private IEnumerator RemoveEffect(GameObject effectObject, float time)
     {
         yield return new WaitForSeconds(time);
 
-        Destroy(obj);
+        Destroy(effectObject);
     }
 
     /// <summary>
     /// 回收对象
     /// </summary>
-    private IEnumerator RecycleEffect(string type, GameObject obj, float time)
+    private IEnumerator RecycleEffect(string type, GameObject effectObject, float time)
     {
         yield return new WaitForSeconds(time);
 
-        MonoSingleton<GameObjectPool>.Instance.Recycle(type, obj);
+        MonoSingleton<GameObjectPool>.Instance.Recycle(type, effectObject);
     }
 
     /// <summary>
@@ -404,7 +404,7 @@ public class EffectController : MonoBehaviour
     /// <summary>
     /// 击败奖励
     /// </summary>
-    public void ShowDefeatLighteningBouns(int num)
+    public void ShowDefeatLighteningBouns(int count)
     {
         // A new bonus takes the place of one that is still playing.
         if (lighteningBonusEffect != null)
@@ -412,9 +412,9 @@ public class EffectController : MonoBehaviour
             Destroy(lighteningBonusEffect);
         }
         lighteningBonusEffect = Create(BattleEffect.DefeatBonus);
-        var obj = lighteningBonusEffect.transform.FindChild("Lightening_Group").gameObject;
-        var randomShow = obj.GetComponent<RandomComponentActive>();
-        randomShow.Show(obj, num);
+        var lighteningGroup = lighteningBonusEffect.transform.FindChild("Lightening_Group").gameObject;
+        var randomShow = lighteningGroup.GetComponent<RandomComponentActive>();
+        randomShow.Show(lighteningGroup, count);
         var animator = lighteningBonusEffect.GetComponent<Animator>();
         // Playback speed is held at or below normal, so when the game runs faster the bonus
         // animation is slowed to match. At a time scale of 2, the speed is 0.5.
