@@ -110,7 +110,7 @@ public class BattleManager : Manager<BattleManager>
     public float WaitTempoPeriod
     {
         // Example: tempo 20 against a setting of 20 gives about 0.33, a third of a beat.
-        get { return (float)tempo / (Settings<GameSettings>.Instance.Tempo * 3f); }
+        get { return tempo / (Settings<GameSettings>.Instance.Tempo * 3f); }
     }
 
     public bool IsPlayerAttacking
