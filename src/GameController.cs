@@ -39,29 +39,29 @@ public class GameController : MonoBehaviour
 		Manager<DataManager>.Instance.OnHolderInitialization += (holder, restart) =>
 		{
 			// Prepare Holder.
-			var gsa = Settings<GameCenterSettings>.Instance.GetRecordData();
+			var recordData = Settings<GameCenterSettings>.Instance.GetRecordData();
 			// Registered after InitializeAdvertisements, InitializeGifts and InitializeQuests, so
 			// it runs after their holder callbacks in subscription order.
-			foreach(var newGsa in gsa)
+			foreach(var row in recordData)
 			{
 				// Every achievement key gets a zero entry. Add throws on a duplicate key, so
 				// record data must not repeat an achievementKey.
-				holder.gameServiceAchievements.Add(newGsa.achievementKey, 0);
+				holder.gameServiceAchievements.Add(row.achievementKey, 0);
 			}
 			// for restart.
 			if(restart)
 			{
 				// Prepare Manager.
-				var mgsa = new System.Collections.Generic.Dictionary<ulong, ulong>(gsa.Length);
-				foreach(var newMgsa in gsa)
+				var achievements = new System.Collections.Generic.Dictionary<ulong, ulong>(recordData.Length);
+				foreach(var row in recordData)
 				{
 					// Fills a separate dictionary with the same keys. CheckEnemyBeat and
 					// CheckPlanet index this collection directly, so every key they look up must
 					// be present here.
-					mgsa.Add(newMgsa.achievementKey, 0);
+					achievements.Add(row.achievementKey, 0);
 				}
 				// Replaced only on restart; a loaded game keeps its stored achievement progress.
-				Manager<DataManager>.Instance.GameServiceAchievements = mgsa;
+				Manager<DataManager>.Instance.GameServiceAchievements = achievements;
 			}
 		};
 
