@@ -144,8 +144,8 @@ public class MainSceneRenderer : GameInterfaceRenderer<MainSceneRenderer> {
 		// KeyNotFoundException.
 		foreach (var mapping in newDotMappings)
 			mapping.obj.SetActive(states[mapping.color]);
-		foreach (var hiddenObject in hiddenGameObjects)
-			hiddenObject.SetActive(false);
+		foreach (var hiddenGameObject in hiddenGameObjects)
+			hiddenGameObject.SetActive(false);
 
 		Open(this);
 
